@@ -1,0 +1,25 @@
+using com.garvilin.Common.Resource;
+
+namespace com.garvilin.Common
+{
+    /// <summary>
+    /// Registers this assembly's embedded resources with the shared resource manager.
+    /// </summary>
+    public class CommonWPF
+    {
+        /// <summary>
+        /// Call once at startup, before any GetString lookup that relies on these resources, such
+        /// as the MIDI error messages.
+        /// </summary>
+        public static void Init()
+        {
+            ResourceManager.Instance.AddLoader(new ResourceLoaderNET(ResourceRoot, typeof(CommonWPF).Assembly));
+        }
+
+        /// <summary>
+        /// Resource root name passed to ResourceLoaderNET. It must match the embedded resource name
+        /// for lookups to succeed.
+        /// </summary>
+        public static string ResourceRoot = "com.garvilin.Common.Properties.Resources";
+    }
+}

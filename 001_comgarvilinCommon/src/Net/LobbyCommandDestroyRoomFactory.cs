@@ -1,0 +1,19 @@
+namespace com.garvilin.Common.Net
+{
+    /// <summary>
+    /// ロビーDESTROYROOMコマンドクラス
+    /// </summary>
+    public class LobbyCommandDestroyRoomFactory : LobbyCommandFactory
+    {
+
+        /// <summary>
+        /// コマンドオブジェクトを生成します。
+        /// </summary>
+        /// <returns>コマンドオブジェクト。</returns>
+        public LobbyCommand Create()
+        {
+            // Returns a new command object on every call.
+            return new LobbyCommandDestroyRoom();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace com.garvilin.Common.Net
+{
+    /// <summary>
+    /// ロビーGAMEOVERコマンドクラス
+    /// </summary>
+    public class LobbyCommandGameOverFactory : LobbyCommandFactory
+    {
+        /// <summary>
+        /// コマンドオブジェクトを生成します。
+        /// </summary>
+        /// <returns>コマンドオブジェクト。</returns>
+        public LobbyCommand Create()
+        {
+            // Returns a new command object on every call.
+            return new LobbyCommandGameOver();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace com.garvilin.Common.Net
+{
+    /// <summary>
+    /// ロビーJOINROOMコマンドクラス
+    /// </summary>
+    public class LobbyCommandJoinRoomFactory : LobbyCommandFactory
+    {
+
+        /// <summary>
+        /// コマンドオブジェクトを生成します。
+        /// </summary>
+        /// <returns>コマンドオブジェクト。</returns>
+        public LobbyCommand Create()
+        {
+            // Returns a new command object on every call.
+            return new LobbyCommandJoinRoom();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace com.garvilin.Common.UI
+{
+    public partial class ClickableItem : ListBoxItem
+    {
+        public delegate void ClickHandler(ClickableItem item);
+        public event ClickHandler OnClick;
+        public ClickableItem()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            // OnClick is raised before the base handling. Clearing Handled afterwards lets the
+            // event keep bubbling even if the base handling marked it handled.
+            OnClick(this);
+            base.OnMouseLeftButtonDown(e);
+            e.Handled = false;
+        }
+    }
+}

@@ -1,0 +1,867 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using com.garvilin.Common.Log;
+using com.garvilin.Common.Net;
+using com.garvilin.Common.Primitive;
+using com.garvilin.Common.Resource;
+using com.garvilin.Common.UI;
+using com.garvilin.Lobby.game;
+
+namespace com.garvilin.Lobby
+{
+    /// <summary>
+    /// Holds the lobby connection state and drives the server, client, firewall and port-mapping
+    /// steps. One shared instance is reached through Init and Instance.
+    /// </summary>
+    public class LobbyCS
+    {
+        public delegate void ConnectLobbyCallback();
+        public ConnectLobbyCallback OnConnectLobby;
+
+        public delegate void DisconnectLobbyCallback();
+        public DisconnectLobbyCallback OnDisconnectLobby;
+
+        public delegate void ErrorCallback(string message);
+        public ErrorCallback OnError;
+
+        /// <summary>
+        /// Returns a Task so AddPort and DeletePort can await the message before launching the
+        /// elevated helper. If this is null when a firewall rule is needed, the await throws.
+        /// </summary>
+        public delegate Task InformationCallback(string message);
+        public InformationCallback OnInformation;
+
+        private UPnP _upnp = null;
+        /// <summary>
+        /// Set by EndLobby when it runs before the lobby connection completes. The "connected"
+        /// callback then ends the lobby at once, and StartLobby clears the flag on the next
+        /// attempt.
+        /// </summary>
+        private Boolean _canceled = false;
+
+        private static LobbyCS _instance = null;
+
+
+        public LobbyServer ServerInstance { get; set; }
+        public LobbyClient ClientInstance { get; set; }
+
+        public string PlayerName    { get; set; }
+        public string PlayerPassword { get; set; }
+        public Color PlayerColor    { get; set; }
+
+        public string PlayerStatus    { get; set; }
+        public string PlayerInfo    { get; set; }
+
+        public ConnectionType Connection { get; set; }
+
+        public bool CreateApp { get; set; }
+        public string AppName { get; set; }
+        public int AppVersion { get; set; }
+
+        public HTTP HttpAccessor { get; set; }
+
+        public string LobbyHost { get; set; }
+        public int LobbyPort { get; set; }
+
+        public string HostName { get; set; }
+        public bool IsLan { get; set; }
+
+        public string RoomName { get; set; }
+        public bool CreateUser { get; set; }
+        public string PlayerLink { get; set; }
+        public bool CanHost { get; set; }
+
+        /// <summary>
+        /// Collects every port opened by StartLobby and Host, so DeletePort and Cancel can close
+        /// the same set. Cancel empties it, while StartLobby and Host only append to it.
+        /// </summary>
+        private List<PortInfo> _infos = new List<PortInfo>();
+
+        public List<LobbyMember> Snapshot { get; set; }
+
+        public bool IsConnectLobby { get; set; }
+
+        public enum ConnectionType
+        {
+            NoConnect,
+            Host,
+            Connect
+        }
+
+
+        /// <summary>
+        /// Replaces any earlier instance. Callbacks wired to the old instance stay attached to its
+        /// server and client.
+        /// </summary>
+        public static void Init(LobbyServer server, LobbyClient client, UPnP upnp)
+        {
+            _instance = new LobbyCS(server, client,upnp);
+        }
+
+        public static LobbyCS Instance
+        {
+            get
+            {
+                return _instance;
+            }
+            set
+            {
+                _instance = value;
+            }
+        }
+
+        /// <summary>
+        /// Describes one port to open. firewall asks for a firewall rule and mapping asks for a
+        /// UPnP router mapping. needToProc is scratch state that AddPort and DeletePort rewrite on
+        /// every pass.
+        /// </summary>
+        private class PortInfo
+        {
+            public string fwname { get; set; }
+            public string filename { get; set; }
+            public string port { get; set; }
+            public Boolean firewall { get; set; }
+            public Boolean mapping { get; set; }
+            public Boolean needToProc { get; set; }
+
+            public PortInfo()
+            {
+                
+            }
+        }
+        /// <summary>
+        /// Server and client errors both clear IsConnectLobby and raise OnDisconnectLobby after
+        /// OnError, so the UI sees an error as a disconnect.
+        /// </summary>
+        public LobbyCS(LobbyServer server, LobbyClient client,UPnP upnp)
+        {
+            _upnp = upnp;
+
+            if (server != null)
+            {
+                server.OnError += (string message) =>
+                    {
+                        if (OnError != null)
+                        {
+                            OnError(message);
+                        }
+                        IsConnectLobby = false;
+                        if (OnDisconnectLobby != null)
+                        {
+                            OnDisconnectLobby();
+                        }
+                                              
+                    };
+            }
+
+            if (client != null)
+            {
+                client.OnError += (string message) =>
+                {
+                    if (OnError != null)
+                    {
+                        OnError(message);
+                    }
+                    IsConnectLobby = false;
+                    if (OnDisconnectLobby != null)
+                    {
+                        OnDisconnectLobby();
+                    }
+                };
+            }
+                ServerInstance = server;
+                ClientInstance = client;
+            PlayerName = null;
+            PlayerPassword = null;
+            PlayerColor = null;
+            PlayerStatus = null;
+            PlayerInfo = null;
+            Connection = ConnectionType.NoConnect;
+            AppName = null;
+            AppVersion = 0;
+            LobbyHost = null;
+            LobbyPort  = 0;
+            HostName = null;
+            RoomName = null;
+        }
+
+
+        /// <summary>
+        /// Does nothing while already connected. With a server, ports are opened before
+        /// ServerInstance.Start so the server never listens behind a closed firewall. With a server
+        /// and no client, it returns after starting the server.
+        /// </summary>
+        public async Task StartLobby()
+        {
+            if (IsConnectLobby)
+            {
+                return;
+            }
+
+            LogWriter.Instance.Out("LobbyApp:Connect start");
+
+            _canceled = false;
+
+            if (ServerInstance != null)
+            {
+                // The lobby port gets a firewall rule for this executable but no router mapping.
+                // The game port below gets both.
+                _infos.Add(new PortInfo()
+                {
+                    fwname = GameInfo.Instance.AppName + ResourceManager.Instance.GetString(null, "FirewallPostfix"),
+                    filename = Path.GetFileName(Assembly.GetEntryAssembly().Location),
+                    port = LobbyServer.LobbyPort.ToString(),
+                    firewall = true,
+                    mapping = false
+                });
+
+                _infos.Add(new PortInfo()
+                {
+                    fwname = GameInfo.Instance.AppName,
+                    filename = GameInfo.Instance.FileName,
+                    port = GameInfo.Instance.Port.ToString(),
+                    firewall = true,
+                    mapping = true
+                });
+
+                await AddPort(_infos);
+
+                ServerInstance.Start();
+
+                if (ClientInstance == null)
+                {
+                    return;
+                }
+            }
+
+            // The client is initialised before its callbacks are registered and before Join, so
+            // every reply to Join reaches a handler.
+            await ClientInstance.Init(HttpAccessor, LobbyHost, LobbyPort);
+
+            // Without a host or connect role, a lobby error does not drop the proxy connection.
+            if ((ClientInstance is LobbyClientProxy) && (Connection == ConnectionType.NoConnect))
+            {
+                ((LobbyClientProxy)ClientInstance).IsDisconnectOnError = false;
+            }
+
+            if (ClientInstance == null)
+            {
+                return;
+            }
+
+            // Runs once the lobby accepts the join. Each role first checks _canceled, because
+            // EndLobby may have been called while the join was still in flight. A host opens its
+            // room if RoomName is set. A connecting player looks for exactly one room whose name
+            // matches case-insensitively and exactly one host in it.
+            ClientInstance.AddCallback("connected", new LobbyClient.CommandDelegate(command =>
+                                                                                        {
+                                                                                            if (Connection == ConnectionType.Host)
+                                                                                            {
+                                                                                                if (_canceled)
+                                                                                                {
+                                                                                                    EndLobby();
+                                                                                                    return true;
+                                                                                                }
+
+                                                                                                IsConnectLobby = true;
+                                                                                                if (OnConnectLobby != null)
+                                                                                                {
+                                                                                                    OnConnectLobby();
+                                                                                                }
+
+                                                                                                if (RoomName != null)
+                                                                                                {
+                                                                                                    Host();
+                                                                                                }
+                                                                                            }
+                                                                                            else if (Connection == ConnectionType.Connect)
+                                                                                            {
+                                                                                                if (_canceled)
+                                                                                                {
+                                                                                                    EndLobby();
+                                                                                                    return true;
+                                                                                                }
+
+                                                                                                IsConnectLobby = true;
+                                                                                                if (OnConnectLobby != null)
+                                                                                                {
+                                                                                                    OnConnectLobby();
+                                                                                                }
+
+                                                                                                // Re-checks the role before connecting, even though
+                                                                                                // the enclosing branch already tested it.
+                                                                                                if (Connection == ConnectionType.Connect)
+                                                                                                {
+                                                                                                    var rooms = ClientInstance.GetRooms()
+                                                                                                                              .Where(x => x.Name.Equals(RoomName, StringComparison.OrdinalIgnoreCase));
+                                                                                                    // If the room is missing or its name is ambiguous,
+                                                                                                    // the "host" callback below is never registered, so
+                                                                                                    // the player keeps waiting with no error.
+                                                                                                    if (rooms.Count() != 1)
+                                                                                                    {
+                                                                                                        return true;
+                                                                                                    }
+
+                                                                                                    var members = rooms.First().Members
+                                                                                                                       .Where(x => x.Host);
+                                                                                                    if (members.Count() == 1)
+                                                                                                    {
+                                                                                                        Connect(members.First());
+                                                                                                    }
+                                                                                                }
+
+                                                                                                // Covers the case where the host appears after this
+                                                                                                // player joined. When the room's single host
+                                                                                                // announces itself, the player connects to it.
+                                                                                                ClientInstance.AddCallback("host", new LobbyClient.CommandDelegate(command2 =>
+                                                                                                    {
+                                                                                                        var rooms = ClientInstance.GetRooms()
+                                                                                                                              .Where(x => x.Name.Equals(RoomName, StringComparison.OrdinalIgnoreCase));
+                                                                                                        if (rooms.Count() != 1)
+                                                                                                        {
+                                                                                                            return true;
+                                                                                                        }
+
+                                                                                                        var members = rooms.First().Members
+                                                                                                                           .Where(x => x.Host);
+                                                                                                        if (members.Count() != 1)
+                                                                                                        {
+                                                                                                            return true;
+                                                                                                        }
+
+                                                                                                        ClientInstance.Connect(members.First().Name);
+
+                                                                                                        return true;
+                                                                                                    })
+                                                                                                );
+
+                                                                                                // Ends the lobby with an error only when the member
+                                                                                                // leaving is the host this player is connected to.
+                                                                                                // Other members leaving are ignored.
+                                                                                                ClientInstance.AddCallback("bye", new LobbyClient.CommandDelegate(command2 =>
+                                                                                                {
+                                                                                                    LobbyCommandBye commandBye = command2 as LobbyCommandBye;
+                                                                                                    if (ClientInstance != null && ClientInstance.LocalMember != null && ClientInstance.LocalMember.ConnectTo != null)
+                                                                                                    {
+                                                                                                        if (ClientInstance.LocalMember.ConnectTo.Name.Equals(commandBye.MemberName, StringComparison.OrdinalIgnoreCase))
+                                                                                                        {
+                                                                                                            OnError(ResourceManager.Instance.GetString(CommonLobby.ResourceModule, "Lobby_HostDisconnect"));
+                                                                                                            EndLobby();
+                                                                                                        }
+
+                                                                                                    }
+                                                                                                    return true;
+                                                                                                })
+
+                                                                                                
+                                                                                                );
+
+                                                                                            }
+                                                                                            else
+                                                                                            {
+                                                                                                if (_canceled)
+                                                                                                {
+                                                                                                    EndLobby();
+                                                                                                    return true;
+                                                                                                }
+
+                                                                                                IsConnectLobby = true;
+                                                                                                if (OnConnectLobby != null)
+                                                                                                {
+                                                                                                    OnConnectLobby();
+                                                                                                }
+                                                                                            }
+
+                                                                                            return true;
+                                                                                        }));
+
+            // This command reaches every member. Only the member named in it launches the game as
+            // host.
+            ClientInstance.AddCallback("host", new LobbyClient.CommandDelegate(command =>
+                                                                                    {
+                                                                                        LobbyCommandHost commandHost = command as LobbyCommandHost;
+
+                                                                                        if (ClientInstance.LocalMember.Name.Equals(commandHost.MemberName, StringComparison.OrdinalIgnoreCase))
+                                                                                        {
+                                                                                            StartP2P(true);
+                                                                                        }
+                                                                                        return true;
+                                                                                    }));
+
+            // Only the member that started the connection launches the game. It passes AddressTo
+            // as the host to reach.
+            ClientInstance.AddCallback("connect", new LobbyClient.CommandDelegate(command =>
+                                                                                      {
+                                                                                          LobbyCommandConnect commandConnect = command as LobbyCommandConnect;
+
+                                                                                          if (ClientInstance.LocalMember.Name.Equals(commandConnect.MemberFrom, StringComparison.OrdinalIgnoreCase))
+                                                                                          {
+                                                                                              StartP2P(false, commandConnect.AddressTo);
+                                                                                          }
+                                                                                          return true;
+                                                                                      }));
+
+            ClientInstance.AddCallback("error", new LobbyClient.CommandDelegate(command =>
+                                                                                    {
+                                                                                        string message = ((LobbyCommandError)command).Message;
+
+                                                                                        LogWriter.Instance.Out("LobbyApp: Connect: [" + message + "]", LogWriter.LogLevel.LOG_ERROR);
+                                                                                        if (OnError != null)
+                                                                                        {
+                                                                                            OnError(message);
+                                                                                        }
+
+                                                                                        // Skips the disconnect when connected with no role,
+                                                                                        // so an error for a plain lobby member keeps the
+                                                                                        // lobby session open.
+                                                                                        if (IsConnectLobby == false || Connection != ConnectionType.NoConnect)
+                                                                                        {
+                                                                                            IsConnectLobby = false;
+                                                                                            if (OnDisconnectLobby != null)
+                                                                                            {
+                                                                                                OnDisconnectLobby();
+                                                                                            }
+                                                                                        }
+                                                                                        return true;
+                                                                                    }));
+
+            // A failing Join is reported as a disconnect and then rethrown to the caller.
+            try
+            {
+                ClientInstance.Join(CreateApp, AppName, RoomName, AppVersion.ToString(), CreateUser, PlayerName, PlayerPassword, PlayerColor, PlayerStatus, PlayerInfo, PlayerLink, HostName, CanHost);
+            }
+            catch (Exception)
+            {
+                IsConnectLobby = false;
+                if (OnDisconnectLobby != null)
+                {
+                    OnDisconnectLobby();
+                }
+                throw;
+            }
+
+            LogWriter.Instance.Out("LobbyCS:Connect end");
+        }
+
+        /// <summary>
+        /// If already connected, the cleanup waits for the client's "disconnected" reply and then
+        /// closes ports and stops the server. Otherwise it only marks the attempt canceled. A
+        /// second call after that returns early.
+        /// </summary>
+        public void EndLobby()
+        {
+            LogWriter.Instance.Out("LobbyCS:DisconnectFromLobby start");
+
+            if (_canceled)
+            {
+                return;
+            }
+
+            // Ports are closed and the server is shut down only after the client reports
+            // "disconnected". Closing them earlier would cut the link before Bye is delivered.
+            if (IsConnectLobby && ClientInstance != null) 
+            {
+                ClientInstance.AddCallback("disconnected", new LobbyClient.CommandDelegate(command =>
+                                                                                           {
+                                                                                               if (ServerInstance != null)
+                                                                                               {
+                                                                                                   DeletePort(_infos);
+                                                                                                   ServerInstance.Shutdown();
+                                                                                               }
+                                                                                               IsConnectLobby = false;
+                                                                                               if (OnDisconnectLobby != null)
+                                                                                               {
+                                                                                                   OnDisconnectLobby();
+                                                                                               }
+
+                                                                                               return true;
+                                                                                           })
+
+                                                                    );
+
+                ClientInstance.Bye();  //切断完了後に、ポートを閉じるコールバック要求
+            }
+            else
+            {
+                _canceled = true;
+                IsConnectLobby = false;
+                if (OnDisconnectLobby != null)
+                {
+                    OnDisconnectLobby();
+                }
+            }
+
+            LogWriter.Instance.Out("LobbyCS:DisconnectFromLobby end");
+        }
+
+        /// <summary>
+        /// This is async void, so exceptions rethrown after Cancel reach the synchronisation
+        /// context, not the caller. Without a server, StartLobby has not opened the game port, so
+        /// it is opened here before hosting.
+        /// </summary>
+        public async void Host()
+        {
+            if (ServerInstance == null)
+            {
+                _infos.Add(new PortInfo()
+                {
+                    fwname = GameInfo.Instance.AppName,
+                    filename = GameInfo.Instance.FileName,
+                    port = GameInfo.Instance.Port.ToString(),
+                    firewall = true,
+                    mapping = true
+                });
+
+                await AddPort(_infos);
+            }
+
+            try
+            {
+                ClientInstance.Host();
+            }
+            catch (Exception)
+            {
+                Cancel();
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Connects only if the member is a host in the single room matching RoomName. The member
+        /// name is compared case-sensitively here but case-insensitively elsewhere.
+        /// </summary>
+        public void Connect(LobbyMember member)
+        {
+            var rooms = ClientInstance.GetRooms()
+                                      .Where(x => x.Name.Equals(RoomName, StringComparison.OrdinalIgnoreCase));
+            if (rooms.Count() != 1)
+            {
+                return;
+            }
+
+            var members = rooms.First().Members.Where(x => x.Name.Equals(member.Name) && x.Host);
+            if (members.Count() != 1)
+            {
+                return;
+            }
+
+            ClientInstance.Connect(member.Name);
+        }
+
+        /// <summary>
+        /// Closes every recorded port and forgets it, so a later StartLobby or Host starts from an
+        /// empty list. Also called when the game process exits.
+        /// </summary>
+        public void Cancel()
+        {
+            if (_infos.Count() > 0)
+            {
+                DeletePort(_infos);
+                _infos.Clear();
+            }
+
+            if (ClientInstance != null)
+            {
+                ClientInstance.Cancel();
+            }
+        }
+
+        /// <summary>
+        /// Only ports without an existing firewall rule are sent to the elevated helper, in one
+        /// process run. That gives one elevation prompt for all of them. The wait blocks the
+        /// calling thread until the helper exits.
+        /// </summary>
+        private async Task AddPort(List<PortInfo> infos)
+        {
+            if (LobbyConfig.Instance.OpenPort == LobbyConfig.OpenPortMode.None)
+            {
+                return;
+            }
+
+            string currentProcess = Assembly.GetEntryAssembly().Location;
+            string currentDir = Path.GetDirectoryName(currentProcess);
+
+
+            //ファイアウォールチェック
+            bool flgNeedFw = false;
+            foreach (PortInfo info in infos)
+            {
+                info.needToProc = false;
+                if (info.firewall)
+                {
+                    if (new Firewall().IsOpen(Path.Combine(currentDir, info.filename), info.port.ToString()) == null)
+                    {
+                        info.needToProc = true;
+                        flgNeedFw = true;
+                    }
+                }            
+            }
+
+            if (flgNeedFw)
+            {
+                await OnInformation(ResourceManager.Instance.GetString(null, "Lobby_OpenPort"));
+
+                string args = "";
+                foreach (PortInfo info in infos)
+                {
+                    if (info.needToProc && info.firewall)
+                    {
+                        // Each entry passes name, file, name and port. The name appears twice as
+                        // the helper's arguments for this switch.
+                        args += String.Format("/openport \"{0}\" \"{1}\" \"{2}\" \"{3}\" ", EscapeArgument(info.fwname), EscapeArgument(info.filename), EscapeArgument(info.fwname), EscapeArgument(info.port));
+                    }
+                }
+
+                try
+                {
+                    string ProcessPath = Path.Combine(Path.GetDirectoryName(currentProcess), ResourceManager.Instance.GetString(null, "Lobby_AdminProcess"));
+                    Process.Start(new ProcessStartInfo()
+                    {
+                        UseShellExecute = true,
+                        FileName = "\"" + ProcessPath + "\"",
+                        Verb = "runas",
+                        Arguments = args,
+                        ErrorDialog = true,
+                        ErrorDialogParentHandle = Process.GetCurrentProcess().MainWindowHandle
+                    }
+                        ).WaitForExit();
+                }
+                catch (Exception e)
+                {
+                    LogWriter.Instance.Out("LobbyCS: Port open failed:" + e.Message, LogWriter.LogLevel.LOG_ERROR);
+                }
+            }
+
+            // Router mappings are tried one at a time, so one failure does not stop the rest. They
+            // run even if the firewall step failed.
+            foreach (PortInfo info in infos)
+            {
+                try
+                {
+                    if (info.mapping && _upnp != null)
+                    {
+                        _upnp.AddPortMapping(int.Parse(info.port), info.fwname);
+                    }
+                }
+                catch (Exception e)
+                {
+                    LogWriter.Instance.Out("LobbyCS: Port open failed:" + e.Message, LogWriter.LogLevel.LOG_ERROR);
+                }
+                
+            }
+        }
+
+        /// <summary>
+        /// This is async void and its callers do not wait for it. Router mappings are always
+        /// removed, while firewall rules are kept in Keep mode. Only ports that currently have a
+        /// rule are sent to the helper.
+        /// </summary>
+        private async void DeletePort(List<PortInfo> infos)
+        {
+            if (LobbyConfig.Instance.OpenPort == LobbyConfig.OpenPortMode.None)
+            {
+                return;
+            }
+
+            string currentProcess = Assembly.GetEntryAssembly().Location;
+            string currentDir = Path.GetDirectoryName(currentProcess);
+
+
+            //ファイアウォールチェック
+            bool flgNeedFw = false;
+            foreach (PortInfo info in infos)
+            {
+                info.needToProc = false;
+                if (info.firewall)
+                {
+                    if (new Firewall().IsOpen(Path.Combine(currentDir, info.filename), info.port.ToString()) != null)
+                    {
+                        info.needToProc = true;
+                        flgNeedFw = true;
+                    }
+                }
+            }
+
+            foreach (PortInfo info in infos)
+            {
+                try
+                {
+                    if (info.mapping && _upnp != null)
+                    {
+                        _upnp.DeletePortMapping(int.Parse(info.port));
+                    }
+                }
+                catch (Exception e)
+                {
+                    LogWriter.Instance.Out("LobbyCS: Port delete failed:" + e.Message, LogWriter.LogLevel.LOG_ERROR);
+                }
+            }
+
+            // Keep mode leaves firewall rules in place for the next session. Router mappings have
+            // already been removed above.
+            if (LobbyConfig.Instance.OpenPort == LobbyConfig.OpenPortMode.Keep)
+            {
+                return;
+            }
+
+
+            if (flgNeedFw)
+            {
+                await OnInformation(ResourceManager.Instance.GetString(null, "Lobby_OpenPort"));
+
+                string args = "";
+                foreach (PortInfo info in infos)
+                {
+                    if (info.needToProc && info.firewall)
+                    {
+                        args += String.Format("/closeport \"{0}\" \"{1}\" ", EscapeArgument(info.filename), EscapeArgument(info.port));
+                    }
+                }
+
+                try
+                {
+                    string ProcessPath = Path.Combine(Path.GetDirectoryName(currentProcess),
+                                                      ResourceManager.Instance.GetString(null, "Lobby_AdminProcess"));
+                    Process.Start(new ProcessStartInfo()
+                    {
+                        UseShellExecute = true,
+                        FileName = "\"" + ProcessPath + "\"",
+                        Verb = "runas",
+                        Arguments = args,
+                        ErrorDialog = true,
+                        ErrorDialogParentHandle = Process.GetCurrentProcess().MainWindowHandle
+                    }
+                        ).WaitForExit();
+                }
+                catch (Exception e)
+                {
+                    LogWriter.Instance.Out("LobbyCS: port delete failed:" + e.Message, LogWriter.LogLevel.LOG_ERROR);
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// TPSClientを起動する。すでに起動している場合は終了
+        /// </summary>
+        public void StartP2P(Boolean host, string connectto = null)
+        {
+            // A named mutex held elsewhere means the game is already running. In that case nothing
+            // is launched and OnEndP2P cleans up as if the game had ended.
+            Mutex mutex = new Mutex(false, GameInfo.Instance.AppName);
+            try
+            {
+                if (!mutex.WaitOne(0, false))
+                {
+                    //すでに起動しているので終了
+                    UIDispatcher.UIDispatch(() => { MainWindow.Instance.OnInformation(String.Format(ResourceManager.Instance.GetString(null, "AlreadyLaunched"), GameInfo.Instance.AppName)); });
+                    OnEndP2P(null, null);
+                    return;
+                }
+            }
+            catch (AbandonedMutexException)
+            {
+            }
+            // The mutex is released before launch. The check only guards against an existing
+            // instance, and the game itself can then take the name.
+            mutex.Close();
+
+            try
+            {
+                string TpsPath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location),
+                                              GameInfo.Instance.FileName);
+                ProcessStartInfo P2PProcess = new ProcessStartInfo();
+                P2PProcess.UseShellExecute = true;
+                P2PProcess.FileName = "\"" + TpsPath + "\"";
+
+                if (host)
+                {
+                    P2PProcess.Arguments =  "/host";
+                }
+                else
+                {
+                    P2PProcess.Arguments = "/connect \"" + EscapeArgument(connectto) + "\"";
+                }
+
+                // The user and colour come from LobbyConfig, not from PlayerName and PlayerColor
+                // on this instance.
+                P2PProcess.Arguments += " /user \"" + EscapeArgument(LobbyConfig.Instance.PlayerName) + "\"";
+                P2PProcess.Arguments += " /color \"" + EscapeArgument(LobbyConfig.Instance.PlayerColor.ToString()) + "\"";
+
+                P2PProcess.ErrorDialog = true;
+                P2PProcess.ErrorDialogParentHandle = Process.GetCurrentProcess().MainWindowHandle;
+
+                _process = Process.Start(P2PProcess);
+                _process.EnableRaisingEvents = true;
+                // When the game exits, Cancel runs and closes its ports.
+                _process.Exited += new EventHandler(OnEndP2P);
+            }
+            catch (Exception e)
+            {
+                LogWriter.Instance.Out("P2PClient: Setting firewall failed:" + e.Message, LogWriter.LogLevel.LOG_ERROR);
+                UIDispatcher.UIDispatch(() => { MainWindow.Instance.OnError(String.Format(ResourceManager.Instance.GetString(null, "ErrorLaunch"), GameInfo.Instance.AppName)); });
+                
+                // A failed launch cleans up the same way as a game exit.
+                OnEndP2P(null, null);
+            }
+        }
+
+        /// <summary>
+        /// Escapes a value for a double-quoted Windows command-line argument. Backslashes are
+        /// doubled only before a quote or the string end. For example, a"b\ becomes a\"b\\ and c:\x
+        /// stays unchanged. null becomes an empty argument.
+        /// </summary>
+        private static string EscapeArgument(string value)
+        {
+            if (value == null)
+            {
+                return "";
+            }
+
+            StringBuilder builder = new StringBuilder();
+            int backslashes = 0;
+            foreach (char ch in value)
+            {
+                if (ch == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+
+                if (ch == '"')
+                {
+                    builder.Append('\\', backslashes * 2 + 1);
+                }
+                else
+                {
+                    builder.Append('\\', backslashes);
+                }
+                backslashes = 0;
+                builder.Append(ch);
+            }
+            // Trailing backslashes are doubled so the closing quote added by the caller is not
+            // escaped.
+            builder.Append('\\', backslashes * 2);
+            return builder.ToString();
+        }
+
+        private Process _process = null;
+
+        private void OnEndP2P(object sender, EventArgs e)
+        {
+            _process = null;
+            Cancel();
+        }
+
+
+    }
+
+}

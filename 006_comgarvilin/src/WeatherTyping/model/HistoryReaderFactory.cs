@@ -1,0 +1,32 @@
+using System;
+using System.Linq;
+using System.IO;
+using com.garvilin.Common.IO;
+
+namespace com.garvilin.WeatherTyping.model
+{
+	public class HistoryReaderFactory
+	{
+		/// <summary>
+		/// Only the first four bytes are inspected. An exact match selects V1; anything else,
+		/// including a file shorter than four bytes, goes to V2. This stream is closed, and the
+		/// chosen reader opens the file again.
+		/// </summary>
+		public IHistoryReader CreateHistoryReader(com.garvilin.Common.IO.File file)
+		{
+			using (var stream = file.GetInputStream())
+			{
+				var b = new byte[4];
+				stream.Read(b, 0, 4);
+				if (b.SequenceEqual(new byte[] {0xD5, 0xC2, 0x50, 0x28}))
+				{
+					return new HistoryReaderV1();
+				}
+				else
+				{
+					return new HistoryReaderV2();
+				}
+			}
+		}
+	}
+}

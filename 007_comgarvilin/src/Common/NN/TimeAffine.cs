@@ -1,0 +1,3 @@
+namespace com.garvilin.Common.NN
+{
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace com.garvilin.Common.UI {
+    public class UIDispatcher {
+        /// <summary>
+        /// Captured when the type is first used, so it is the main thread only if that first use
+        /// happens on the UI thread.
+        /// </summary>
+        static int MainThread = System.Environment.CurrentManagedThreadId;
+
+        public static void UIDispatch(Action action) {
+            // Already on the UI thread: runs synchronously instead of queueing.
+            if(MainThread == System.Environment.CurrentManagedThreadId) {
+                action();
+                return;
+            }
+            try {
+                Device.BeginInvokeOnMainThread(action);
+            }catch(TaskCanceledException) {
+            }
+        }
+    }
+
+    public class UIDispatcherAsync<T> {
+        static int MainThread = System.Environment.CurrentManagedThreadId;
+
+        /// <summary>
+        /// Always queues, even on the UI thread; if action throws, the returned task never
+        /// completes.
+        /// </summary>
+        public static Task<T> UIDispatchAsync(Func<Task<T>> action) {
+            var tcs = new TaskCompletionSource<T>();
+            try {
+                Device.BeginInvokeOnMainThread(async () => {
+                    T rtn = await action();
+                    tcs.SetResult(rtn);
+                });
+            }catch(TaskCanceledException) {
+            }
+            return tcs.Task;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+using com.garvilin.Common.IO;
+namespace com.garvilin.WeatherTyping.model
+{
+    public interface IHistoryWriter
+    {
+        /// <summary>
+        /// Writes the history to file. The returned task marks when writing ends.
+        /// </summary>
+        Task Write(History history, File file);
+    }
+}
