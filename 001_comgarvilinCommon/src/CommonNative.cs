@@ -33,6 +33,18 @@ namespace com.garvilin.Common
         /// Pack = 4 keeps the UIntPtr right after the four uints with no padding, so the struct
         /// matches the native record.
         /// </summary>
+        /// <summary>
+        /// One key press or release as getKeyboard hands it over: the game's key code and a
+        /// four-byte flag.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct KeyData
+        {
+            public Util.KeyCode VirtualKey;
+            [MarshalAs(UnmanagedType.Bool)]
+            public bool Pressed;
+        }
+
         [StructLayout(LayoutKind.Sequential, Pack = 4)]
         public struct DIDEVICEOBJECTDATA
         {
@@ -78,11 +90,11 @@ namespace com.garvilin.Common
         public CommonNative.FuncTable Functions;
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public delegate Int64 FuncCreate(IntPtr wnd);
+        public delegate Int64 FuncCreate(IntPtr wnd = default(IntPtr));
         [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         public delegate void FuncDestroy();
         [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public delegate Int64 FuncSoundCreate([MarshalAs(UnmanagedType.LPWStr)] string name, [MarshalAs(UnmanagedType.LPWStr)] string file);
+        public delegate Int64 FuncSoundCreate([MarshalAs(UnmanagedType.LPWStr)] string name, [MarshalAs(UnmanagedType.LPWStr)] string file, Int32 pan);
         [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         public delegate Int64 FuncSoundPlay([MarshalAs(UnmanagedType.LPWStr)] string name);
         [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]

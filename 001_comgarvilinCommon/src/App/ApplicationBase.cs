@@ -1,6 +1,7 @@
 namespace com.garvilin.Common.App
 {
     using System.Threading;
+    using System.Threading.Tasks;
     using System.Diagnostics;
     using com.garvilin.Common.Log;
 
@@ -27,20 +28,17 @@ namespace com.garvilin.Common.App
         /// Shared by all instances, so CurrentTime counts from class load, not from Start.
         /// </summary>
         private static Stopwatch _sw = Stopwatch.StartNew();
-        public delegate void EndCallback();
-
-        protected abstract void OnInitApp();
-        protected abstract void OnDestroyApp(EndCallback callback);
+        protected abstract Task OnInitApp();
+        protected abstract void OnDestroyApp();
         protected abstract void OnStopApp();
         protected abstract void OnStartApp();
         protected abstract void OnCancelApp();
-        protected abstract void Exec(int frames);
+        protected abstract Task Exec(int frames);
 
         private int _FPSRate;
         private long _fps = 0;
-        private Thread _thread;
+        private Task _thread;
         private volatile bool _end;
-        protected EndCallback _endCallback;
         private int _milliseconds = 0;
 
         /// <summary>
@@ -56,6 +54,14 @@ namespace com.garvilin.Common.App
         public bool IsEnd()
         {
             return _end;
+        }
+
+        /// <summary>
+        /// True while the frame loop runs, from Start until the loop has ended.
+        /// </summary>
+        public bool IsStart()
+        {
+            return _thread != null;
         }
 
         public static long CurrentTime
@@ -74,15 +80,15 @@ namespace com.garvilin.Common.App
         }
 
         // アプリ初期化
-        public void InitApp()
+        public async Task InitApp()
         {
-            this.OnInitApp();
+            await this.OnInitApp();
         }
 
         // アプリ終了
-        public void DestroyApp(EndCallback callback)
+        public void DestroyApp()
         {
-            this.OnDestroyApp(callback);
+            this.OnDestroyApp();
         }
 
         public void Start()
@@ -94,21 +100,24 @@ namespace com.garvilin.Common.App
             if (_thread == null)
             {
                 _end = false;
-                _thread = new Thread(this.Run);
-                _thread.Start();
+                _thread = Task.Run(this.Run);
             }
             LogWriter.Instance.Out("Application:Start end", LogWriter.LogLevel.LOG_WARN);
         }
 
         // 終了受付
-        public void End(EndCallback callback)
+        public async Task End()
         {
             LogWriter.Instance.Out("Application:End start", LogWriter.LogLevel.LOG_WARN);
-            _endCallback = callback;
-            // The loop checks this flag once per pass, so the callback runs on the loop thread
-            // after the current frame.
+            var thread = _thread;
+            // The loop checks this flag once per pass, so the returned task completes after the
+            // current frame.
             _end = true;
             this.OnStopApp();
+            if (thread != null)
+            {
+                await thread;
+            }
             LogWriter.Instance.Out("Application:End end", LogWriter.LogLevel.LOG_WARN);
         }
 
@@ -119,7 +128,7 @@ namespace com.garvilin.Common.App
             LogWriter.Instance.Out("Application:Cancel end", LogWriter.LogLevel.LOG_WARN);
         }
 
-        public void Run()
+        private async Task Run()
         {
             long last = _sw.ElapsedMilliseconds;
             bool first = true;
@@ -174,7 +183,7 @@ namespace com.garvilin.Common.App
                     _time += (now - last) / (1000.0 / FPS);
                     last = now;
 
-                    Exec((int)_time);
+                    await Exec((int)_time);
                     _time -= (int)_time;
                     first = false;
                 }
@@ -182,10 +191,6 @@ namespace com.garvilin.Common.App
             // Cleared so a later Start can create a new thread.
             _thread = null;
             LogWriter.Instance.Out("Application thread end", LogWriter.LogLevel.LOG_WARN);
-            if (_endCallback != null)
-            {
-                _endCallback();
-            }
         }
 
         /// <summary>

@@ -21,6 +21,9 @@ namespace com.garvilin.Common.Log {
         public LogWriterFile(string filename) {
             this._filename = filename;
         }
+
+        public LogWriterFile(IO.File file) : this(file.PathName) {
+        }
         
 		/// <summary>
 		/// 指定したログレベルでメッセージを出力

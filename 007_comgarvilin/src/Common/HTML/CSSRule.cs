@@ -343,7 +343,7 @@ namespace com.garvilin.Common.HTML
       // If no name was recognised, the family falls back to the serif default. Because of this,
       // the method only returns false when Split yields no parts, and Split always yields at least
       // one.
-      if (result.Type == CSSValue<String>.ValueType.None)
+      if (result.Type == CSSValue<String>.ValueType.NotSpecified)
       {
         result.Type = CSSValue<String>.ValueType.Value;
         result.Value = Serif;
@@ -414,7 +414,7 @@ namespace com.garvilin.Common.HTML
         // Any text that ReadNumber cannot parse makes this return false, which is how the font
         // shorthand tells a size part from a family part.
         var attempt = ReadNumber(value, important);
-        if (attempt.Type == CSSValue<CSSNumber>.ValueType.None)
+        if (attempt.Type == CSSValue<CSSNumber>.ValueType.NotSpecified)
           return false;
         result.Type = CSSValue<CSSNumber>.ValueType.Value;
         result.Value = attempt.Value;

@@ -23,6 +23,22 @@ namespace com.garvilin.Common.IO
             Content = content;
         }
 
+        public bool IsExist()
+        {
+            return System.IO.File.Exists(PathName);
+        }
+
+        public static File Create(string filepath)
+        {
+            System.IO.File.Create(filepath).Close();
+            return new File(filepath);
+        }
+
+        public void Copy(string filepath)
+        {
+            System.IO.File.Copy(PathName, filepath, true);
+        }
+
         public async Task  Cache()
         {
             FileID = PathName;

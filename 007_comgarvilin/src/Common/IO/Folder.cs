@@ -14,6 +14,12 @@ namespace com.garvilin.Common.IO
         {
             PathName = filepath;
         }
+        public static Folder Create(string filepath)
+        {
+            Directory.CreateDirectory(filepath);
+            return new Folder(filepath);
+        }
+
         public static async Task<Folder> PickFolder(string button)
         {
 

@@ -25,6 +25,11 @@ namespace com.garvilin.Common.IO
             }
             return _readFolder;
         }
+        public static string GetWritePath()
+        {
+            return GetWriteFolder().PathName;
+        }
+
         public static Folder GetWriteFolder()
         {
             if (_writeFolder != null)

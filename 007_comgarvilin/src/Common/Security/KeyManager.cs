@@ -63,7 +63,7 @@ namespace com.garvilin.Common.Security
             SetString("Security", "Name", Name);
             try
             {
-                using (StreamWriter outfile = await (await PathManager.GetWriteFolder().GetFile(ResourceManager.Instance.GetString("KeyFile"),false)).GetOutputWriter())
+                using (StreamWriter outfile = await (await PathManager.GetWriteFolder().GetFile(ResourceManager.Instance.GetString("KeyFile"),true)).GetOutputWriter())
                 {
                     writer.Write(this, outfile);
                 }
