@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using com.garvilin.WeatherTyping.plugin.input;
 
 namespace com.garvilin.WeatherTyping.input
 {
@@ -31,7 +32,7 @@ namespace com.garvilin.WeatherTyping.input
             v.Add(arg);
         }
 
-        public override void init(InputMethodCustom inputMethodCustom)
+        public override void init(IInputFilter inputMethodCustom)
         {
             base.init(inputMethodCustom);
         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using com.garvilin.Common.Util;
+using com.garvilin.WeatherTyping.plugin.input;
 namespace com.garvilin.WeatherTyping.input
 {
     /// <summary>
@@ -17,7 +18,7 @@ namespace com.garvilin.WeatherTyping.input
         /// Initialize this InputAutomatonBuilder
         /// </summary>
         /// <param name="inputMethodCustom">Input method customize data</param>
-        public override void init(InputMethodCustom inputMethodCustom)
+        public override void init(IInputFilter inputMethodCustom)
         {
             // The base initialisation runs first so that whatever the roman builder sets up is in
             // place before this class adds its QWERTY key sequences.
@@ -1164,11 +1165,10 @@ namespace com.garvilin.WeatherTyping.input
             InsertMap(" ", chars, " ", InputCustom.USE_NO_CUSTOM);
             VectorPushBack(chars, 410);
             InsertMap(" ", chars, " ", InputCustom.USE_NO_CUSTOM);
-            // The cast requires init to receive an InputMethodCustomQwerty; any other
-            // InputMethodCustom subtype throws InvalidCastException here, after all kana, digit
-            // and letter entries have already been inserted. Only the JapaneseQwerty kind takes
-            // the first branch, and every other kind falls through to the second symbol table.
-            if (((InputMethodCustomQwerty)inputMethodCustom).Language.Kind == InputMethodCustom.Kind.JapaneseQwerty)
+            // The keys of the symbols are taken from the input method's key maps (the input
+            // filter puts each connection under the keys that type its letter), so the Japanese
+            // table, whose full-width symbols add to the ASCII ones, serves every layout.
+            if (true)
             {
                 // In the Japanese layout branch, symbols use codes from 500 up for unshifted keys,
                 // and codes in the 1100s and 1500s. Full-width and ASCII forms of a symbol get the

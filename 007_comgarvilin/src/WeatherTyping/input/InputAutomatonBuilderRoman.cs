@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using com.garvilin.WeatherTyping.plugin.input;
 
 namespace com.garvilin.WeatherTyping.input
 {
@@ -186,7 +187,6 @@ namespace com.garvilin.WeatherTyping.input
                         {
                             string next2s = s.Substring(i+1, 1);
                             next2s = com.garvilin.Common.Util.JapaneseHelper.Hira2Kana(next2s);
-                            next2s = com.garvilin.Common.Util.JapaneseHelper.Small2Large(next2s);
                             next2s = com.garvilin.Common.Util.JapaneseHelper.Zenkaku2Hankaku(next2s);
                             if (_kanamap.ContainsKey(str + next2s))
                             {
@@ -226,7 +226,6 @@ namespace com.garvilin.WeatherTyping.input
                         {
                             string next2s = s.Substring(i+1, 1);
                             next2s = com.garvilin.Common.Util.JapaneseHelper.Hira2Kana(next2s);
-                            next2s = com.garvilin.Common.Util.JapaneseHelper.Small2Large(next2s);
                             next2s = com.garvilin.Common.Util.JapaneseHelper.Zenkaku2Hankaku(next2s);
                             if (_kanamap.ContainsKey(str + next2s))
                             {
@@ -251,7 +250,6 @@ namespace com.garvilin.WeatherTyping.input
                         {
                             string next2s = s.Substring(i+1, 1);
                             next2s = com.garvilin.Common.Util.JapaneseHelper.Hira2Kana(next2s);
-                            next2s = com.garvilin.Common.Util.JapaneseHelper.Small2Large(next2s);
                             next2s = com.garvilin.Common.Util.JapaneseHelper.Zenkaku2Hankaku(next2s);
                             if (_kanamap.ContainsKey(str + next2s))
                             {
@@ -379,7 +377,7 @@ namespace com.garvilin.WeatherTyping.input
         /// Must run before Build, which reads the ン entry and these sets. Calling it twice only
         /// re-adds into the sets, which ignore duplicates.
         /// </summary>
-        public override void init(InputMethodCustom inputMethodCustom)
+        public override void init(IInputFilter inputMethodCustom)
         {
             base.init(inputMethodCustom);
             _nnmap.Add("ア");

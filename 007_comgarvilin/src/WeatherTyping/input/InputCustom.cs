@@ -1,4 +1,5 @@
 using System.Collections;
+using com.garvilin.WeatherTyping.plugin.input;
 
 namespace com.garvilin.WeatherTyping.input
 {
@@ -6,7 +7,7 @@ namespace com.garvilin.WeatherTyping.input
     /// Base option set for an input method; the virtual members are no-ops so methods without
     /// options need not override them.
     /// </summary>
-    public class InputCustom
+    public class InputCustom : IInputCustom
     {
         /// <summary>
         /// Every option bit array is this many bits long; USE_NO_CUSTOM is all false, so OR-ing it

@@ -1,3 +1,5 @@
+using com.garvilin.WeatherTyping.plugin.input;
+
 namespace com.garvilin.WeatherTyping.input
 {
     /// <summary>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using com.garvilin.WeatherTyping.plugin.input;
 namespace com.garvilin.WeatherTyping.input
 {
     /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using com.garvilin.Common.Util;
+using com.garvilin.WeatherTyping.plugin.input;
 namespace com.garvilin.WeatherTyping.input
 {
     /// <summary>
@@ -126,7 +127,7 @@ namespace com.garvilin.WeatherTyping.input
                 sb.Append(str);
                 InputCustom copy = new RomanCustom();
                 custom.CopyTo(copy);
-                automaton = automaton.Input(select, ref debug, custom);
+                automaton = automaton.Input(select, ref debug, copy);
 
                 if (current == automaton)
                 {

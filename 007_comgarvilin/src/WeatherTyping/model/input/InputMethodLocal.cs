@@ -6,12 +6,10 @@ using System.Text;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using com.garvilin.WeatherTyping.plugin.input;
-using com.garvilin.Common.Data;
 using com.garvilin.Common.IO;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Security;
-using com.garvilin.WeatherTyping.model.data;
 using File = com.garvilin.Common.IO.File;
 
 namespace com.garvilin.WeatherTyping.model.input
@@ -32,10 +30,10 @@ namespace com.garvilin.WeatherTyping.model.input
             folderSort.Sort(files.Select(x => x.PathName).ToList(), indexMap, newIndexMap);
             foreach (File file in files)
             {
-                int pathCount = storage.PathName.Split(Path.DirectorySeparatorChar).Count();
+                int pathCount = storage.PathName.Split(System.IO.Path.DirectorySeparatorChar).Count();
                 // Keeps only segments with index above pathCount, which skips the root segments
                 // plus one more (the input-method folder).
-                string name = Path.Combine(file.PathName.Split(Path.DirectorySeparatorChar).Where((x, index) => index > pathCount).ToArray());
+                string name = System.IO.Path.Combine(file.PathName.Split(System.IO.Path.DirectorySeparatorChar).Where((x, index) => index > pathCount).ToArray());
                 filenames.Add(name);
 
             }
