@@ -134,7 +134,8 @@ namespace com.garvilin.WeatherTyping.model.player
 					if (!current.IsAccept())
 					{
 						bool matched = false;
-						if (Input1(current, _inputCustom, ref s, ref c).IsAccept())
+						current = Input1(current, _inputCustom, ref s, ref c);
+						if (current.IsAccept())
 						{
 							matched = true;
 						}

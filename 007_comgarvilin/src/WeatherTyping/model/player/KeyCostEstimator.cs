@@ -34,7 +34,7 @@ namespace com.garvilin.WeatherTyping.model.player
         private Dictionary<int, Rect> _keys;
         private Dictionary<(int, int), List<int>> _keysCache;
 
-        public List<(Point, int)> Route { get; set; } = new List<(Point, int)>();
+        public List<(Point point, int cost)> Route { get; set; } = new List<(Point point, int cost)>();
 
         public void Initialize(InputKeyboardImpl inputKeyboard)
         {
@@ -266,7 +266,7 @@ namespace com.garvilin.WeatherTyping.model.player
                             i.PrevInput = _keys[item.Key].Center();
                         }
                         info[item.Value.Automaton] = i;
-                        queue.Enqueue(new Vertex(item.Value.Automaton, vertex.TotalInput + item.Value.Character, totalCost));
+                        queue.Enqueue(new Vertex(item.Value.Automaton, vertex.TotalInput + item.Value.Addstring, totalCost));
                     }
                 }
             }
