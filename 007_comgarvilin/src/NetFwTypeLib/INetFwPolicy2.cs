@@ -1,4 +1,3 @@
-using com.garvilin.Common.CommonNative;
 using NetFwTypeLib;
 using System;
 
@@ -7,6 +6,7 @@ namespace NetFwTypeLib
     [System.Runtime.InteropServices.ComImport]
     [System.Runtime.InteropServices.Guid("98325047-C671-4174-8D81-DEFCD3F03186")]
     [System.Runtime.InteropServices.TypeIdentifier]
+    [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwPolicy2
     {
         [System.Runtime.InteropServices.DispId(7)]

@@ -1,5 +1,6 @@
 using System;
 using NetFwTypeLib;
+using com.garvilin.Common.Log;
 
 namespace com.garvilin.Common.Net
 {
@@ -9,6 +10,22 @@ namespace com.garvilin.Common.Net
     public class Firewall
     {
         /// <summary>
+        /// Creates a FirewallAPI COM object, or null where that COM class is absent.
+        /// </summary>
+        private static object Create(string progID)
+        {
+            try
+            {
+                return Activator.CreateInstance(Type.GetTypeFromProgID(progID, true));
+            }
+            catch (Exception e)
+            {
+                LogWriter.Instance.Out("Firewall: " + progID + ": " + e.Message, LogWriter.LogLevel.Info);
+                return null;
+            }
+        }
+
+        /// <summary>
         /// 設定されている
         /// </summary>
         /// <param name="filename">ファイル名</param>
@@ -16,7 +33,11 @@ namespace com.garvilin.Common.Net
         /// <returns>名前</returns>
         public string IsOpen(string filename, string port)
         {
-            var firewallPolicy = Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2")) as INetFwPolicy2;
+            var firewallPolicy = Create("HNetCfg.FwPolicy2") as INetFwPolicy2;
+            if (firewallPolicy == null)
+            {
+                return null;
+            }
             foreach (var rule in firewallPolicy.Rules)
             {
                 var inboundRule = rule as INetFwRule;
@@ -75,9 +96,13 @@ namespace com.garvilin.Common.Net
                 return;
             }
 
-            var firewallPolicy = Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2")) as INetFwPolicy2;
+            var firewallPolicy = Create("HNetCfg.FwPolicy2") as INetFwPolicy2;
 
-            var rule = Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FWRule")) as INetFwRule;
+            var rule = Create("HNetCfg.FWRule") as INetFwRule;
+            if (firewallPolicy == null || rule == null)
+            {
+                return;
+            }
 
             rule.Name = name;
             rule.Description = description;
@@ -100,7 +125,7 @@ namespace com.garvilin.Common.Net
         /// <param name="port">ポート</param>
         public void DeletePort(string filename, string port)
         {
-            var firewallPolicy = Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2")) as INetFwPolicy2;
+            var firewallPolicy = Create("HNetCfg.FwPolicy2") as INetFwPolicy2;
 
             var i = 0;
             do

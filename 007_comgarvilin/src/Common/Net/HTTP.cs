@@ -228,6 +228,7 @@ namespace com.garvilin.Common.Net
                     else
                     {
                         Message = ex.Message;
+                        return false;
                     }
                 }
                 if (message != null)

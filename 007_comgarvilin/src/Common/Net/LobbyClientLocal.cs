@@ -38,8 +38,8 @@ namespace com.garvilin.Common.Net {
             // them as the root of the game.
             LocalMember = new LobbyMember() { Name = playerName, Host = true, Connect = false, Start = false, Color = color, Status = status, Info = info, Platform = platform, Address = "", ConnectTo = null, AppVersion = appVersion ,ID=ID,Server=server};
             this.AddMember(this.LocalMember);
-            // Puts the only member into the first listed room.
-            this.GetRooms().First().AddMember(this.GetMembers().First());
+            // Puts the only member into the global room.
+            this.GetRoom(globalRoom).AddMember(this.LocalMember);
             this._login = true;
         }
 

@@ -6,14 +6,11 @@ using System.Text;
 using System.Net.Sockets;
 using System.IO;
 
-using com.garvilin.Lobby;
-using com.garvilin.Common.Bridge;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.Primitive;
 using com.garvilin.Common.Util;
 using System.Threading;
 using com.garvilin.Common.Resource;
-using com.garvilin.Lobby.game;
 
 namespace com.garvilin.Common.Net
 {
@@ -77,7 +74,7 @@ namespace com.garvilin.Common.Net
 				}
 				if (toks[0] == "error")
 				{
-					if (LobbyConfig.Instance.Language == ResourceManager.Instance.GetString("PreferenceLanguageJapanese"))
+					if (ResourceManager.Instance.Language?.TwoLetterISOLanguageName == "ja")
 					{
 						throw new Exception(toks[1]);
 					}
@@ -541,9 +538,7 @@ namespace com.garvilin.Common.Net
 				member.AppVersion = changeCommand.AppVersion;
 
 				// ロビーメンバーの再登録
-				LobbyMember oldMember = GetMember(changeCommand.OldName);
-				if (oldMember != null)
-					RemoveMember(oldMember);
+				RemoveMember(member);
 				AddMember(member);
 			}
 		}
@@ -783,8 +778,7 @@ namespace com.garvilin.Common.Net
 							List<CommandDelegate> removeList = new List<CommandDelegate>();
 							foreach (CommandDelegate callback in CallbackTable[command.GetMessageType()])
 							{
-								if (LobbyCS.Instance != null)
-									callback(command);
+								callback(command);
 							}
 							// removeList is never filled, so no callbacks are removed. Registered
 							// callbacks fire on every later command of that type.

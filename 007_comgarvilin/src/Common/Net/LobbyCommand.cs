@@ -4,12 +4,10 @@ using System.Linq;
 using System.Text;
 using System.IO;
 
-using com.garvilin.Lobby;
 using com.garvilin.Common.Primitive;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Util;
 
-using System.Windows;
 
 namespace com.garvilin.Common.Net
 {
@@ -40,14 +38,13 @@ namespace com.garvilin.Common.Net
 			AddFactory("destroyroom", new LobbyCommandDestroyRoomFactory());
 			AddFactory("joinroom", new LobbyCommandJoinRoomFactory());
 			AddFactory("quitroom", new LobbyCommandQuitRoomFactory());
-			// The app commands reuse the room factories, so they are parsed as createroom and
-			// destroyroom objects.
-			AddFactory("createapp", new LobbyCommandCreateRoomFactory());
-			AddFactory("destroyapp", new LobbyCommandDestroyRoomFactory());
+			AddFactory("createapp", new LobbyCommandCreateAppFactory());
+			AddFactory("destroyapp", new LobbyCommandDestroyAppFactory());
 			AddFactory("p", new LobbyCommandPingFactory());
 			AddFactory("member", new LobbyCommandMemberFactory());
 			AddFactory("room", new LobbyCommandRoomFactory());
 			AddFactory("createuser", new LobbyCommandCreateUserFactory());
+			AddFactory("deleteuser", new LobbyCommandDeleteUserFactory());
 		}
 		public static void AddFactory(string messageType, LobbyCommandFactory factory)
 		{

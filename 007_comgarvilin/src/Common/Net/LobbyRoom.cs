@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using System.Windows.Media;
 using System.Runtime.CompilerServices;
 using com.garvilin.Common.UI;
 

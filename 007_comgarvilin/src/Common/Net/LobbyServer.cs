@@ -248,6 +248,7 @@ namespace com.garvilin.Common.Net
                 Members[client].Color = joinCommand.Color;
                 Members[client].Status = joinCommand.Status;
                 Members[client].Info = joinCommand.Info;
+                Members[client].Platform = joinCommand.Platform;
                 Members[client].Link = user.Link;
                 Members[client].AppVersion = joinCommand.AppVersion;
                 Members[client].Address = joinCommand.Address;

@@ -639,11 +639,6 @@ namespace com.garvilin.Common.Net
                     {
                         var send_buffer = new P2PMessageBuilder().Output(message);
                         item.Key.Send(send_buffer, send_buffer.Length);
-
-                        if (message.GetMessageType() == P2PMessage.MessageType.Dice || message.GetMessageType() == P2PMessage.MessageType.Bomb)
-                        {
-                            LogWriter.Instance.Out("Send [" + message.GetMessageType() + "] from [" + message.PlayerID + "] to [" + item.Value.ID + "]");
-                        }
                     }
                 }
 

@@ -120,7 +120,7 @@ public const int TypeGallery = 1;
 
 public int    PlayerType { get; set; }
 public string PlayerName { get; set; }
-public Common.Primitive.Color PlayerColor { get; set; }
+public Primitive.Color PlayerColor { get; set; }
 public int    Version { get; set; }
 public string Platform  { get; set; }
 
@@ -135,36 +135,29 @@ protected override void ToBinary( BinaryWriter writer ) {
   StreamHelper.PutString( writer, Platform );
 }
 protected override void FromBinary( BinaryReader reader, int len ) {
-  int read = 34 + 40; // pid 32-40
   PlayerName = StreamHelper.GetString( reader );
-  read += PlayerName.Length * 2;
   string color = "000000";
-  if( len > read ) {
+  if( len > reader.BaseStream.Position ) {
       color = StreamHelper.GetString( reader );
-      read += 12; // Color (6 * 2)
   }
-  PlayerColor = new Common.Primitive.Color( color );
+  PlayerColor = new Primitive.Color( color );
 
   int version = 0;
-  if( len > read ) {
+  if( len > reader.BaseStream.Position ) {
       version = StreamHelper.GetInt( reader );
-      read += 4; // int
   }
   Version = version;
 
-  if( len > read ) {
+  if( len > reader.BaseStream.Position ) {
       Host = StreamHelper.GetString( reader );
-      read += Host.Length * 2;
   }
 
-  if( len > read ) {
+  if( len > reader.BaseStream.Position ) {
     PlayerType = StreamHelper.GetInt( reader );
-    read += 4;
   }
 
-  if( len > read ) {
+  if( len > reader.BaseStream.Position ) {
     Platform = StreamHelper.GetString( reader );
-    read += Platform.Length * 2;
   }
 }
 public override string ToString() {

@@ -8,7 +8,6 @@ using com.garvilin.Common.Resource;
 using com.garvilin.Common.UI;
 
 using Xamarin.Forms.Xaml;
-using com.garvilin.Common.System;
 using System.Diagnostics.CodeAnalysis;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]

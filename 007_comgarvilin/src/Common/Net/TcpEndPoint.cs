@@ -55,7 +55,12 @@ public class TcpEndPoint
                 return;
             }
             lock ( _receiveLock ) {
-                if ( OnReceive != null ) OnReceive( this, buf, read );
+                try {
+                    if ( OnReceive != null ) OnReceive( this, buf, read );
+                } catch ( Exception e ) {
+                    // a bad frame or a failing handler drops only what it was handling
+                    LogWriter.Instance.Out( "TcpEndPoint[" + _name + "] Receive: " + e, LogWriter.LogLevel.Error );
+                }
             }
         }
         }

@@ -40,6 +40,14 @@ namespace com.garvilin.Common.Resource
             _culture = culture;
         }
 
+        /// <summary>
+        /// The culture passed to SetLanguage; null until a language is set.
+        /// </summary>
+        public CultureInfo Language
+        {
+            get { return _culture; }
+        }
+
         public string GetString(string key)
         {
             return GetString(key, (CultureInfo)null);
