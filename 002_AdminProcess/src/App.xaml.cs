@@ -33,8 +33,8 @@ namespace AdminProcess
             }
             finally
             {
-                // Always shut down, even after an error, so the helper exits instead of staying
-                // open with its main window.
+                // Always shut down, even after an error: the helper has no window, so nothing
+                // else ends it.
                 this.Shutdown();
             }
 
