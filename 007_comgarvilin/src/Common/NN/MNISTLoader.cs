@@ -90,7 +90,7 @@ namespace com.garvilin.Common.NN
 
             // 画像の数とそのサイズを確定する
             var result = new Tensor(new int[] { images, rows * columns });
-            var raw = result.GetRaw().raw;
+            var raw = result.GetRaw().value;
 
             for (int i = 0; i < images; i++)
             {

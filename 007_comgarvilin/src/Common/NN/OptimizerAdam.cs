@@ -21,9 +21,9 @@ namespace com.garvilin.Common.NN
 
         private int _iter;
 
-        public OptimizerAdam(float rate, float beta1, float beta2)
+        public OptimizerAdam(float initRate, float beta1 = 0.9f, float beta2 = 0.999f)
         {
-            _rate = rate;
+            _rate = initRate;
             _beta1 = beta1;
             _beta2 = beta2;
         }
