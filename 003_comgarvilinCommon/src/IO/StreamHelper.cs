@@ -49,17 +49,25 @@ namespace com.garvilin.Common.IO {
 		public static UInt16 GetShort(this BinaryReader reader) {
 
 			byte[] p = new byte[2];
-			// The Read return value is ignored, so bytes missing at end of stream read as 0.
-			reader.Read(p, 0, 2);
+			// Bytes missing at end of stream read as 0.
+			Fill(reader, p);
 			return (UInt16)(p[0] << 8 | p[1]);
 		}
 
 		public static Int32 GetInt(this BinaryReader reader) {
 
 			byte[] p = new byte[4];
-			reader.Read(p, 0, 4);
+			Fill(reader, p);
 			// A set top bit gives a negative Int32, matching PutInt.
 			return (Int32)(p[0] << 24 | p[1] << 16 | p[2] << 8 | p[3]);
+		}
+
+		// A stream may hand over fewer bytes than asked for in one Read, so it is read until full.
+		private static void Fill(BinaryReader reader, byte[] p) {
+			int read = 0, n;
+			while (read < p.Length && (n = reader.Read(p, read, p.Length - read)) > 0) {
+				read += n;
+			}
 		}
 
 		public static string GetString(this BinaryReader reader) {
