@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using com.garvilin.Common;
 using com.garvilin.Common.IO;
 using com.garvilin.Common.Resource;
 using com.garvilin.WeatherTyping.model.input;
@@ -25,6 +26,9 @@ namespace Tests.WT
                 if (_done) return;
                 _done = true;
                 TestSetup.Init();
+                // As the game's start does before its model is used.
+                CommonNative.Instance = CommonNative.Instance ?? new CommonNative();
+                CommonNative.Instance.Initialize();
                 ScratchPlatform.Init();
                 DependencyService.Register<IPluginLoader, Headless.PluginLoader>();
                 string folder = ResourceManager.Instance.GetString("FolderInputMethod");

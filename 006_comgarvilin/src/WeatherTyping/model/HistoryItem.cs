@@ -11,7 +11,7 @@ using System.Collections.ObjectModel;
 using com.garvilin.Common.Primitive;
 using System.ComponentModel;
 
-namespace com.garvilin.WeatherTyping.model
+namespace com.garvilin.WeatherTyping.model.history
 {
 	/// <summary>
 	/// One saved result. Only No and Comment raise PropertyChanged, so only changes to those two
@@ -45,6 +45,11 @@ namespace com.garvilin.WeatherTyping.model
 		public string WordLanguage { get; set; }
 		public string WordName { get; set; }
 		public DateTime Date { get; set; }
+		/// <summary>
+		/// Date in local time, for display.
+		/// </summary>
+		public DateTime DateLocal { get; set; }
+		public string Platform { get; set; }
 		public int Words { get; set; }
 		public List<string> WordHistory { get; set; }
 		string _comment;
@@ -97,9 +102,46 @@ namespace com.garvilin.WeatherTyping.model
 		}
 		public string Replay { get; set; }
 		public string Check { get; set; }
+		bool _isEnableReplay;
+		/// <summary>
+		/// Whether the replay file of this result is there (History.UpdateCache).
+		/// </summary>
+		public bool IsEnableReplay
+		{
+			get { return _isEnableReplay; }
+			set { _isEnableReplay = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsEnableReplay")); }
+		}
+		bool _isEnableUpload;
+		/// <summary>
+		/// Whether this result may go to the web ranking (History.UpdateCache).
+		/// </summary>
+		public bool IsEnableUpload
+		{
+			get { return _isEnableUpload; }
+			set { _isEnableUpload = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsEnableUpload")); }
+		}
+		bool _isSelected;
+		public bool IsSelected
+		{
+			get { return _isSelected; }
+			set { _isSelected = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsSelected")); }
+		}
+
+		/// <summary>
+		/// Whether item holds the same result: the check covers its word, date and scores.
+		/// </summary>
+		public bool Compare(HistoryItem item)
+		{
+			return item.Check == Check;
+		}
 
 		public class PlayerScore : ISmartListItem
 		{
+			/// <summary>
+			/// The Player of a result just played; not stored.
+			/// </summary>
+			public object Player { get; set; }
+			public bool IsGallery { get; set; }
 			public string PlayerType { get; set; }
 			public string Name { get; set; }
 			public Color Color { get; set; }
@@ -109,9 +151,11 @@ namespace com.garvilin.WeatherTyping.model
 			/// Integer division, so the displayed speed is truncated toward zero.
 			/// </summary>
 			public int SpeedDisplay { get { return Speed / History.SPEED_ADJUST; } }
+			public double SpeedD { get; set; }
 			public List<int?> SpeedHistory { get; set; }
 
 			public int Accuracy { get; set; }
+			public double AccuracyD { get; set; }
 			public List<int?> AccuracyHistory { get; set; }
 
 			public int Complete { get; set; }
@@ -119,6 +163,12 @@ namespace com.garvilin.WeatherTyping.model
 			public string InputMethod { get; set; }
 			public string InputMethodName { get; set; }
 			public string InputMethodAuthor { get; set; }
+			public int InputMethodVersion { get; set; }
+			public Dictionary<string, double?> InputMethodWeight { get; set; }
+			/// <summary>
+			/// The languages of the words played, for the input method's weights.
+			/// </summary>
+			public List<string> Languages { get; set; }
 
 			public int TotalPoint { get; set; }
 

@@ -1,9 +1,10 @@
 using System;
 using System.Linq;
 using System.IO;
+using System.Threading.Tasks;
 using com.garvilin.Common.IO;
 
-namespace com.garvilin.WeatherTyping.model
+namespace com.garvilin.WeatherTyping.model.history
 {
 	public class HistoryReaderFactory
 	{
@@ -12,9 +13,9 @@ namespace com.garvilin.WeatherTyping.model
 		/// including a file shorter than four bytes, goes to V2. This stream is closed, and the
 		/// chosen reader opens the file again.
 		/// </summary>
-		public IHistoryReader CreateHistoryReader(com.garvilin.Common.IO.File file)
+		public async Task<IHistoryReader> CreateHistoryReader(com.garvilin.Common.IO.File file)
 		{
-			using (var stream = file.GetInputStream())
+			using (var stream = await file.GetInputStream())
 			{
 				var b = new byte[4];
 				stream.Read(b, 0, 4);

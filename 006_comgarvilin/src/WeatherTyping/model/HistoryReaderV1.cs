@@ -11,7 +11,7 @@ using System.IO;
 using System.Text;
 using System.Threading.Tasks;
 
-namespace com.garvilin.WeatherTyping.model
+namespace com.garvilin.WeatherTyping.model.history
 {
 	/// <summary>
 	/// Reads the older encrypted Shift_JIS CSV history. Each row is verified against its 32-bit
@@ -118,7 +118,7 @@ namespace com.garvilin.WeatherTyping.model
 		public async Task Read(History history, com.garvilin.Common.IO.File file)
 		{
 			var csv = new CSVFile(10);
-			using (var reader = file.GetInputStream())
+			using (var reader = await file.GetInputStream())
 			{
 				var length = reader.Length;
 

@@ -12,9 +12,10 @@ using com.garvilin.Common.Log;
 using com.garvilin.Common.Primitive;
 using System.IO.Compression;
 using com.garvilin.Common.IO;
+using com.garvilin.Common.UI;
 using com.garvilin.WeatherTyping.game;
 
-namespace com.garvilin.WeatherTyping.model
+namespace com.garvilin.WeatherTyping.model.history
 {
 	/// <summary>
 	/// Reads the newer format: encrypted, gzip-compressed XML. Items that fail verification are
@@ -29,7 +30,7 @@ namespace com.garvilin.WeatherTyping.model
 
 		public async Task Read(History history, com.garvilin.Common.IO.File file)
 		{
-			using (var fileStream = file.GetInputStream())
+			using (var fileStream = await file.GetInputStream())
 			{
 				var length = fileStream.Length;
 
@@ -69,6 +70,8 @@ namespace com.garvilin.WeatherTyping.model
 							var tmpItem = new HistoryItem();
 							tmpItem.Version = (int?)result.Attribute("Version") ?? 0;
 							tmpItem.Date = result.Element("Date") != null ? (DateTime)result.Element("Date") : DateTime.Now;
+							tmpItem.DateLocal = tmpItem.Date.ToLocalTime();
+							tmpItem.Platform = (string)result.Element("Platform") ?? "";
 							tmpItem.Words = (int?)result.Element("Words") ?? 0;
 							tmpItem.WordAuthor = (string)result.Element("WordAuthor") ?? "";
 							tmpItem.WordLanguage = (string)result.Element("WordLanguage") ?? "";
@@ -93,6 +96,9 @@ namespace com.garvilin.WeatherTyping.model
 									InputMethod = (string)score.Element("InputMethod") ?? "{64949535-e4f4-4d31-bf5a-0fc69d2dd58c}",
 									InputMethodAuthor = GetInputMethodAuthor(version, score),
 									InputMethodName = GetInputMethodName(version, score),
+									InputMethodVersion = (int?)score.Element("InputMethodVersion") ?? 1,
+									InputMethodWeight = score.Element("InputMethodWeight")?.Elements("Weight").ToDictionary(x => (string)x.Attribute("Language"), x => x.Value == "" ? (double?)null : double.Parse(x.Value, System.Globalization.CultureInfo.InvariantCulture)),
+									Languages = ((string)score.Element("Languages") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList(),
 									TotalPoint = (int?)score.Element("TotalPoint") ?? 0,
 								};
 								return tmpScore;

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using com.garvilin.Common.IO;
-namespace com.garvilin.WeatherTyping.model
+namespace com.garvilin.WeatherTyping.model.history
 {
     public interface IHistoryReader
     {

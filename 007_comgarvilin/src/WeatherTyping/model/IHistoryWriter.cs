@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using com.garvilin.Common.IO;
+using com.garvilin.WeatherTyping.model.history;
 namespace com.garvilin.WeatherTyping.model
 {
     public interface IHistoryWriter

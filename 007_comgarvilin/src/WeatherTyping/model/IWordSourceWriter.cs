@@ -1,4 +1,6 @@
+using System.Threading.Tasks;
 using com.garvilin.Common.Security;
+using com.garvilin.WeatherTyping.model.word;
 namespace com.garvilin.WeatherTyping.model
 {
     public interface IWordSourceWriter
@@ -6,6 +8,6 @@ namespace com.garvilin.WeatherTyping.model
         /// <summary>
         /// Writes the word source together with the given signature key.
         /// </summary>
-        void Write(WordSource wordSource, Signature key);
+        Task Write(WordSource wordSource, Signature key);
     }
 }

@@ -11,7 +11,6 @@ using com.garvilin.Common.Primitive;
 using com.garvilin.Common.Security;
 using com.garvilin.Common.UI;
 using com.garvilin.WeatherTyping.game;
-using com.garvilin.WeatherTyping.widget;
 using com.garvilin.Common.Resource;
 using static com.garvilin.WeatherTyping.model.Status;
 

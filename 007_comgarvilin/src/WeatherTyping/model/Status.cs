@@ -1,5 +1,4 @@
 #nullable enable
-using com.garvilin.WeatherTyping.widget;
 
 namespace com.garvilin.WeatherTyping.model
 {

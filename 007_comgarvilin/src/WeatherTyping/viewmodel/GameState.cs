@@ -1,6 +1,4 @@
-using com.garvilin.Common.Clock;
 using com.garvilin.WeatherTyping.model;
-using com.garvilin.WeatherTyping.model.game;
 using com.garvilin.WeatherTyping.model.player;
 using com.garvilin.WeatherTyping.view;
 using System;
@@ -22,6 +20,7 @@ namespace com.garvilin.WeatherTyping.viewmodel
             /// none is returned when a state ignores an input.
             /// </summary>
             none,
+            nothing = none,
             key,
             single,
             battle,

@@ -4,7 +4,6 @@ using com.garvilin.Common.Net;
 using com.garvilin.Common.UI;
 using com.garvilin.Lobby;
 using com.garvilin.WeatherTyping.game;
-using com.garvilin.WeatherTyping.model.data;
 using com.garvilin.WeatherTyping.model.player;
 using com.garvilin.WeatherTyping.view;
 using System.Collections.Generic;
@@ -105,7 +104,7 @@ namespace com.garvilin.WeatherTyping.viewmodel
 
         private void OnBack(object parameter)
         {
-            WeatherTypingApplication.Instance.OnTouch(CommandItem.Kind.back);
+            WeatherTypingApplication.Instance.OnTouch((int)CommandItem.Kind.back);
         }
 
         public static GameStateGame Instance

@@ -3,6 +3,7 @@ using com.garvilin.Common.Resource;
 using com.garvilin.Common.Security;
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Threading.Tasks;
 using System.Xml;
 

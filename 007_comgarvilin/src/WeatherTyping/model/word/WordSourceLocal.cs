@@ -3,7 +3,7 @@ using com.garvilin.Common.IO;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.UI;
-using com.garvilin.WeatherTyping.model.word.Words;
+using static com.garvilin.WeatherTyping.model.word.Words;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using com.garvilin.Common.IO;
 using com.garvilin.Common.NN;
 using com.garvilin.Common.Resource;
-using com.garvilin.WeatherTyping.model.word.Words;
+using static com.garvilin.WeatherTyping.model.word.Words;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,7 +2,7 @@ using com.garvilin.Common.Log;
 using com.garvilin.Common.Net;
 using com.garvilin.Common.Resource;
 using com.garvilin.WeatherTyping.game;
-using com.garvilin.WeatherTyping.model.word.Words;
+using static com.garvilin.WeatherTyping.model.word.Words;
 using System;
 using System.Collections.Generic;
 using System.IO;

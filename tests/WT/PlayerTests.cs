@@ -1,0 +1,51 @@
+// Uses the model classes that wait for the game to build (WeatherTyping.csproj, WTWaitsForGame);
+// remove this #if and its #endif when they enter the build.
+#if WT_GAME_BUILDS
+using System.Linq;
+using com.garvilin.Common.Resource;
+using com.garvilin.Common.Util;
+using com.garvilin.WeatherTyping.game;
+using com.garvilin.WeatherTyping.model.input;
+using com.garvilin.WeatherTyping.model.player;
+using com.garvilin.WeatherTyping.viewmodel;
+using Xunit;
+
+namespace Tests.WT
+{
+    public class PlayerTests
+    {
+        static PlayerTests()
+        {
+            WTSetup.Init();
+        }
+
+        [Fact]
+        public void APlayerTypesAWordAndScoresIt()
+        {
+            ApplicationVersion.Instance = new VersionWeatherTyping();
+            InputMethod im = InputMethodFactory.InputMethods.First(x => x.IsDefault());
+            PlayerPrePlayer player = new PlayerPrePlayer();
+            player.InitInputMethod(im, im.KeyFilter.CreateKeyCustom(), im.InputFilter.CreateInputCustom(), InputKeyboardFactory.InputKeyboards.First());
+            player.SetWord("ja-JP", "猫", "ねこ");
+            Assert.Equal(("", "neko"), (player.TypedString, player.ToTypeString));
+
+            Assert.True(player.Input(213, CommandItem.Result.None));   // n
+            Assert.False(player.Input(200, CommandItem.Result.None));  // a: a miss
+            Assert.Equal(("n", "e", "ko"), (player.TypedString, player.MissedString, player.ToTypeString));
+            Assert.True(player.Input(204, CommandItem.Result.None));   // e
+            Assert.True(player.Input(210, CommandItem.Result.None));   // k
+            Assert.False(player.IsAccept());
+            Assert.True(player.Input(214, CommandItem.Result.None));   // o
+            Assert.True(player.IsAccept());
+            Assert.Equal(("neko", 4), (player.InputString, player.Position));
+
+            player.CompleteWord();
+            player.AddTotalTime(1000);
+            player.EndWord();
+            Assert.Equal((1, 1, 4, 1), (player.Complete, player.WordCount, player.TotalInput, player.TotalMiss));
+            Assert.Equal(80, player.AccuracyHistory.Single());
+            Assert.Equal(4 * 60 * com.garvilin.WeatherTyping.model.history.History.SPEED_ADJUST, player.SpeedHistory.Single());
+        }
+    }
+}
+#endif
