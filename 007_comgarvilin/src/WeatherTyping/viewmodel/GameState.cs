@@ -20,6 +20,9 @@ namespace com.garvilin.WeatherTyping.viewmodel
             /// none is returned when a state ignores an input.
             /// </summary>
             none,
+            /// <summary>
+            /// The same as none; the game's loop compares results with this name.
+            /// </summary>
             nothing = none,
             key,
             single,
