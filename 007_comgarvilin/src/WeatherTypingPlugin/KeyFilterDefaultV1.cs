@@ -40,15 +40,21 @@ namespace com.garvilin.WeatherTyping.plugin.input
         }
 
         /// <summary>
+        /// Taken in the language of the filter's loading, so that the keys chosen under them keep
+        /// their names when the language changes.
+        /// </summary>
+        private List<string> _names = new List<string>
+        {
+            ResourceManager.Instance.GetString("InputMethodNicolaLeft"),
+            ResourceManager.Instance.GetString("InputMethodNicolaRight"),
+        };
+
+        /// <summary>
         /// The left and the right thumb-shift key.
         /// </summary>
         public IList<string> GetNames()
         {
-            return new List<string>
-            {
-                ResourceManager.Instance.GetString("InputMethodNicolaLeft"),
-                ResourceManager.Instance.GetString("InputMethodNicolaRight"),
-            };
+            return _names;
         }
 
         /// <summary>
@@ -56,26 +62,24 @@ namespace com.garvilin.WeatherTyping.plugin.input
         /// </summary>
         public IKeyCustom CreateKeyCustom()
         {
-            IList<string> names = GetNames();
             KeyCustom keyCustom = new KeyCustom();
-            keyCustom.SetMappedKey(names[0], WTKeyCode.IMENONCONVERT);
-            keyCustom.SetMappedKey(names[1], WTKeyCode.IMECONVERT);
+            keyCustom.SetMappedKey(_names[0], WTKeyCode.IMENONCONVERT);
+            keyCustom.SetMappedKey(_names[1], WTKeyCode.IMECONVERT);
             return keyCustom;
         }
 
         public List<int> Convert(int code, bool pressed, long time, IKeyCustom keyCustom)
         {
             List<int> ret = new List<int>();
-            IList<string> names = GetNames();
             if (code == ShiftKeyCode)
             {
                 _shift = pressed;
             }
-            else if (keyCustom != null && code == (int)keyCustom.GetMappedKey(names[0]))
+            else if (keyCustom != null && code == (int)keyCustom.GetMappedKey(_names[0]))
             {
                 _left = pressed;
             }
-            else if (keyCustom != null && code == (int)keyCustom.GetMappedKey(names[1]))
+            else if (keyCustom != null && code == (int)keyCustom.GetMappedKey(_names[1]))
             {
                 _right = pressed;
             }
