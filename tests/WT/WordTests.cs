@@ -1,12 +1,11 @@
-// Uses the model classes that wait for the game to build (WeatherTyping.csproj, WTWaitsForGame);
+// Uses the model classes that wait for Common's area UI (WeatherTyping.csproj, WTWaitsForUI);
 // remove this #if and its #endif when they enter the build.
-#if WT_GAME_BUILDS
+#if WT_UI_BUILDS
 using System;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using com.garvilin.Common;
+using System.Xml.Linq;
 using com.garvilin.Common.IO;
 using com.garvilin.Common.Resource;
 using com.garvilin.WeatherTyping.model.word;
@@ -21,37 +20,54 @@ namespace Tests.WT
             WTSetup.Init();
         }
 
-        static async Task<WordSource> Read(string name, string content, Encoding encoding)
+        static string Write(string name, string content)
         {
             string dir = Path.Combine(PathManager.GetWritePath(), ResourceManager.Instance.GetString("FolderWord"));
             Directory.CreateDirectory(dir);
-            System.IO.File.WriteAllText(Path.Combine(dir, name), content, encoding);
-            return await new WordSourceFactory().CreateWordSource(new com.garvilin.Common.IO.File(Path.Combine(dir, name)), false);
+            System.IO.File.WriteAllText(Path.Combine(dir, name), content, new UTF8Encoding(true));
+            return Path.Combine(dir, name);
+        }
+
+        /// <summary>
+        /// What WordSourceFactory.CreateWordSource does with an XML word list.
+        /// </summary>
+        static async Task<WordSource> ReadXml(string name, string content)
+        {
+            string path = Write(name, content);
+            using (Stream stream = System.IO.File.OpenRead(path))
+            {
+                WordSource.Info info = WordSource.ReadWordSourceInfo("Words", stream);
+                stream.Seek(0, SeekOrigin.Begin);
+                return await new WordSourceLocalReaderV2File(info, XElement.Load(stream)).Read(false, null);
+            }
         }
 
         [Fact]
-        public async Task AWordListFileGivesItsWords()
+        public async Task AnXmlWordListGivesItsWordsAndAKnownAuthorWithoutItsKeyIsRefused()
         {
-            WordSource xml = await Read("test.xml", "<Words Version=\"2\">\n<Name>Animals</Name>\n<Author>Tester</Author>\n<Language>ja-JP</Language>\n<Memo />\n<Signature />\n"
-                + "<Part>\n<Word><Display>猫</Display><Characters>ねこ</Characters></Word>\n<Word><Display>犬</Display><Characters>いぬ</Characters></Word>\n</Part>\n</Words>", new UTF8Encoding(true));
+            WordSource xml = await ReadXml("test.xml", "<Words Version=\"2\">\n<Name>Animals</Name>\n<Author>Tester</Author>\n<Language>ja-JP</Language>\n<Memo />\n<Signature />\n"
+                + "<Part>\n<Word><Display>猫</Display><Characters>ねこ</Characters></Word>\n<Word><Display>犬</Display><Characters>いぬ</Characters></Word>\n</Part>\n</Words>");
             Assert.Equal("Animals", xml.Name);
             Words.Word word = await xml.NextWord();
             Assert.Contains((word.Kanji, word.Hira, word.Language), new[] { ("猫", "ねこ", "ja-JP"), ("犬", "いぬ", "ja-JP") });
 
-            // Text form: display and reading line pairs, a blank line between parts; a word is one
-            // entry of each part joined.
-            WordSource text = await Read("test.txt", "赤い\r\nあかい\r\n\r\n花\r\nはな\r\n", new UTF8Encoding(true));
-            word = await text.NextWord();
-            Assert.Equal(("赤い花", "あかいはな"), (word.Kanji, word.Hira));
-        }
-
-        [Fact]
-        public async Task AListClaimingAKnownAuthorWithoutItsKeyIsRefused()
-        {
-            Exception e = await Assert.ThrowsAnyAsync<Exception>(() => Read("fake.xml", "<Words Version=\"2\">\n<Name>Fake</Name>\n<Author>Garvilin System</Author>\n<Language>ja-JP</Language>\n<Memo />\n<Signature>00</Signature>\n"
-                + "<Part>\n<Word><Display>猫</Display><Characters>ねこ</Characters></Word>\n</Part>\n</Words>", new UTF8Encoding(true)));
+            Exception e = await Assert.ThrowsAnyAsync<Exception>(() => ReadXml("fake.xml", "<Words Version=\"2\">\n<Name>Fake</Name>\n<Author>Garvilin System</Author>\n<Language>ja-JP</Language>\n<Memo />\n<Signature>00</Signature>\n"
+                + "<Part>\n<Word><Display>猫</Display><Characters>ねこ</Characters></Word>\n</Part>\n</Words>"));
             Assert.Equal(string.Format(ResourceManager.Instance.GetString("ErrorWordCheck"), "Fake"), e.Message);
         }
+
+#if WT_GAME_BUILDS
+        // Through WordSourceFactory and the text reader, which wait for the game to build
+        // (WTWaitsForGame); remove this #if and its #endif when they enter the build.
+        [Fact]
+        public async Task ATextWordListGivesWordsJoinedFromItsParts()
+        {
+            string path = Write("test.txt", "赤い\r\nあかい\r\n\r\n花\r\nはな\r\n");
+            WordSource text = await new WordSourceFactory().CreateWordSource(new com.garvilin.Common.IO.File(path), false);
+            Words.Word word = await text.NextWord();
+            Assert.Equal(("赤い花", "あかいはな"), (word.Kanji, word.Hira));
+        }
+#endif
     }
 }
 #endif
