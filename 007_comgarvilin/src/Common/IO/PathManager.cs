@@ -44,7 +44,8 @@ namespace com.garvilin.Common.IO
                 string appDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
 
-                if (dir.StartsWith(pgDir))
+                // Where no Program Files folder exists (an empty name), the exe folder is used.
+                if (pgDir != "" && dir.StartsWith(pgDir))
                 {
                     //revert to user dir
                     string dest = dir.Substring(pgDir.Count() + 1);
