@@ -7,7 +7,6 @@ namespace com.garvilin.Common.Converter
     /// <summary>
     /// DateTime文字列変換
     /// </summary>
-    [System.Windows.Data.ValueConversion(typeof(double), typeof(string))]
     public class DateTimeConverter : IValueConverter
     {
         /// <summary>

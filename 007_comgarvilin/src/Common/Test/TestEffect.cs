@@ -59,7 +59,7 @@ namespace com.garvilin.Common.Test
         /// <summary>
         /// コンストラクタ
         /// </summary>
-        public UITestEffect() : base("com.garvilin.UITestEffect")
+        public UITestEffect() : base("com.garvilin.TestEffect")
         {
         }
     }

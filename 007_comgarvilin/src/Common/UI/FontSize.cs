@@ -22,5 +22,9 @@ namespace com.garvilin.Common.UI
 		public double InputGrid { get { return 180; } }
 		public double InputSize { get { return 12; } }
 		public double ButtonSize { get { return 12; } }
+		/// <summary>
+		/// Zoom rate of the lobby chat log, kept here between visits; 1 is the base size.
+		/// </summary>
+		public double FontRate { get; set; } = 1.0;
 	}
 }

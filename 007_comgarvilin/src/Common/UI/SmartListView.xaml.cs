@@ -250,7 +250,6 @@ namespace com.garvilin.Common.UI
 	    #endregion
 
         #region Event
-        private readonly ColorConverter _colorConv = new ColorConverter();
         public delegate void SelectionChangedHandler(object sender, SelectedItemChangedEventArgs e);
         public static readonly BindableProperty SelectionChangedProperty = BindableProperty.Create(
             "SelectionChanged",

@@ -34,7 +34,7 @@ namespace com.garvilin.Common.UI {
         /// The string must match the name the platform effect is exported under, or no platform
         /// effect is resolved.
         /// </summary>
-        public UITooltipEffect() : base("com.garvilin.UITooltipEffect") {
+        public UITooltipEffect() : base("com.garvilin.TooltipEffect") {
 
         }
     }
