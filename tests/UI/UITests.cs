@@ -221,6 +221,21 @@ namespace Tests.UI
         }
 
         [Fact]
+        public void UIDispatchRunsOnTheMainThreadInlineOnlyThere()
+        {
+            bool? onMain = null;
+            UIDispatcher.UIDispatch(() => onMain = !Device.IsInvokeRequired);
+            HeadlessForms.WaitIdle();
+            Assert.True(onMain);
+            HeadlessForms.Invoke(() =>
+            {
+                bool ran = false;
+                UIDispatcher.UIDispatch(() => ran = true);
+                Assert.True(ran);
+            });
+        }
+
+        [Fact]
         public void TabbedPageShowsThePageOfTheClickedTab()
         {
             HeadlessForms.Invoke(() =>

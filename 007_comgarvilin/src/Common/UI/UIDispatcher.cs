@@ -4,15 +4,9 @@ using Xamarin.Forms;
 
 namespace com.garvilin.Common.UI {
     public class UIDispatcher {
-        /// <summary>
-        /// Captured when the type is first used, so it is the main thread only if that first use
-        /// happens on the UI thread.
-        /// </summary>
-        static int MainThread = System.Environment.CurrentManagedThreadId;
-
         public static void UIDispatch(Action action) {
             // Already on the UI thread: runs synchronously instead of queueing.
-            if(MainThread == System.Environment.CurrentManagedThreadId) {
+            if(!Device.IsInvokeRequired) {
                 action();
                 return;
             }
