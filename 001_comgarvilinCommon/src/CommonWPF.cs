@@ -13,7 +13,7 @@ namespace com.garvilin.Common
         /// </summary>
         public static void Init()
         {
-            ResourceManager.Instance.AddLoader(new ResourceLoaderNET(ResourceRoot, typeof(CommonWPF).Assembly));
+            ResourceManager.Instance.AddLoader(new ResourceLoaderNET(ResourceRoot, typeof(Common).Assembly));
         }
 
         /// <summary>

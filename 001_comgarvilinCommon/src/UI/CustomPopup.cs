@@ -12,7 +12,7 @@ namespace com.garvilin.Common.UI
     /// Popupにいくつか機能を追加したもの
     /// ・Topmostの問題を軽減
     /// </summary>
-    public class CustomPopup : Popup
+    public class CustomPopup : System.Windows.Controls.Primitives.Popup
     {
         const int HWND_NOTOPMOST = -1;    // not top most
         const int SWP_NOSIZE = 1;
@@ -70,7 +70,7 @@ namespace com.garvilin.Common.UI
             _opening = true;
             _closing.Reset();
             PlacementTarget = owner;
-            Placement = placement;
+            Placement = (System.Windows.Controls.Primitives.PlacementMode)placement;
             IsOpen = true;
             if (OnLoad != null)
                 OnLoad();

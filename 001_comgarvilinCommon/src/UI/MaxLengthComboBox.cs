@@ -3,7 +3,7 @@ using System.Windows.Controls;
 
 namespace com.garvilin.Common.UI
 {
-    public class MaxLengthComboBox : ComboBox
+    public class MaxLengthComboBox : System.Windows.Controls.ComboBox
     {
         public static readonly DependencyProperty MaxLengthProperty = DependencyProperty.Register("MaxLength", typeof(int), typeof(MaxLengthComboBox), new PropertyMetadata (10));
 

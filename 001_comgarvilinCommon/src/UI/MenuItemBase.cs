@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 
-namespace com.garvilin.Common.UI
+namespace com.garvilin.Common.UI.WPF
 {
     /// <summary>
     /// メニューの基底アイテム

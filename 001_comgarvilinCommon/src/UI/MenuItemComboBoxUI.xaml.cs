@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace com.garvilin.Common.UI
+namespace com.garvilin.Common.UI.WPF
 {
     public partial class MenuItemComboBoxUI : UserControl
     {

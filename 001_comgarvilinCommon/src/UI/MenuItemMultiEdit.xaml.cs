@@ -19,6 +19,8 @@ namespace com.garvilin.Common.UI
         }
         private string _content = "";
 
+        public int Rank { get; set; }
+
         #endregion
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace com.garvilin.Common.UI
+namespace com.garvilin.Common.UI.WPF
 {
     public partial class MenuItemMultiEditUI : UserControl
     {

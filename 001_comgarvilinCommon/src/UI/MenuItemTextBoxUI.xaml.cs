@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace com.garvilin.Common.UI
+namespace com.garvilin.Common.UI.WPF
 {
     public partial class MenuItemTextBoxUI : UserControl
     {

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 
-namespace com.garvilin.Common.UI
+namespace com.garvilin.Common.UI.WPF
 {
 	/// <summary>
 	/// UIスレッドで処理を行うための補助クラス

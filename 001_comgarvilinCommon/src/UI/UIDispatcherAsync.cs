@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 
-namespace com.garvilin.Common.UI {
+namespace com.garvilin.Common.UI.WPF {
 	/// <summary>
 	/// UIスレッドで処理を行うための補助クラス（値あり）
 	/// </summary>

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using com.garvilin.Common.Util;
 
-namespace com.garvilin.Common.UI {
+namespace com.garvilin.Common.UI.WPF {
 	/// <summary>
 	/// ウィンドウサイズを管理するクラス
 	/// </summary>

@@ -3,11 +3,11 @@ using System.Windows.Input;
 
 namespace com.garvilin.Common.UI
 {
-    public partial class ClickableItem : ListBoxItem
+    public partial class DraggableListItem : ListBoxItem
     {
-        public delegate void ClickHandler(ClickableItem item);
+        public delegate void ClickHandler(DraggableListItem item);
         public event ClickHandler OnClick;
-        public ClickableItem()
+        public DraggableListItem()
         {
             InitializeComponent();
         }
