@@ -3,7 +3,7 @@ using com.garvilin.Common.Resource;
 namespace com.garvilin.Common
 {
     /// <summary>
-    /// Registers this assembly's embedded resources with the shared resource manager.
+    /// Registers the shared library's resources (embedded in Common) with the resource manager.
     /// </summary>
     public class CommonWPF
     {
