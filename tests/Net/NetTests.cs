@@ -22,24 +22,13 @@ namespace Tests.Net
         {
             TestSetup.Init();
             com.garvilin.CommonLobby.CommonLobby.Init();
-            try { var _ = Xamarin.Forms.Device.PlatformServices; }
-            catch (InvalidOperationException) { Xamarin.Forms.Device.PlatformServices = DispatchProxy.Create<Xamarin.Forms.Internals.IPlatformServices, InlineMainThread>(); }
+            Headless.HeadlessForms.Init();
             if (ApplicationVersion.Instance == null) ApplicationVersion.Instance = new Version410();
             P2PMessageBuilder.AddFactory(P2PMessageAddPlayer.MessageType, new P2PMessageAddPlayerFactory());
             P2PMessageBuilder.AddFactory(P2PMessageRemovePlayer.MessageType, new P2PMessageRemovePlayerFactory());
             P2PMessageBuilder.AddFactory(P2PMessageError.MessageType, new P2PMessageErrorFactory());
             Server = new LobbyServer(new List<LobbyApp> { new LobbyApp("WeatherTyping", true, "Weather Typing", new Dictionary<string, string>()) });
             Server.Start();
-        }
-
-        /// <summary>Runs main-thread work at once (the UI dispatcher's target; no UI here).</summary>
-        public class InlineMainThread : DispatchProxy
-        {
-            protected override object Invoke(MethodInfo method, object[] args)
-            {
-                if (method.Name == "BeginInvokeOnMainThread") lock (this) ((Action)args[0])();
-                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-            }
         }
 
         class Version410 : ApplicationVersion

@@ -1,6 +1,3 @@
-// Uses the model classes that wait for Common's area UI (WeatherTyping.csproj, WTWaitsForUI);
-// remove this #if and its #endif when they enter the build.
-#if WT_UI_BUILDS
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,8 +54,12 @@ namespace Tests.WT
                 InputMethodWeight = new Dictionary<string, double?> { { "ja-JP", 1.0 } },
                 Languages = new List<string> { "ja-JP" },
             });
-            history.Calc(item, true);
-            history.Insert(item, false);
+            // Calc works on the main thread, where the game's pages bind the scores.
+            Headless.HeadlessForms.Invoke(() =>
+            {
+                history.Calc(item, true);
+                history.Insert(item, false);
+            });
             Assert.Equal(28500, item.LocalScore.TotalPoint);
 
             com.garvilin.Common.IO.File file = await PathManager.GetWriteFolder().GetFile("history-test.wt", true);
@@ -76,4 +77,3 @@ namespace Tests.WT
         }
     }
 }
-#endif

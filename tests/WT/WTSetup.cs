@@ -29,7 +29,7 @@ namespace Tests.WT
                 // As the game's start does before its model is used.
                 CommonNative.Instance = CommonNative.Instance ?? new CommonNative();
                 CommonNative.Instance.Initialize();
-                ScratchPlatform.Init();
+                Headless.HeadlessForms.Init();
                 DependencyService.Register<IPluginLoader, Headless.PluginLoader>();
                 string folder = ResourceManager.Instance.GetString("FolderInputMethod");
                 string dir = Path.Combine(PathManager.GetWritePath(), folder);

@@ -1,6 +1,3 @@
-// Uses the model classes that wait for Common's area UI (WeatherTyping.csproj, WTWaitsForUI);
-// remove this #if and its #endif when they enter the build.
-#if WT_UI_BUILDS
 using System;
 using System.IO;
 using System.Text;
@@ -70,4 +67,3 @@ namespace Tests.WT
 #endif
     }
 }
-#endif

@@ -23,6 +23,8 @@ namespace com.garvilin.WeatherTyping.model.history
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
+		public int Rank { get; set; }
+
 		int _no;
 		public int No
 		{
@@ -137,6 +139,8 @@ namespace com.garvilin.WeatherTyping.model.history
 
 		public class PlayerScore : ISmartListItem
 		{
+			public int Rank { get; set; }
+
 			/// <summary>
 			/// The Player of a result just played; not stored.
 			/// </summary>
