@@ -7,12 +7,13 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
+using System.Runtime.InteropServices;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.Net;
 using com.garvilin.Common.Primitive;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.UI;
+using com.garvilin.Common.Util;
 using com.garvilin.Lobby.game;
 
 namespace com.garvilin.Lobby
@@ -49,6 +50,11 @@ namespace com.garvilin.Lobby
 
         private static LobbyCS _instance = null;
 
+        /// <summary>
+        /// Where the lobby's pages go back to; the game's MainPage.
+        /// </summary>
+        public static INavigator Navigator { get; set; }
+
 
         public LobbyServer ServerInstance { get; set; }
         public LobbyClient ClientInstance { get; set; }
@@ -71,7 +77,11 @@ namespace com.garvilin.Lobby
         public string LobbyHost { get; set; }
         public int LobbyPort { get; set; }
 
-        public string HostName { get; set; }
+        /// <summary>
+        /// This player's address as sent to the lobby, which guests connect to; for a LAN host its
+        /// machine name.
+        /// </summary>
+        public string LocalName { get; set; }
         public bool IsLan { get; set; }
 
         public string RoomName { get; set; }
@@ -89,11 +99,17 @@ namespace com.garvilin.Lobby
 
         public bool IsConnectLobby { get; set; }
 
+        /// <summary>
+        /// NoConnect: the lobby, where players host and join battles by hand; Host: this player
+        /// opened the LAN or Internet lobby and hosts its battle; Guest: this player joined one
+        /// and connects to its host; Direct: a battle hosted without a lobby.
+        /// </summary>
         public enum ConnectionType
         {
             NoConnect,
             Host,
-            Connect
+            Guest,
+            Direct
         }
 
 
@@ -147,11 +163,11 @@ namespace com.garvilin.Lobby
 
             if (server != null)
             {
-                server.OnError += (string message) =>
+                server.OnError += (TcpEndPoint.ErrorCode error) =>
                     {
                         if (OnError != null)
                         {
-                            OnError(message);
+                            OnError(ResourceManager.Instance.GetString("Tcp" + error));
                         }
                         IsConnectLobby = false;
                         if (OnDisconnectLobby != null)
@@ -164,11 +180,11 @@ namespace com.garvilin.Lobby
 
             if (client != null)
             {
-                client.OnError += (string message) =>
+                client.OnError += (TcpEndPoint.ErrorCode error) =>
                 {
                     if (OnError != null)
                     {
-                        OnError(message);
+                        OnError(ResourceManager.Instance.GetString("Tcp" + error));
                     }
                     IsConnectLobby = false;
                     if (OnDisconnectLobby != null)
@@ -189,7 +205,7 @@ namespace com.garvilin.Lobby
             AppVersion = 0;
             LobbyHost = null;
             LobbyPort  = 0;
-            HostName = null;
+            LocalName = null;
             RoomName = null;
         }
 
@@ -246,12 +262,6 @@ namespace com.garvilin.Lobby
             // every reply to Join reaches a handler.
             await ClientInstance.Init(HttpAccessor, LobbyHost, LobbyPort);
 
-            // Without a host or connect role, a lobby error does not drop the proxy connection.
-            if ((ClientInstance is LobbyClientProxy) && (Connection == ConnectionType.NoConnect))
-            {
-                ((LobbyClientProxy)ClientInstance).IsDisconnectOnError = false;
-            }
-
             if (ClientInstance == null)
             {
                 return;
@@ -268,7 +278,7 @@ namespace com.garvilin.Lobby
                                                                                                 if (_canceled)
                                                                                                 {
                                                                                                     EndLobby();
-                                                                                                    return true;
+                                                                                                    return;
                                                                                                 }
 
                                                                                                 IsConnectLobby = true;
@@ -279,15 +289,15 @@ namespace com.garvilin.Lobby
 
                                                                                                 if (RoomName != null)
                                                                                                 {
-                                                                                                    Host();
+                                                                                                    Host(false);
                                                                                                 }
                                                                                             }
-                                                                                            else if (Connection == ConnectionType.Connect)
+                                                                                            else if (Connection == ConnectionType.Guest)
                                                                                             {
                                                                                                 if (_canceled)
                                                                                                 {
                                                                                                     EndLobby();
-                                                                                                    return true;
+                                                                                                    return;
                                                                                                 }
 
                                                                                                 IsConnectLobby = true;
@@ -298,7 +308,7 @@ namespace com.garvilin.Lobby
 
                                                                                                 // Re-checks the role before connecting, even though
                                                                                                 // the enclosing branch already tested it.
-                                                                                                if (Connection == ConnectionType.Connect)
+                                                                                                if (Connection == ConnectionType.Guest)
                                                                                                 {
                                                                                                     var rooms = ClientInstance.GetRooms()
                                                                                                                               .Where(x => x.Name.Equals(RoomName, StringComparison.OrdinalIgnoreCase));
@@ -307,14 +317,14 @@ namespace com.garvilin.Lobby
                                                                                                     // the player keeps waiting with no error.
                                                                                                     if (rooms.Count() != 1)
                                                                                                     {
-                                                                                                        return true;
+                                                                                                        return;
                                                                                                     }
 
                                                                                                     var members = rooms.First().Members
                                                                                                                        .Where(x => x.Host);
                                                                                                     if (members.Count() == 1)
                                                                                                     {
-                                                                                                        Connect(members.First());
+                                                                                                        Connect(members.First(), false);
                                                                                                     }
                                                                                                 }
 
@@ -327,19 +337,19 @@ namespace com.garvilin.Lobby
                                                                                                                               .Where(x => x.Name.Equals(RoomName, StringComparison.OrdinalIgnoreCase));
                                                                                                         if (rooms.Count() != 1)
                                                                                                         {
-                                                                                                            return true;
+                                                                                                            return;
                                                                                                         }
 
                                                                                                         var members = rooms.First().Members
                                                                                                                            .Where(x => x.Host);
                                                                                                         if (members.Count() != 1)
                                                                                                         {
-                                                                                                            return true;
+                                                                                                            return;
                                                                                                         }
 
-                                                                                                        ClientInstance.Connect(members.First().Name);
+                                                                                                        ClientInstance.Connect(members.First().Name, false);
 
-                                                                                                        return true;
+                                                                                                        return;
                                                                                                     })
                                                                                                 );
 
@@ -353,12 +363,13 @@ namespace com.garvilin.Lobby
                                                                                                     {
                                                                                                         if (ClientInstance.LocalMember.ConnectTo.Name.Equals(commandBye.MemberName, StringComparison.OrdinalIgnoreCase))
                                                                                                         {
-                                                                                                            OnError(ResourceManager.Instance.GetString(CommonLobby.ResourceModule, "Lobby_HostDisconnect"));
+                                                                                                            GameInfo.Instance.Disconnect();
+                                                                                                            OnError(ResourceManager.Instance.GetString(null, "Lobby_HostDisconnect"));
                                                                                                             EndLobby();
                                                                                                         }
 
                                                                                                     }
-                                                                                                    return true;
+                                                                                                    return;
                                                                                                 })
 
                                                                                                 
@@ -370,7 +381,7 @@ namespace com.garvilin.Lobby
                                                                                                 if (_canceled)
                                                                                                 {
                                                                                                     EndLobby();
-                                                                                                    return true;
+                                                                                                    return;
                                                                                                 }
 
                                                                                                 IsConnectLobby = true;
@@ -380,33 +391,34 @@ namespace com.garvilin.Lobby
                                                                                                 }
                                                                                             }
 
-                                                                                            return true;
+                                                                                            return;
                                                                                         }));
 
-            // This command reaches every member. Only the member named in it launches the game as
-            // host.
+            // This command reaches every member. Only the member named in it starts the battle as
+            // host, with its P2P server.
             ClientInstance.AddCallback("host", new LobbyClient.CommandDelegate(command =>
                                                                                     {
                                                                                         LobbyCommandHost commandHost = command as LobbyCommandHost;
 
                                                                                         if (ClientInstance.LocalMember.Name.Equals(commandHost.MemberName, StringComparison.OrdinalIgnoreCase))
                                                                                         {
-                                                                                            StartP2P(true);
+                                                                                            GameInfo.Instance.Host(true, "localhost", commandHost.IsGallery);
                                                                                         }
-                                                                                        return true;
+                                                                                        return;
                                                                                     }));
 
-            // Only the member that started the connection launches the game. It passes AddressTo
-            // as the host to reach.
+            // Only the member that started the connection starts the battle. It passes AddressTo
+            // as the host to reach, and the host member's ID as the P2P host.
             ClientInstance.AddCallback("connect", new LobbyClient.CommandDelegate(command =>
                                                                                       {
                                                                                           LobbyCommandConnect commandConnect = command as LobbyCommandConnect;
 
                                                                                           if (ClientInstance.LocalMember.Name.Equals(commandConnect.MemberFrom, StringComparison.OrdinalIgnoreCase))
                                                                                           {
-                                                                                              StartP2P(false, commandConnect.AddressTo);
+                                                                                              LobbyMember hostMember = ClientInstance.GetMember(commandConnect.MemberTo);
+                                                                                              GameInfo.Instance.Connect(commandConnect.AddressTo, hostMember?.ID, commandConnect.IsGallery);
                                                                                           }
-                                                                                          return true;
+                                                                                          return;
                                                                                       }));
 
             ClientInstance.AddCallback("error", new LobbyClient.CommandDelegate(command =>
@@ -430,13 +442,13 @@ namespace com.garvilin.Lobby
                                                                                                 OnDisconnectLobby();
                                                                                             }
                                                                                         }
-                                                                                        return true;
+                                                                                        return;
                                                                                     }));
 
             // A failing Join is reported as a disconnect and then rethrown to the caller.
             try
             {
-                ClientInstance.Join(CreateApp, AppName, RoomName, AppVersion.ToString(), CreateUser, PlayerName, PlayerPassword, PlayerColor, PlayerStatus, PlayerInfo, PlayerLink, HostName, CanHost);
+                ClientInstance.Join(CreateApp, AppName, RoomName, AppVersion.ToString(), CreateUser, PlayerName, PlayerPassword, PlayerColor, PlayerStatus, PlayerInfo, DeviceHelper.PlatformName, LocalName, CanHost, GameInfo.Instance.PlayerID, "");
             }
             catch (Exception)
             {
@@ -482,7 +494,7 @@ namespace com.garvilin.Lobby
                                                                                                    OnDisconnectLobby();
                                                                                                }
 
-                                                                                               return true;
+                                                                                               return;
                                                                                            })
 
                                                                     );
@@ -507,7 +519,7 @@ namespace com.garvilin.Lobby
         /// context, not the caller. Without a server, StartLobby has not opened the game port, so
         /// it is opened here before hosting.
         /// </summary>
-        public async void Host()
+        public async void Host(bool gallery)
         {
             if (ServerInstance == null)
             {
@@ -525,7 +537,7 @@ namespace com.garvilin.Lobby
 
             try
             {
-                ClientInstance.Host();
+                ClientInstance.Host(gallery);
             }
             catch (Exception)
             {
@@ -538,7 +550,7 @@ namespace com.garvilin.Lobby
         /// Connects only if the member is a host in the single room matching RoomName. The member
         /// name is compared case-sensitively here but case-insensitively elsewhere.
         /// </summary>
-        public void Connect(LobbyMember member)
+        public void Connect(LobbyMember member, bool gallery)
         {
             var rooms = ClientInstance.GetRooms()
                                       .Where(x => x.Name.Equals(RoomName, StringComparison.OrdinalIgnoreCase));
@@ -553,12 +565,12 @@ namespace com.garvilin.Lobby
                 return;
             }
 
-            ClientInstance.Connect(member.Name);
+            ClientInstance.Connect(member.Name, gallery);
         }
 
         /// <summary>
         /// Closes every recorded port and forgets it, so a later StartLobby or Host starts from an
-        /// empty list. Also called when the game process exits.
+        /// empty list. Also called by the game when its battle ends.
         /// </summary>
         public void Cancel()
         {
@@ -595,7 +607,8 @@ namespace com.garvilin.Lobby
             foreach (PortInfo info in infos)
             {
                 info.needToProc = false;
-                if (info.firewall)
+                // Firewall.IsOpen is null off Windows, where no rule is needed or can be made.
+                if (info.firewall && RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                 {
                     if (new Firewall().IsOpen(Path.Combine(currentDir, info.filename), info.port.ToString()) == null)
                     {
@@ -750,68 +763,11 @@ namespace com.garvilin.Lobby
 
 
         /// <summary>
-        /// TPSClientを起動する。すでに起動している場合は終了
+        /// Plays alone from the lobby: the battle page of this game in single mode.
         /// </summary>
-        public void StartP2P(Boolean host, string connectto = null)
+        public void Single()
         {
-            // A named mutex held elsewhere means the game is already running. In that case nothing
-            // is launched and OnEndP2P cleans up as if the game had ended.
-            Mutex mutex = new Mutex(false, GameInfo.Instance.AppName);
-            try
-            {
-                if (!mutex.WaitOne(0, false))
-                {
-                    //すでに起動しているので終了
-                    UIDispatcher.UIDispatch(() => { MainWindow.Instance.OnInformation(String.Format(ResourceManager.Instance.GetString(null, "AlreadyLaunched"), GameInfo.Instance.AppName)); });
-                    OnEndP2P(null, null);
-                    return;
-                }
-            }
-            catch (AbandonedMutexException)
-            {
-            }
-            // The mutex is released before launch. The check only guards against an existing
-            // instance, and the game itself can then take the name.
-            mutex.Close();
-
-            try
-            {
-                string TpsPath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location),
-                                              GameInfo.Instance.FileName);
-                ProcessStartInfo P2PProcess = new ProcessStartInfo();
-                P2PProcess.UseShellExecute = true;
-                P2PProcess.FileName = "\"" + TpsPath + "\"";
-
-                if (host)
-                {
-                    P2PProcess.Arguments =  "/host";
-                }
-                else
-                {
-                    P2PProcess.Arguments = "/connect \"" + EscapeArgument(connectto) + "\"";
-                }
-
-                // The user and colour come from LobbyConfig, not from PlayerName and PlayerColor
-                // on this instance.
-                P2PProcess.Arguments += " /user \"" + EscapeArgument(LobbyConfig.Instance.PlayerName) + "\"";
-                P2PProcess.Arguments += " /color \"" + EscapeArgument(LobbyConfig.Instance.PlayerColor.ToString()) + "\"";
-
-                P2PProcess.ErrorDialog = true;
-                P2PProcess.ErrorDialogParentHandle = Process.GetCurrentProcess().MainWindowHandle;
-
-                _process = Process.Start(P2PProcess);
-                _process.EnableRaisingEvents = true;
-                // When the game exits, Cancel runs and closes its ports.
-                _process.Exited += new EventHandler(OnEndP2P);
-            }
-            catch (Exception e)
-            {
-                LogWriter.Instance.Out("P2PClient: Setting firewall failed:" + e.Message, LogWriter.LogLevel.LOG_ERROR);
-                UIDispatcher.UIDispatch(() => { MainWindow.Instance.OnError(String.Format(ResourceManager.Instance.GetString(null, "ErrorLaunch"), GameInfo.Instance.AppName)); });
-                
-                // A failed launch cleans up the same way as a game exit.
-                OnEndP2P(null, null);
-            }
+            GameInfo.Instance.Single();
         }
 
         /// <summary>
@@ -852,16 +808,6 @@ namespace com.garvilin.Lobby
             builder.Append('\\', backslashes * 2);
             return builder.ToString();
         }
-
-        private Process _process = null;
-
-        private void OnEndP2P(object sender, EventArgs e)
-        {
-            _process = null;
-            Cancel();
-        }
-
-
     }
 
 }

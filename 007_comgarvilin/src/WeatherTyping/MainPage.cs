@@ -3,7 +3,6 @@ using com.garvilin.Common.Resource;
 using com.garvilin.WeatherTyping.game;
 using System;
 using System.Threading.Tasks;
-using System.Windows;
 using Xamarin.Forms;
 
 namespace com.garvilin.WeatherTyping
@@ -163,14 +162,13 @@ namespace com.garvilin.WeatherTyping
             get; set;
         } 
         /// <summary>
-        /// MessageBox.Show blocks, so IsShowMessage is true for exactly as long as the dialog is
-        /// open.
+        /// DisplayAlert completes when the dialog closes, so IsShowMessage is true for exactly as
+        /// long as the dialog is open.
         /// </summary>
         public async Task Show(string message)
         {
             IsShowMessage = true;
-            MessageBox.Show(message, ResourceManager.Instance.GetString("Title"), MessageBoxButton.OK);
-            await Task.FromResult(0);
+            await DisplayAlert(ResourceManager.Instance.GetString("Title"), message, ResourceManager.Instance.GetString("ButtonOK"));
             IsShowMessage = false;
         }
         public async Task<Common.UI.MessagePanel.MessageBoxResult> Show(string message, Common.UI.MessagePanel.MessageBoxButton button, Common.UI.MessagePanel.MessageBoxImage image, Common.UI.MessagePanel.MessageBoxResult defaultButton)
@@ -185,10 +183,9 @@ namespace com.garvilin.WeatherTyping
             else
             {
                 IsShowMessage = true;
-                MessageBoxResult result = MessageBox.Show(message, ResourceManager.Instance.GetString("Title"), MessageBoxButton.OKCancel);
-                await Task.FromResult(0);
+                bool result = await DisplayAlert(ResourceManager.Instance.GetString("Title"), message, ResourceManager.Instance.GetString("ButtonOK"), ResourceManager.Instance.GetString("ButtonCancel"));
                 IsShowMessage = false;
-                return result == MessageBoxResult.OK ? Common.UI.MessagePanel.MessageBoxResult.OK : Common.UI.MessagePanel.MessageBoxResult.Cancel;
+                return result ? Common.UI.MessagePanel.MessageBoxResult.OK : Common.UI.MessagePanel.MessageBoxResult.Cancel;
             }
         }
 

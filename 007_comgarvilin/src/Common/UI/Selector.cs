@@ -85,6 +85,16 @@ namespace com.garvilin.Common.UI
             selector.SelectionChanged?.Invoke(selector, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Shows the chosen item again and whether it may be deleted, after the owner changed the
+        /// list in a way CanDelete looks at.
+        /// </summary>
+        public void Update()
+        {
+            _picker.SelectedItem = SelectedItem;
+            _delete.IsEnabled = IsDeletable(SelectedItem);
+        }
+
         private bool IsDeletable(Item item)
         {
             return item != null && (CanDelete == null || CanDelete(item));

@@ -5,7 +5,7 @@ using com.garvilin.Common.DI;
 using com.garvilin.Common.IO;
 using com.garvilin.Lobby.game;
 using com.garvilin.WeatherTyping.game;
-using com.garvilin.WeatherTyping.WPF.view;
+using CustomListViewRenderer = com.garvilin.WeatherTyping.view.CustomListViewRenderer;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
@@ -826,63 +826,6 @@ namespace com.garvilin.Lobby.view
 				closed = true;
 			}
 			return closed;
-		}
-
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private Grid Chat;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private Grid _root;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private Grid _room;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private Picker _rooms;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private ScrollView _chatScroll;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private ItemsControl _chatLegacy;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private LogView _chat;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private Grid _say;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private CustomEditor _commentBox;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private Grid _user;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private NotVirtualizedListView _members;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private MainButton _single;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private MainButton _cancel;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private ChangeUser _changeuser;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private SetRoom _setroom;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private Preference _preference;
-		[System.CodeDom.Compiler.GeneratedCodeAttribute ( "Xamarin.Forms.Build.Tasks.XamlG" , "2.0.0.0" )]
-		private ProxyAuth _proxyAuth;
-
-		private void __InitComponentRuntime ()
-		{
-			global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml ( this , typeof ( PageChat ) );
-			Chat = Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid> ( this , "Chat" );
-			this._root = Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid> ( this , "_root" );
-			this._room = Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid> ( this , "_room" );
-			this._rooms = Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Picker> ( this , "_rooms" );
-			this._chatScroll = Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.ScrollView> ( this , "_chatScroll" );
-			this._chatLegacy = Xamarin.Forms.NameScopeExtensions.FindByName<com.garvilin.Common.UI.ItemsControl> ( this , "_chatLegacy" );
-			this._chat = Xamarin.Forms.NameScopeExtensions.FindByName<global::com.garvilin.Common.UI.LogView> ( this , "_chat" );
-			this._say = Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid> ( this , "_say" );
-			this._commentBox = Xamarin.Forms.NameScopeExtensions.FindByName<global::com.garvilin.Common.UI.CustomEditor> ( this , "_commentBox" );
-			this._user = Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid> ( this , "_user" );
-			this._members = Xamarin.Forms.NameScopeExtensions.FindByName<global::com.garvilin.Common.UI.NotVirtualizedListView> ( this , "_members" );
-			this._single = Xamarin.Forms.NameScopeExtensions.FindByName<global::com.garvilin.Common.UI.MainButton> ( this , "_single" );
-			this._cancel = Xamarin.Forms.NameScopeExtensions.FindByName<global::com.garvilin.Common.UI.MainButton> ( this , "_cancel" );
-			this._changeuser = Xamarin.Forms.NameScopeExtensions.FindByName<global::com.garvilin.Lobby.view.ChangeUser> ( this , "_changeuser" );
-			this._setroom = Xamarin.Forms.NameScopeExtensions.FindByName<global::com.garvilin.Lobby.view.SetRoom> ( this , "_setroom" );
-			this._preference = Xamarin.Forms.NameScopeExtensions.FindByName<global::com.garvilin.Lobby.view.Preference> ( this , "_preference" );
-			this._proxyAuth = Xamarin.Forms.NameScopeExtensions.FindByName<global::com.garvilin.Common.Net.ProxyAuth> ( this , "_proxyAuth" );
 		}
 	}
 }

@@ -1368,10 +1368,14 @@ namespace com.garvilin.WeatherTyping.game
 		}
 
 		/// <summary>
-		/// カウントオーバー
+		/// カウントオーバー: PageCount's count-down has ended; the players go on to the words.
 		/// </summary>
 		public void CountOver()
 		{
+			foreach (Player player in _players.ToList())
+			{
+				ChangeState(player, GameStateGame.Instance);
+			}
 		}
 
 		/// <summary>

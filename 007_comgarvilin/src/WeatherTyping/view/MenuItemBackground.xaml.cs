@@ -11,7 +11,6 @@ using com.garvilin.Common.Resource;
 using com.garvilin.Common.UI;
 using com.garvilin.Common.DI;
 using com.garvilin.Common.Log;
-using com.garvilin.WeatherTyping.plugin.background;
 using com.garvilin.Common.IO;
 using File = com.garvilin.Common.IO.File;
 

@@ -368,7 +368,7 @@ namespace com.garvilin.WeatherTyping.view
                 BindingContext = new MenuGroup()
                 {
                     GroupStyle = headerStyle,
-                    Size = FontSize.Instance.HeaderSize,
+                    Size = Common.UI.FontSize.Instance.HeaderSize,
                     Name = ResourceManager.Instance.GetString("RuleMenuReplay"),
                     First = first
                 }
@@ -384,10 +384,10 @@ namespace com.garvilin.WeatherTyping.view
                     Selected = selectedLocal,
                     ComboChanged = OnReplayLocalChanged,
                     HelpClicked = OnHelp,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             });
@@ -408,7 +408,7 @@ namespace com.garvilin.WeatherTyping.view
                 BindingContext = new MenuGroup()
                 {
                     GroupStyle = headerStyle,
-                    Size = FontSize.Instance.HeaderSize,
+                    Size = Common.UI.FontSize.Instance.HeaderSize,
                     Name = ResourceManager.Instance.GetString("RuleMenuPlayer"),
                     First = first
                 }
@@ -425,10 +425,10 @@ namespace com.garvilin.WeatherTyping.view
                     TextChanged = OnTextChanged,
                     HelpClicked = OnHelp,
                     MaxLength = game.WeatherTypingConfig.Instance.PlayerNameMax,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             });
@@ -442,10 +442,10 @@ namespace com.garvilin.WeatherTyping.view
                     SelectedColor = color,
                     ColorChanged = OnChanged,
                     HelpClicked = OnHelp,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             });
@@ -460,10 +460,10 @@ namespace com.garvilin.WeatherTyping.view
                     SelectedInputMethod = inputmethod,
                     InputMethodChanged = OnInputMethodChanged,
                     HelpClicked = OnHelp,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             });
@@ -480,10 +480,10 @@ namespace com.garvilin.WeatherTyping.view
                     InputKeyCodeChanged = OnInputKeyCodeChanged,
                     CurrentInputMethod = inputmethod?.InputMethod,
                     HelpClicked = OnHelp,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             };
@@ -592,7 +592,7 @@ namespace com.garvilin.WeatherTyping.view
                 BindingContext = new MenuGroup()
                 {
                     GroupStyle = headerStyle,
-                    Size = FontSize.Instance.HeaderSize,
+                    Size = Common.UI.FontSize.Instance.HeaderSize,
                     Name = ResourceManager.Instance.GetString("RuleMenuRule"),
                     First = first
                 }
@@ -612,10 +612,10 @@ namespace com.garvilin.WeatherTyping.view
                     HelpClicked = OnHelp,
                     MaxLength = 5,
                     TextChanged = OnWordCountTextChanged,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             });
@@ -630,10 +630,10 @@ namespace com.garvilin.WeatherTyping.view
                 Ref = OnRef,
                 SelectionChanged = OnWordChanged,
                 HelpClicked = OnHelp,
-                LabelGrid = FontSize.Instance.LabelGrid,
-                LabelSize = FontSize.Instance.LabelSize,
-                InputGrid = FontSize.Instance.InputGrid,
-                InputSize = FontSize.Instance.InputSize
+                LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                InputSize = Common.UI.FontSize.Instance.InputSize
             };
             // The word list must be loaded before the menu is added, so that Selected and Language
             // are available to the first Check.
@@ -661,10 +661,10 @@ namespace com.garvilin.WeatherTyping.view
                         IsEnabled = true,
                         ComboChanged = OnWinAllChanged,
                         HelpClicked = OnHelp,
-                        LabelGrid = FontSize.Instance.LabelGrid,
-                        LabelSize = FontSize.Instance.LabelSize,
-                        InputGrid = FontSize.Instance.InputGrid,
-                        InputSize = FontSize.Instance.InputSize
+                        LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                        LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                        InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                        InputSize = Common.UI.FontSize.Instance.InputSize
                     },
                     LayoutManager = _layoutCondition
                 });
@@ -680,10 +680,10 @@ namespace com.garvilin.WeatherTyping.view
                         IsEnabled = true,
                         ComboChanged = OnChanged,
                         HelpClicked = OnHelp,
-                        LabelGrid = FontSize.Instance.LabelGrid,
-                        LabelSize = FontSize.Instance.LabelSize,
-                        InputGrid = FontSize.Instance.InputGrid,
-                        InputSize = FontSize.Instance.InputSize
+                        LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                        LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                        InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                        InputSize = Common.UI.FontSize.Instance.InputSize
                     },
                     LayoutManager = _layoutCondition
                 });
@@ -699,10 +699,10 @@ namespace com.garvilin.WeatherTyping.view
                     Changed = OnChanged,
                     HelpClicked = OnHelp,
                     IsEnabled = true,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 }
                 ,
                 LayoutManager = _layoutCondition
@@ -719,10 +719,10 @@ namespace com.garvilin.WeatherTyping.view
                     IsEnabled = true,
                     ComboChanged = OnChanged,
                     HelpClicked = OnHelp,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             });
@@ -779,7 +779,7 @@ namespace com.garvilin.WeatherTyping.view
                 BindingContext = new MenuGroup()
                 {
                     GroupStyle = headerStyle,
-                    Size = FontSize.Instance.HeaderSize,
+                    Size = Common.UI.FontSize.Instance.HeaderSize,
                     Name = ResourceManager.Instance.GetString("RuleMenuRule"),
                     First = first
                 }
@@ -791,7 +791,7 @@ namespace com.garvilin.WeatherTyping.view
                 {
                     ID = "SettingGuest",
                     IsShow = true,
-                    Size = FontSize.Instance.HeaderSize,
+                    Size = Common.UI.FontSize.Instance.HeaderSize,
                     Text = ResourceManager.Instance.GetString("RuleMenuRuleSetting")
                 }
             };
@@ -807,10 +807,10 @@ namespace com.garvilin.WeatherTyping.view
                     Description = ResourceManager.Instance.GetString("RuleWordCountDescription"),
                     HelpClicked = OnHelp,
                     IsShow = false,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             };
@@ -826,10 +826,10 @@ namespace com.garvilin.WeatherTyping.view
                     Description = ResourceManager.Instance.GetString("RuleWordDescription"),
                     HelpClicked = OnHelp,
                     IsShow = false,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             };
@@ -845,10 +845,10 @@ namespace com.garvilin.WeatherTyping.view
                     Description = ResourceManager.Instance.GetString("RuleWinAllDescription"),
                     HelpClicked = OnHelp,
                     IsShow = false,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             };
@@ -864,10 +864,10 @@ namespace com.garvilin.WeatherTyping.view
                     Description = ResourceManager.Instance.GetString("AccuracyLimitTotalDescription"),
                     HelpClicked = OnHelp,
                     IsShow = false,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             };
@@ -883,10 +883,10 @@ namespace com.garvilin.WeatherTyping.view
                     Description = ResourceManager.Instance.GetString("AccuracyLimitWordDescription"),
                     HelpClicked = OnHelp,
                     IsShow = false,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             };
@@ -902,10 +902,10 @@ namespace com.garvilin.WeatherTyping.view
                     Description = ResourceManager.Instance.GetString("WaitTimeDescription"),
                     HelpClicked = OnHelp,
                     IsShow = false,
-                    LabelGrid = FontSize.Instance.LabelGrid,
-                    LabelSize = FontSize.Instance.LabelSize,
-                    InputGrid = FontSize.Instance.InputGrid,
-                    InputSize = FontSize.Instance.InputSize
+                    LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                    LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                    InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                    InputSize = Common.UI.FontSize.Instance.InputSize
                 },
                 LayoutManager = _layoutCondition
             };
@@ -1036,7 +1036,7 @@ namespace com.garvilin.WeatherTyping.view
                     BindingContext = new MenuGroup()
                     {
                         GroupStyle = headerStyle,
-                        Size = FontSize.Instance.HeaderSize,
+                        Size = Common.UI.FontSize.Instance.HeaderSize,
                         Name = ResourceManager.Instance.GetString("RuleMenuCPU"),
                         First = first
                     }
@@ -1057,10 +1057,10 @@ namespace com.garvilin.WeatherTyping.view
                         AutoPlayerChanged = OnAutoPlayerChanged,
                         InputMethodChanged = OnAutoPlayerInputMethodChanged,
                         HelpClicked = OnHelp,
-                        LabelGrid = FontSize.Instance.LabelGrid,
-                        LabelSize = FontSize.Instance.LabelSize,
-                        InputGrid = FontSize.Instance.InputGrid,
-                        InputSize = FontSize.Instance.InputSize
+                        LabelGrid = Common.UI.FontSize.Instance.LabelGrid,
+                        LabelSize = Common.UI.FontSize.Instance.LabelSize,
+                        InputGrid = Common.UI.FontSize.Instance.InputGrid,
+                        InputSize = Common.UI.FontSize.Instance.InputSize
                     },
                     LayoutManager = _layoutCondition
                 });

@@ -211,7 +211,7 @@ namespace com.garvilin.WeatherTyping.view
 				BindingContext = new MenuGroup(){
 					First           = true,
 					GroupStyle      = (Style)header_style,
-					Size            = FontSize.Instance.HeaderSize,
+					Size            = Common.UI.FontSize.Instance.HeaderSize,
 					Name            = ResourceManager.Instance.GetString( "PreferenceMenuNetwork" ),
 				}
 			} );
@@ -252,10 +252,10 @@ namespace com.garvilin.WeatherTyping.view
 					ComboChanged = OnPreferenceSelected,
 					Text        = cur_max_player.Name,
 					HelpClicked = OnHelp,
-					LabelGrid   = FontSize.Instance.LabelGrid,
-					LabelSize   = FontSize.Instance.LabelSize,
-					InputGrid   = FontSize.Instance.InputGrid,
-					InputSize   = FontSize.Instance.InputSize,
+					LabelGrid   = Common.UI.FontSize.Instance.LabelGrid,
+					LabelSize   = Common.UI.FontSize.Instance.LabelSize,
+					InputGrid   = Common.UI.FontSize.Instance.InputGrid,
+					InputSize   = Common.UI.FontSize.Instance.InputSize,
 				},
 				LayoutManager = _layoutCondition,
 			} );
@@ -265,7 +265,7 @@ namespace com.garvilin.WeatherTyping.view
 			_menus.Children.Add( new MenuGroupUI(){
 				BindingContext = new MenuGroup(){
 					GroupStyle      = (Style)header_style,
-					Size            = FontSize.Instance.HeaderSize,
+					Size            = Common.UI.FontSize.Instance.HeaderSize,
 					Name            = ResourceManager.Instance.GetString( "PreferenceMenuDisplay" ),
 				}
 			} );
@@ -302,10 +302,10 @@ namespace com.garvilin.WeatherTyping.view
 					ComboChanged = OnPreferenceSelected,
 					Text        = language.Name,
 					HelpClicked = OnHelp,
-					LabelGrid   = FontSize.Instance.LabelGrid,
-					LabelSize   = FontSize.Instance.LabelSize,
-					InputGrid   = FontSize.Instance.InputGrid,
-					InputSize   = FontSize.Instance.InputSize,
+					LabelGrid   = Common.UI.FontSize.Instance.LabelGrid,
+					LabelSize   = Common.UI.FontSize.Instance.LabelSize,
+					InputGrid   = Common.UI.FontSize.Instance.InputGrid,
+					InputSize   = Common.UI.FontSize.Instance.InputSize,
 				},
 				LayoutManager = _layoutCondition,
 			} );
@@ -322,10 +322,10 @@ namespace com.garvilin.WeatherTyping.view
 				IsBackgroundAspect = WeatherTypingConfig.Instance.IsBackgroundAspect,
 				BackgroundColor    = WeatherTypingConfig.Instance.BackgroundColor,
 				BackgroundOpacity  = WeatherTypingConfig.Instance.BackgroundOpacity,
-				LabelGrid   = FontSize.Instance.LabelGrid,
-				LabelSize   = FontSize.Instance.LabelSize,
-				InputGrid   = FontSize.Instance.InputGrid,
-				InputSize   = FontSize.Instance.InputSize,
+				LabelGrid   = Common.UI.FontSize.Instance.LabelGrid,
+				LabelSize   = Common.UI.FontSize.Instance.LabelSize,
+				InputGrid   = Common.UI.FontSize.Instance.InputGrid,
+				InputSize   = Common.UI.FontSize.Instance.InputSize,
 			};
 
 			foreach( File file in WeatherTypingConfig.Instance.BackgroundFiles ){
@@ -346,7 +346,7 @@ namespace com.garvilin.WeatherTyping.view
 			_menus.Children.Add( new MenuGroupUI(){
 				BindingContext = new MenuGroup(){
 					GroupStyle      = (Style)header_style,
-					Size            = FontSize.Instance.HeaderSize,
+					Size            = Common.UI.FontSize.Instance.HeaderSize,
 					Name            = ResourceManager.Instance.GetString( "PreferenceMenuSound" ),
 				}
 			} );
@@ -360,10 +360,10 @@ namespace com.garvilin.WeatherTyping.view
 					Checked     = WeatherTypingConfig.Instance.IsSound,
 					Changed     = OnPreferenceSelected,
 					HelpClicked = OnHelp,
-					LabelGrid   = FontSize.Instance.LabelGrid,
-					LabelSize   = FontSize.Instance.LabelSize,
-					InputGrid   = FontSize.Instance.InputGrid,
-					InputSize   = FontSize.Instance.InputSize,
+					LabelGrid   = Common.UI.FontSize.Instance.LabelGrid,
+					LabelSize   = Common.UI.FontSize.Instance.LabelSize,
+					InputGrid   = Common.UI.FontSize.Instance.InputGrid,
+					InputSize   = Common.UI.FontSize.Instance.InputSize,
 				},
 				LayoutManager = _layoutCondition,
 			} );

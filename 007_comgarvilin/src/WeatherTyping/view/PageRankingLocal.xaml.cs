@@ -1,5 +1,4 @@
 using com.garvilin.Common;
-using com.garvilin.Common.Concurrent;
 using com.garvilin.Common.DI;
 using com.garvilin.Common.IO;
 using com.garvilin.Common.Log;
@@ -7,7 +6,6 @@ using com.garvilin.Common.UI;
 using com.garvilin.Common.Util;
 using com.garvilin.WeatherTyping.game;
 using com.garvilin.WeatherTyping.model.history;
-using com.garvilin.WeatherTyping.WPF.view;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -280,7 +278,7 @@ namespace com.garvilin.WeatherTyping.view
             // is started for the replay.
             WeatherTypingApplication.Instance.SetGameMode(WeatherTypingApplication.GameMode.Replay);
             WeatherTypingApplication.Instance.NavigateNext(PageEditRule.Instance());
-            PageEditRule.Instance().SetReplay(files[0].fileName);
+            PageEditRule.Instance().SetReplay(files[0].fileName, null);
             WeatherTypingApplication.Instance.InitP2P(false);
             WeatherTypingApplication.Instance.StartP2P("localhost", WeatherTypingApplication.Instance.WTClient.PlayerID);
         }
@@ -562,7 +560,7 @@ namespace com.garvilin.WeatherTyping.view
         public async void OnDelete(HistoryItem item)
         {
             WeatherTypingApplication.Instance.PlaySound("click");
-            if (await (Application.Current.MainPage as MainPage).Show(ResourceManager.Instance.GetString("WarningDeleteScore"), MessagePanel.MessageBoxButton.YesNo, MessagePanel.MessageBoxImage.Warning, MessagePanel.MessageBoxResult.Cancel) == MessagePanel.MessageBoxResult.OK)
+            if (await (Application.Current.MainPage as MainPage).Show(ResourceManager.Instance.GetString("WarningDeleteScore"), Common.UI.MessagePanel.MessageBoxButton.YesNo, Common.UI.MessagePanel.MessageBoxImage.Warning, Common.UI.MessagePanel.MessageBoxResult.Cancel) == Common.UI.MessagePanel.MessageBoxResult.OK)
             {
                 if (item == null && RankingLocal.SelectedItem != null)
                     item = RankingLocal.SelectedItem as HistoryItem;

@@ -8,7 +8,6 @@ namespace com.garvilin.WeatherTyping.view
     /// <summary>
     /// Player->Color変換
     /// </summary>
-    [ValueConversion(typeof(Player.PlayerKind), typeof(Color))]
     public class PlayerBorderConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
