@@ -132,8 +132,14 @@ namespace com.garvilin.WeatherTyping
         }
         public async Task Destroy()
         {
-            // The window size is saved before anything is torn down.
+            // The window size and the settings are saved before anything is torn down; the
+            // settings only once Init has read them.
             WeatherTypingConfig.Instance.SizeManager.WindowUpdate(this);
+            if (_app != null)
+            {
+                await WeatherTypingConfig.Instance.WriteConfig();
+                await Lobby.game.LobbyConfig.Instance.WriteConfig();
+            }
 
             LogWriter.Instance.Out("MainWindow:Destroy start", LogWriter.LogLevel.Info);
             if (_app != null)

@@ -83,6 +83,8 @@ namespace com.garvilin.WeatherTyping
             foreach (var s in _copyFiles)
             {
                 var fileFrom = await Common.IO.PathManager.GetReadFolder().GetFile(s.Value, false);
+                // A plugin that is not shipped beside the program is not copied.
+                if (fileFrom == null) continue;
 
                 Common.IO.Folder folderTo = await Common.IO.PathManager.GetWriteFolder().GetFolder(Common.Resource.ResourceManager.Instance.GetString(s.Key), false);
                 Common.IO.File fileTo = await folderTo.GetFile(s.Value, false);
@@ -91,8 +93,6 @@ namespace com.garvilin.WeatherTyping
                 bool needCache = fileTo == null;
                 if (!needCache)
                 {
-                    // fileFrom is not null-checked, so each entry in _copyFiles must exist in the
-                    // read folder.
                     var timeFrom = await fileFrom.UpdateTime();
                     var timeTo = await fileTo.UpdateTime();
                     needCache = timeFrom > timeTo;
