@@ -1,6 +1,3 @@
-// Uses the model classes that wait for the game to build (WeatherTyping.csproj, WTWaitsForGame);
-// remove this #if and its #endif when they enter the build.
-#if WT_GAME_BUILDS
 using System.Linq;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Util;
@@ -48,4 +45,3 @@ namespace Tests.WT
         }
     }
 }
-#endif

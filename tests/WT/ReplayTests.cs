@@ -1,6 +1,3 @@
-// Uses the model classes that wait for the game to build (WeatherTyping.csproj, WTWaitsForGame);
-// remove this #if and its #endif when they enter the build.
-#if WT_GAME_BUILDS
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using com.garvilin.Common.IO;
@@ -51,4 +48,3 @@ namespace Tests.WT
         }
     }
 }
-#endif

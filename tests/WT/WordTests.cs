@@ -53,9 +53,7 @@ namespace Tests.WT
             Assert.Equal(string.Format(ResourceManager.Instance.GetString("ErrorWordCheck"), "Fake"), e.Message);
         }
 
-#if WT_GAME_BUILDS
-        // Through WordSourceFactory and the text reader, which wait for the game to build
-        // (WTWaitsForGame); remove this #if and its #endif when they enter the build.
+        // Through WordSourceFactory and the text reader.
         [Fact]
         public async Task ATextWordListGivesWordsJoinedFromItsParts()
         {
@@ -64,6 +62,5 @@ namespace Tests.WT
             Words.Word word = await text.NextWord();
             Assert.Equal(("赤い花", "あかいはな"), (word.Kanji, word.Hira));
         }
-#endif
     }
 }
