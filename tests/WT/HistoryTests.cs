@@ -66,6 +66,8 @@ namespace Tests.WT
             await new HistoryWriterFactory().CreateHistoryWriter(file).Write(history, file);
             History read = new History();
             await (await new HistoryReaderFactory().CreateHistoryReader(file)).Read(read, file);
+            // The reader adds the results on the main thread.
+            Headless.HeadlessForms.WaitIdle();
 
             HistoryItem back = read.Results.Single();
             Assert.Equal((item.WordName, item.Date, item.Words, item.Platform, item.Replay, item.Comment, item.Check), (back.WordName, back.Date, back.Words, back.Platform, back.Replay, back.Comment, back.Check));
