@@ -77,10 +77,12 @@ namespace com.garvilin.Lobby
 		}
 
 		/// <summary>
-		/// Leaves the lobby and frees the sounds, at the game's end.
+		/// Leaves the lobby, without showing the errors of its shutdown, and frees the sounds, at
+		/// the game's end.
 		/// </summary>
 		public void Destroy()
 		{
+			DisableError();
 			EndIdle();
 			if (LobbyCS.Instance != null)
 			{

@@ -150,6 +150,11 @@ namespace com.garvilin.Lobby.view
 			get { return _selected; }
 			set
 			{
+				// The picker gives its choice back; only a change connects.
+				if (_selected == value)
+				{
+					return;
+				}
 				_selected = value;
 				OnPropertyChanged(nameof(Selected));
 				OnHostClientChanged();
