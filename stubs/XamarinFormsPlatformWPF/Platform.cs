@@ -7,6 +7,17 @@ using System.Windows;
 
 namespace Xamarin.Forms
 {
+    /// <summary>
+    /// Names the renderer of an element type.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportRendererAttribute : HandlerAttribute
+    {
+        public ExportRendererAttribute(Type handler, Type target) : base(handler, target)
+        {
+        }
+    }
+
     public static class Forms
     {
         public static bool IsInitialized { get; private set; }

@@ -1,4 +1,3 @@
-using com.garvilin.Common.FormAPI;
 using System.Threading;
 using System.Windows;
 

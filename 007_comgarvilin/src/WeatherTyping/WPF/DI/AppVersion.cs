@@ -8,7 +8,7 @@ namespace com.garvilin.WeatherTyping.WPF.DI
     {
         public Version GetVersion()
         {
-            var assembly = typeof(com.garvilin.WeatherTyping.WPF.App).GetTypeInfo().Assembly;
+            var assembly = typeof(WeatherTypingM.WPF.App).GetTypeInfo().Assembly;
             AssemblyFileVersionAttribute version = (AssemblyFileVersionAttribute)assembly.GetCustomAttribute(typeof(AssemblyFileVersionAttribute));
             if (Version.TryParse(version.Version, out Version ver))
             {

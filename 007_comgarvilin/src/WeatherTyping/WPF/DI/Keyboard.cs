@@ -1,6 +1,5 @@
-using com.garvilin.Common.CommonNative;
+using static com.garvilin.Common.CommonNative;
 using com.garvilin.Common.DI;
-using com.garvilin.WeatherTyping.util;
 using System.Collections.Generic;
 using System.Windows.Input;
 

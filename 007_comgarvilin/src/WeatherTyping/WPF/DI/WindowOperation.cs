@@ -13,7 +13,7 @@ namespace com.garvilin.WeatherTyping.WPF.DI
         private static extern bool FlashWindow(IntPtr hwnd, bool bInvert);
         public com.garvilin.Common.Primitive.Rect GetScreeenRect()
         {
-            return new com.garvilin.Common.Primitive.Rect(SystemParameters.VirtualScreenLeft, SystemParameters.VirtualScreenTop, SystemParameters.VirtualScreenWidth, SystemParameters.VirtualScreenHeight);
+            return new com.garvilin.Common.Primitive.Rect(SystemParameters.VirtualScreenLeft, SystemParameters.VirtualScreenTop, SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth, SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight);
         }
 
         public com.garvilin.Common.Primitive.Rect GetWindowRect()

@@ -31,7 +31,7 @@ namespace com.garvilin.WeatherTyping.WPF.view
                     SetNativeControl(grid);
 
                     System.Windows.Shapes.Rectangle rectangle = new System.Windows.Shapes.Rectangle();
-                    rectangle.Fill = new SolidColorBrush(new System.Windows.Media.Color
+                    rectangle.Fill = new System.Windows.Media.SolidColorBrush(new System.Windows.Media.Color
                     {
                         A = (byte)(180),
                         R = (byte)(128),
