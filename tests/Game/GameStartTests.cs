@@ -1,16 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
-using System.Threading.Tasks;
 using com.garvilin.Common;
 using com.garvilin.Common.IO;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.Resource;
-using com.garvilin.WeatherTyping;
-using com.garvilin.WeatherTyping.plugin;
 using com.garvilin.WeatherTyping.view;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Tests.Game
@@ -48,26 +43,19 @@ namespace Tests.Game
             LogWriter log = LogWriter.Instance;
             CommonNative native = CommonNative.Instance;
 
-            Headless.HeadlessForms.Init();
-            DependencyService.Register<IPluginLoader, Headless.PluginLoader>();
-            App app = Headless.HeadlessForms.Invoke(() => new App());
-            Headless.HeadlessForms.LoadApplication(app);
-            MainPage main = app.MainPage as MainPage;
-            for (int i = 0; i < 200 && !(Headless.HeadlessForms.Invoke(() => main.CurrentPage) is PageTitle); i++)
-            {
-                Thread.Sleep(50);
-            }
+            Headless.GameHost.Start(new string[0]);
+            Headless.GameHost.WaitFor(() => Headless.GameHost.CurrentPage is PageTitle);
 
             try
             {
-                Assert.IsType<PageTitle>(Headless.HeadlessForms.Invoke(() => main.CurrentPage));
+                Assert.IsType<PageTitle>(Headless.GameHost.CurrentPage);
                 foreach (string file in new[] { "word/word1jp.xml", "word/word4jp.xml", "word/nn_wordnetjp.xml", "sound/click.wav", "sound/keyword.wav", "image/back.png", "inputmethod/qwerty_JP_v2.keymap", "inputmethod/WeatherTypingPlugin.dll", "Version" })
                 {
                     Assert.True(System.IO.File.Exists(Path.Combine(write, file)), file);
                 }
                 Assert.False(System.IO.File.Exists(config));
 
-                Headless.HeadlessForms.Invoke(() => main.Destroy()).Wait();
+                Headless.GameHost.Stop();
                 Assert.Contains(com.garvilin.WeatherTyping.game.WeatherTypingConfig.Instance.PlayerID, System.IO.File.ReadAllText(config));
             }
             finally
