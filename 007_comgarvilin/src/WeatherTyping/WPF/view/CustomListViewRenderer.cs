@@ -11,6 +11,13 @@ namespace com.garvilin.WeatherTyping.WPF.view
     public class CustomListViewRenderer : ListViewRenderer
     {
         private System.Windows.Controls.ListView _listView;
+        /// <summary>
+        /// The pages reach UnSelect through the shared library's CustomListViewRenderer.
+        /// </summary>
+        static CustomListViewRenderer()
+        {
+            com.garvilin.WeatherTyping.view.CustomListViewRenderer.UnSelectHandler = UnSelect;
+        }
         public CustomListViewRenderer()
         {
         }
