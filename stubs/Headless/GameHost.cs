@@ -11,6 +11,7 @@ using com.garvilin.Common.IO;
 using com.garvilin.Common.UI;
 using com.garvilin.WeatherTyping.plugin;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using IOKeyCode = com.garvilin.Common.IO.KeyCode;
 
 namespace Headless
@@ -20,6 +21,7 @@ namespace Headless
         public static com.garvilin.WeatherTyping.App App { get; private set; }
 
         private static readonly Keyboard _keyboard = new Keyboard();
+        private static readonly List<AlertArguments> _alerts = new List<AlertArguments>();
 
         /// <summary>
         /// What the WPF host's window does at its start: the platform, the services, the game.
@@ -34,6 +36,14 @@ namespace Headless
             DependencyService.RegisterSingleton<IAppVersion>(new AppVersion());
             DependencyService.RegisterSingleton<IWindowOperation>(new WindowOperation());
             DependencyService.RegisterSingleton<IPluginLoader>(new PluginLoader());
+            // The page's alerts wait here for an answer (:ok, :cancel), as a window's dialog would.
+            MessagingCenter.Subscribe<Page, AlertArguments>(typeof(GameHost), Page.AlertSignalName, (page, alert) =>
+            {
+                lock (_alerts)
+                {
+                    _alerts.Add(alert);
+                }
+            });
             com.garvilin.WeatherTyping.App.NativeParameters = args;
             App = HeadlessForms.Invoke(() => new com.garvilin.WeatherTyping.App());
             HeadlessForms.LoadApplication(App);
@@ -73,7 +83,8 @@ namespace Headless
 
         /// <summary>
         /// A line of text is typed key by key; a line starting with ':' is a command:
-        /// :key NAME|CODE, :click TEXT, :set N VALUE, :file PATH, :wait MS, :show, :quit.
+        /// :key NAME|CODE, :click TEXT, :set N VALUE, :file PATH, :ok, :cancel (an alert's answer),
+        /// :wait MS, :show, :quit.
         /// </summary>
         public static void Execute(string line)
         {
@@ -104,6 +115,16 @@ namespace Headless
                     break;
                 case "wait":
                     Thread.Sleep(int.Parse(arg));
+                    break;
+                case "ok":
+                case "cancel":
+                    AlertArguments alert;
+                    lock (_alerts)
+                    {
+                        alert = _alerts.FirstOrDefault();
+                        _alerts.Remove(alert);
+                    }
+                    alert?.SetResult(words[0] == "ok");
                     break;
                 case "quit":
                     Stop();
@@ -204,6 +225,10 @@ namespace Headless
             {
                 var page = CurrentPageOnMain();
                 var lines = new List<string> { "== " + page?.GetType().Name };
+                lock (_alerts)
+                {
+                    lines.AddRange(_alerts.Select(x => "!! " + x.Message + " [" + x.Accept + "]" + (x.Cancel != null ? " [" + x.Cancel + "]" : "")));
+                }
                 int inputs = 0;
                 foreach (var e in Visible(page))
                 {
@@ -214,7 +239,7 @@ namespace Headless
                         case Entry en: lines.Add("#" + ++inputs + " <" + en.Text + ">"); break;
                         case Editor ed: lines.Add("#" + ++inputs + " <" + ed.Text + ">"); break;
                         case Switch s: lines.Add("#" + ++inputs + " (" + (s.IsToggled ? "on" : "off") + ")"); break;
-                        case Picker p: lines.Add("#" + ++inputs + " {" + p.SelectedItem + "} of " + string.Join(", ", p.Items)); break;
+                        case Picker p: lines.Add("#" + ++inputs + " {" + (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "") + "} of " + string.Join(", ", p.Items)); break;
                     }
                 }
                 return string.Join(Environment.NewLine, lines);
