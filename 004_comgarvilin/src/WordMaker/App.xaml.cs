@@ -25,7 +25,7 @@ namespace com.garvilin.WordMaker
     {
       CommonWPF.Init();
       // Must run before ReadConfig, which looks up the config file name in this resource module.
-      CommonWT.Init();
+      WeatherTyping.CommonWT.Init();
 
       // Set language to xml:lang
       FrameworkElement.LanguageProperty.OverrideMetadata(

@@ -5,7 +5,7 @@ using System.Windows;
 using System.IO;
 
 using com.garvilin.Common.Util;
-using com.garvilin.Common.UI;
+using com.garvilin.Common.UI.WPF;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.Resource;
 using com.garvilin.WeatherTyping;
@@ -40,7 +40,7 @@ namespace com.garvilin.WordMaker
     {
       string path = Path.Combine(
         com.garvilin.Common.IO.PathManager.GetWritePath(),
-        ResourceManager.Instance.GetString ( CommonWT.ResourceModule, "ConfigFile" )
+        ResourceManager.Instance.GetString ( WeatherTyping.CommonWT.ResourceModule, "ConfigFile" )
         );
 
       ConfigReaderXML reader = new ConfigReaderXML();
@@ -93,7 +93,7 @@ namespace com.garvilin.WordMaker
 
       string path = Path.Combine(
         com.garvilin.Common.IO.PathManager.GetWritePath(),
-        ResourceManager.Instance.GetString ( CommonWT.ResourceModule, "ConfigFile" )
+        ResourceManager.Instance.GetString ( WeatherTyping.CommonWT.ResourceModule, "ConfigFile" )
         );
 
       ConfigWriterXML writer = new ConfigWriterXML();
