@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Xml.Linq;
 using com.garvilin.Common.IO;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Security;
@@ -107,16 +106,8 @@ namespace Tests.Tools
             string path = Path.Combine(PathManager.GetWritePath(), "Tools.xml");
             await new WordSourceLocalWriterV2File(File.Create(path)).Write(source, KeyManager.Instance.SignatureInfo);
 
-            // As WordMaker's MainWindow.Read opens a list.
-            WordSource.Info info;
-            XElement root;
-            using (Stream stream = System.IO.File.OpenRead(path))
-            {
-                info = WordSource.ReadWordSourceInfo("Words", stream);
-                stream.Seek(0, SeekOrigin.Begin);
-                root = XElement.Load(stream);
-            }
-            WordSourceLocal back = (WordSourceLocal)await new WordSourceLocalReaderV2File(info, root).Read(false, null);
+            // As WordMaker's MainWindow.Read and WTEditor's PageWordEdit open a list.
+            WordSourceLocal back = (WordSourceLocal)await new WordSourceFactory().CreateWordSource(new File(path), false);
             System.IO.File.Delete(path);
 
             Assert.Equal(("Tools", "Tools test", "ja-JP", "memo"), (back.Name, back.Author, back.Language, back.Memo));

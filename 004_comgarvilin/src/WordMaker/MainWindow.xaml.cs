@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using System.Xml.Linq;
 using Microsoft.Win32;
 
 using com.garvilin.Common.IO;
@@ -113,25 +112,16 @@ namespace com.garvilin.WordMaker
     }
 
     /// <summary>
-    /// Reads a word list of the form the word writer makes: the header, then its parts.
+    /// Reads a word list through the word model; only a local list (parts of words) can be edited.
     /// </summary>
     public static async Task<WordSourceLocal> Read(string path)
     {
-      WordSource.Info info;
-      XElement root;
-      using (Stream stream = System.IO.File.OpenRead(path))
-      {
-        info = WordSource.ReadWordSourceInfo("Words", stream);
-        stream.Seek(0, SeekOrigin.Begin);
-        root = XElement.Load(stream);
-      }
-      if (info.Content != "Part")
+      WordSourceLocal source = await new WordSourceFactory().CreateWordSource(new File(path), false) as WordSourceLocal;
+      if (source == null)
       {
         throw new Exception(Res("ErrorWordLoad"));
       }
-      WordSource source = await new WordSourceLocalReaderV2File(info, root).Read(false, null);
-      source.Path = path;
-      return (WordSourceLocal)source;
+      return source;
     }
 
     /// <summary>

@@ -3,9 +3,10 @@ using System.Reflection;
 namespace com.garvilin.Common.DI
 {
     /// <summary>
-    /// Reads the file version of the assembly that holds App.
+    /// Reads the file version of the assembly that holds App. The editor registers it as the
+    /// IAppVersion that ResourceExtractor asks for.
     /// </summary>
-    public class AppVersion
+    public class AppVersion : IAppVersion
     {
         public static System.Version GetVersion()
         {
@@ -19,6 +20,11 @@ namespace com.garvilin.Common.DI
             {
                 return null;
             }
+        }
+
+        System.Version IAppVersion.GetVersion()
+        {
+            return GetVersion();
         }
     }
 }

@@ -10,6 +10,8 @@ using System.Windows.Markup;
 using System.Globalization;
 using System.Threading.Tasks;
 using com.garvilin.Common;
+using com.garvilin.Common.DI;
+using com.garvilin.WeatherTyping.plugin;
 
 namespace com.garvilin.WeatherTyping.WTEditor {
     public partial class App : Application {
@@ -51,7 +53,7 @@ namespace com.garvilin.WeatherTyping.WTEditor {
             LogWriter.Instance = new LogWriterFile(Path.Combine(PathManager.GetWritePath(), "WTEditor.log"));
             if(args.Length != 0) {
                 if(args[0] == "debug") {
-                    LogWriter.Instance.Level = LogWriter.LogLevel.Degug;
+                    LogWriter.Instance.Level = LogWriter.LogLevel.Debug;
                 }
                 else {
                     LogWriter.Instance.Level = LogWriter.LogLevel.Warning;
@@ -60,6 +62,12 @@ namespace com.garvilin.WeatherTyping.WTEditor {
             else {
                 LogWriter.Instance.Level = LogWriter.LogLevel.Warning;
             }
+
+            // The Weather Typing library asks the Xamarin.Forms dependency service for the plugin
+            // loader and for the program's version.
+            Xamarin.Forms.Forms.Init();
+            Xamarin.Forms.DependencyService.Register<IPluginLoader, PluginLoader>();
+            Xamarin.Forms.DependencyService.Register<IAppVersion, AppVersion>();
 
             try {
                 await new ResourceExtractor().ExtractResource();

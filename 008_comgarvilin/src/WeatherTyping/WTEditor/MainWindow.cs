@@ -2,7 +2,7 @@ namespace com.garvilin.WeatherTyping.WTEditor {
     using com.garvilin.Common;
     using com.garvilin.Common.Log;
     using com.garvilin.Common.Resource;
-    using com.garvilin.Common.UI;
+    using com.garvilin.Common.UI.WPF;
     using System;
     using System.ComponentModel;
     using System.Threading.Tasks;

@@ -11,7 +11,7 @@ using com.garvilin.Common.IO;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Util;
-using com.garvilin.Common.UI;
+using com.garvilin.Common.UI.WPF;
 using com.garvilin.Common.Properties;
 using System.Threading.Tasks;
 

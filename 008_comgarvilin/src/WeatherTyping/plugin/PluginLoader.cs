@@ -19,7 +19,13 @@ namespace com.garvilin.WeatherTyping.plugin
     /// <summary>
     /// プラグインのロードを行います
     /// </summary>
-    public class PluginLoader
+    /// <remarks>
+    /// The Weather Typing library (InputMethodFactory, InputMethodLocalWriter) asks the dependency
+    /// service for an IPluginLoader, and the editor registers this class: its IPluginLoader members
+    /// hand each call to the static ones, so the library and the editor's pages share the loaded
+    /// modules.
+    /// </remarks>
+    public class PluginLoader : IPluginLoader
     {
         #region プロパティ
         #region AssemblyInfos
@@ -115,6 +121,13 @@ namespace com.garvilin.WeatherTyping.plugin
             }
             else
             {
+                // Without a signature file, a module is accepted unless it names the known author,
+                // as the game's loader does.
+                author = _info.Author;
+                if (author != KnownSignature.GarvilinSystem)
+                {
+                    return author;
+                }
                 return null;
             }
         }
@@ -286,6 +299,52 @@ namespace com.garvilin.WeatherTyping.plugin
         {
             if (!(instance is MarshalByRefObject)) { return false; }
             return true;
+        }
+        #endregion
+        #region IPluginLoader
+        void IPluginLoader.Init(string domainName, Folder path)
+        {
+            Init(domainName, path);
+        }
+
+        Task<string> IPluginLoader.CheckSignature(string moduleName)
+        {
+            return CheckSignature(moduleName);
+        }
+
+        object IPluginLoader.LoadPlugin(string moduleName, string interfaceName, string typeName, bool regist)
+        {
+            return LoadPlugin(moduleName, interfaceName, typeName, regist);
+        }
+
+        void IPluginLoader.LoadPlugin(string moduleName, string interfaceName)
+        {
+            LoadPlugin(moduleName, interfaceName);
+        }
+
+        plugin.AssemblyInfo IPluginLoader.GetAssembly(string typeName)
+        {
+            AssemblyInfo info = GetAssembly(typeName);
+            if (info == null)
+            {
+                return null;
+            }
+            return new plugin.AssemblyInfo() { ModuleName = info.ModuleName, Assembly = info.Assembly, Types = info.Types.Select(ToTypeInfo).ToList() };
+        }
+
+        List<plugin.TypeInfo> IPluginLoader.GetTypes(string interfaceName)
+        {
+            return GetTypes(interfaceName).Select(ToTypeInfo).ToList();
+        }
+
+        bool IPluginLoader.CheckType(object instance)
+        {
+            return CheckType(instance);
+        }
+
+        private static plugin.TypeInfo ToTypeInfo(TypeInfo info)
+        {
+            return new plugin.TypeInfo() { Module = info.Module, Instance = info.Instance, TypeName = info.TypeName, InterfaceName = info.InterfaceName, Name = info.Name, Author = info.Author, Version = info.Version };
         }
         #endregion
         #endregion

@@ -19,6 +19,8 @@ using com.garvilin.WeatherTyping.plugin;
 using com.garvilin.WeatherTyping.plugin.input;
 using Microsoft.Win32;
 using File = com.garvilin.Common.IO.File;
+using SmartListView = com.garvilin.Common.UI.WPF.SmartListView;
+using InputMethod = com.garvilin.WeatherTyping.model.input.InputMethod;
 
 namespace com.garvilin.WeatherTyping.WTEditor.view
 {
@@ -27,6 +29,7 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
         public class LanguageName : ISmartListItem
         {
             public string Name { get; set; }
+            public int Rank { get; set; }
         }
 
         List<DelegateCommand> _commands = new List<DelegateCommand>();
@@ -170,6 +173,7 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
             {
                 this.LanguageNames.Add(new LanguageName(){Name = _inputMethodSource.Language[i]});
             }
+            _langname.ItemsSource = this.LanguageNames;
         }
 
         private void InitList(SmartListView view)
@@ -182,10 +186,11 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
         {
             ObservableCollection<SmartListView.ColumnInfo> header = new ObservableCollection<SmartListView.ColumnInfo>()
             { 
-                new SmartListView.ColumnInfo(){type=SmartListView.ColumnType.Text, PropertyName="Name", ContentStyle=Application.Current.FindResource("EditItemStyle") as Style, MaxLength=50},
+                new SmartListView.ColumnInfo(){type=SmartListView.ColumnType.Editable, PropertyName="Name", ContentStyle=Application.Current.FindResource("EditItemStyle") as Style, MaxLength=50},
             };
             _langname.Init(header);
             _langname.InitCallback = this.InitList;
+            _langname.EditCallback = this.OnEdit;
             _keyArray.OnModifyChanged += SetKeyArrayModified;
         }
 
@@ -560,7 +565,7 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
                 dlg.InitialDirectory = Path.Combine(PathManager.GetWritePath(), ResourceManager.Instance.GetString("FolderInputMethod"));
                 if( InputMethodSource.Path != null )
                 {
-                    dlg.FileName = Path.GetFileName(InputMethodSource.Path.Name);
+                    dlg.FileName = Path.GetFileName(InputMethodSource.Path.PathName);
                 }
                 bool? res = dlg.ShowDialog();
                 if (res == null || !res.Value)
@@ -573,11 +578,11 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
             {
                 try
                 {
-                    if (Path.GetExtension(this.InputMethodSource.Path.Name).Equals(string.Empty))
+                    if (Path.GetExtension(this.InputMethodSource.Path.PathName).Equals(string.Empty))
                     {
-                        this.InputMethodSource.Path = new File(this.InputMethodSource.Path.Name + "." + ResourceManager.Instance.GetString("InputMethodExt"));
+                        this.InputMethodSource.Path = new File(this.InputMethodSource.Path.PathName + "." + ResourceManager.Instance.GetString("InputMethodExt"));
                     }
-                    fileName = this.InputMethodSource.Path.Name;
+                    fileName = this.InputMethodSource.Path.PathName;
                 }
                 catch (Exception)
                 {

@@ -105,11 +105,11 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
                 _inputKeyboard.Name = ResourceManager.Instance.GetString("KBNewInputKeyboard");
                 _inputKeyboard.Author = "";
                 _inputKeyboard.Version = 1;
-                _inputKeyboard.KeyLines = new ObservableCollection<InputKeyboardImpl.KeyLine>()
+                _inputKeyboard.KeyLines = new List<InputKeyboardImpl.KeyLine>()
                 {
                     new InputKeyboardImpl.KeyLine()
                     {
-                        KeyTops = new ObservableCollection<InputKeyboardImpl.KeyTop>(),
+                        KeyTops = new List<InputKeyboardImpl.KeyTop>(),
                     },
                 };
 
@@ -353,10 +353,10 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
             {
                 var dialog = new SaveFileDialog();
                 dialog.Filter = ResourceManager.Instance.GetString("KBFileFilter");
-                dialog.InitialDirectory = System.IO.Path.Combine(PathManager.GetWritePath(), ResourceManager.Instance.GetString("FolderInputKeyboard"));
+                dialog.InitialDirectory = System.IO.Path.Combine(PathManager.GetWritePath(), ResourceManager.Instance.GetString("FolderInputMethod"));
                 if (InputKeyboard.Path != null)
                 {
-                    dialog.FileName = System.IO.Path.GetFileName(InputKeyboard.Path.Name);
+                    dialog.FileName = System.IO.Path.GetFileName(InputKeyboard.Path.PathName);
                 }
                 var result = dialog.ShowDialog();
                 if (result == null || result == false)
@@ -369,11 +369,11 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
             {
                 try
                 {
-                    if (System.IO.Path.GetExtension(InputKeyboard.Path.Name).Equals(String.Empty))
+                    if (System.IO.Path.GetExtension(InputKeyboard.Path.PathName).Equals(String.Empty))
                     {
-                        InputKeyboard.Path = new File(InputKeyboard.Path.Name + "." + ResourceManager.Instance.GetString("InputKeyboardExt"));
+                        InputKeyboard.Path = new File(InputKeyboard.Path.PathName + "." + ResourceManager.Instance.GetString("InputKeyboardExt"));
                     }
-                    fileName = InputKeyboard.Path.Name;
+                    fileName = InputKeyboard.Path.PathName;
                 }
                 catch (Exception)
                 {

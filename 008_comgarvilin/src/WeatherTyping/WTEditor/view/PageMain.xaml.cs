@@ -165,7 +165,12 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
             AddHandler(ClosableTabItem.CloseEvent, new System.Windows.RoutedEventHandler(OnCloseTab));
             if (WTEditorConfig.Instance.FileName != null)
             {
-                var im = InputMethodFactory.InputMethods.Where(x => x.Path.Name == WTEditorConfig.Instance.FileName).Count();
+                // The input method named on the command line opens in its own tab.
+                var im = InputMethodFactory.InputMethods.Where(x => x.Path.PathName == WTEditorConfig.Instance.FileName).FirstOrDefault();
+                if (im != null)
+                {
+                    await Open(new PageIMEEdit { InputMethodSource = im as InputMethodLocal });
+                }
             }
         }
 

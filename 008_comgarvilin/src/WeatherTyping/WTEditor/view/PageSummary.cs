@@ -591,11 +591,11 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
             {
                 command.RaiseCanExecuteChanged();
             }
-            this.WordAddCommand.RaiseCanExecuteChanged();
+            this.WordEditCommand.RaiseCanExecuteChanged();
             this.WordDeleteCommand.RaiseCanExecuteChanged();
-            this.IMEAddCommand.RaiseCanExecuteChanged();
+            this.IMEEditCommand.RaiseCanExecuteChanged();
             this.IMEDeleteCommand.RaiseCanExecuteChanged();
-            this.KBAddCommand.RaiseCanExecuteChanged();
+            this.KBEditCommand.RaiseCanExecuteChanged();
             this.KBDeleteCommand.RaiseCanExecuteChanged();
         }
 
