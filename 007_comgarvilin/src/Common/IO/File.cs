@@ -10,6 +10,7 @@ namespace com.garvilin.Common.IO
     public class File
     {
         public string PathName { get; set; } = null;
+        public string Name { get { return PathName; } }
         public string FileID { get; set; } = null;
         public string CachedPathName { get; set; } = null;
         private Binary Content { get; set; } = null;

@@ -565,7 +565,7 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
                 dlg.InitialDirectory = Path.Combine(PathManager.GetWritePath(), ResourceManager.Instance.GetString("FolderInputMethod"));
                 if( InputMethodSource.Path != null )
                 {
-                    dlg.FileName = Path.GetFileName(InputMethodSource.Path.PathName);
+                    dlg.FileName = Path.GetFileName(InputMethodSource.Path.Name);
                 }
                 bool? res = dlg.ShowDialog();
                 if (res == null || !res.Value)
@@ -578,11 +578,11 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
             {
                 try
                 {
-                    if (Path.GetExtension(this.InputMethodSource.Path.PathName).Equals(string.Empty))
+                    if (Path.GetExtension(this.InputMethodSource.Path.Name).Equals(string.Empty))
                     {
-                        this.InputMethodSource.Path = new File(this.InputMethodSource.Path.PathName + "." + ResourceManager.Instance.GetString("InputMethodExt"));
+                        this.InputMethodSource.Path = new File(this.InputMethodSource.Path.Name + "." + ResourceManager.Instance.GetString("InputMethodExt"));
                     }
-                    fileName = this.InputMethodSource.Path.PathName;
+                    fileName = this.InputMethodSource.Path.Name;
                 }
                 catch (Exception)
                 {

@@ -356,7 +356,7 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
                 dialog.InitialDirectory = System.IO.Path.Combine(PathManager.GetWritePath(), ResourceManager.Instance.GetString("FolderInputMethod"));
                 if (InputKeyboard.Path != null)
                 {
-                    dialog.FileName = System.IO.Path.GetFileName(InputKeyboard.Path.PathName);
+                    dialog.FileName = System.IO.Path.GetFileName(InputKeyboard.Path.Name);
                 }
                 var result = dialog.ShowDialog();
                 if (result == null || result == false)
@@ -369,11 +369,11 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
             {
                 try
                 {
-                    if (System.IO.Path.GetExtension(InputKeyboard.Path.PathName).Equals(String.Empty))
+                    if (System.IO.Path.GetExtension(InputKeyboard.Path.Name).Equals(String.Empty))
                     {
-                        InputKeyboard.Path = new File(InputKeyboard.Path.PathName + "." + ResourceManager.Instance.GetString("InputKeyboardExt"));
+                        InputKeyboard.Path = new File(InputKeyboard.Path.Name + "." + ResourceManager.Instance.GetString("InputKeyboardExt"));
                     }
-                    fileName = InputKeyboard.Path.PathName;
+                    fileName = InputKeyboard.Path.Name;
                 }
                 catch (Exception)
                 {

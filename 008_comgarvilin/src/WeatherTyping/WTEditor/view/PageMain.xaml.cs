@@ -166,7 +166,7 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
             if (WTEditorConfig.Instance.FileName != null)
             {
                 // The input method named on the command line opens in its own tab.
-                var im = InputMethodFactory.InputMethods.Where(x => x.Path.PathName == WTEditorConfig.Instance.FileName).FirstOrDefault();
+                var im = InputMethodFactory.InputMethods.Where(x => x.Path.Name == WTEditorConfig.Instance.FileName).FirstOrDefault();
                 if (im != null)
                 {
                     await Open(new PageIMEEdit { InputMethodSource = im as InputMethodLocal });
