@@ -227,7 +227,7 @@ namespace Headless
                 var lines = new List<string> { "== " + page?.GetType().Name };
                 lock (_alerts)
                 {
-                    lines.AddRange(_alerts.Select(x => "!! " + x.Message + " [" + x.Accept + "]" + (x.Cancel != null ? " [" + x.Cancel + "]" : "")));
+                    lines.AddRange(_alerts.Select(x => "!! " + x.Message + (x.Accept != null ? " [" + x.Accept + "]" : "") + (x.Cancel != null ? " [" + x.Cancel + "]" : "")));
                 }
                 int inputs = 0;
                 foreach (var e in Visible(page))

@@ -80,6 +80,15 @@ namespace Headless
             });
         }
 
+        /// <summary>
+        /// Marks the page as shown by a platform, as a platform's renderer does; only then does a
+        /// page send its alerts (DisplayAlert) to be answered.
+        /// </summary>
+        private static void Enable(Page page)
+        {
+            typeof(VisualElement).GetProperty("IsPlatformEnabled", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.SetValue(page, true);
+        }
+
         internal static void OnQuit()
         {
             Quit?.Invoke(null, EventArgs.Empty);
@@ -110,10 +119,12 @@ namespace Headless
         private static void OnNavigated(object sender, EventArgs e)
         {
             Page page = _root;
+            Enable(page);
             page?.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
             while (page is IPageContainer<Page> container && container.CurrentPage != null)
             {
                 page = container.CurrentPage;
+                Enable(page);
                 page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
             }
             if (page == _shown)
