@@ -62,5 +62,21 @@ namespace Tests.WT
             Words.Word word = await text.NextWord();
             Assert.Equal(("赤い花", "あかいはな"), (word.Kanji, word.Hira));
         }
+
+        [Fact]
+        public async Task TheShippedNNWordListGeneratesWords()
+        {
+            string path = Path.Combine(PathManager.GetWritePath(), ResourceManager.Instance.GetString("FolderWord"), "nn-test.xml");
+            using (Stream from = typeof(com.garvilin.CommonWT.CommonWT).Assembly.GetManifestResourceStream("com.garvilin.CommonWT.resource.word.nn_wordnetjp.xml"))
+            using (Stream to = System.IO.File.Create(path))
+            {
+                from.CopyTo(to);
+            }
+            WordSource nn = await new WordSourceFactory().CreateWordSource(new com.garvilin.Common.IO.File(path), false);
+            Assert.IsType<WordSourceNN>(nn);
+            Words.Word word = await nn.NextWord();
+            Assert.False(string.IsNullOrEmpty(word.Kanji));
+            Assert.Matches("^[ぁ-ゖー]+$", word.Hira);
+        }
     }
 }
