@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using com.garvilin.Common.Net;
+using com.garvilin.Common.Primitive;
+using com.garvilin.Common.Resource;
+using com.garvilin.WeatherTyping.game;
+using com.garvilin.WeatherTyping.model.history;
+using com.garvilin.WeatherTyping.model.ranking;
+using com.garvilin.WeatherTyping.view;
+using Headless;
+using Xunit;
+
+namespace Tests.Web
+{
+    /// <summary>
+    /// The game started with /server pointing at the web server stand-in, on loopback.
+    /// </summary>
+    public class WebTests : IDisposable
+    {
+        const int Port = 18090;
+        static readonly WebServer.WebServer Server = new WebServer.WebServer(Port);
+
+        static WebTests()
+        {
+            TestSetup.Init();
+            com.garvilin.CommonLobby.CommonLobby.Init();
+            Server.Start();
+            var http = new HTTP { ContentType = "application/xml", ReqData = "<user><name>alice</name><newPassword>pw</newPassword><newLink /><create>true</create></user>" };
+            http.Execute(Server.URL + "ranking/users", "PUT").Wait();
+        }
+
+        public WebTests()
+        {
+            GameHost.Start(new[] { "/server", "localhost:" + Port });
+            Assert.True(GameHost.WaitFor(() => GameHost.CurrentPage is PageTitle));
+        }
+
+        public void Dispose()
+        {
+            GameHost.Stop();
+        }
+
+        static void Run(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                GameHost.Execute(line);
+                HeadlessForms.WaitIdle();
+            }
+        }
+
+        static void Records()
+        {
+            Run(":click " + ResourceManager.Instance.GetString("TitleRecordName"));
+            // The page opens on the local records; a tab is chosen once they are shown.
+            Assert.True(GameHost.WaitFor(() => GameHost.CurrentPage is PageRanking && GameHost.Describe().Contains("[" + ResourceManager.Instance.GetString("ButtonReplay") + "]")));
+        }
+
+        static HistoryItem Score(string wordAuthor)
+        {
+            var item = new HistoryItem { Version = VersionWeatherTyping.CurrentVersion, WordAuthor = wordAuthor, WordName = "Basic English words", Words = 30, Date = new DateTime(2026, 1, 2, 3, 4, 5), Platform = "Windows", Comment = "" };
+            item.PlayerScores.Add(new HistoryItem.PlayerScore { PlayerType = "Local Player", Name = "alice", Color = new Color(1, 2, 3), InputMethodAuthor = wordAuthor, InputMethodName = "QWERTY", TotalPoint = 4321 });
+            return item;
+        }
+
+        [Fact]
+        public async Task AnUploadByTheRankingCodeIsListedOnTheWebRankingPage()
+        {
+            var ranking = new WTRankingManager();
+            await ranking.Init();
+            await ranking.RegisterRanking(Score("Tester"), "alice", "pw");
+
+            Records();
+            Run(":click " + ResourceManager.Instance.GetString("RankingMenuWeb"));
+            Assert.True(GameHost.WaitFor(() => GameHost.Describe().Contains("4321")), GameHost.Describe());
+            Assert.Contains("alice", GameHost.Describe());
+        }
+
+        [Fact]
+        public void TheAchievementPageLogsInReadsItsRankingsAndRefusesAWrongPassword()
+        {
+            Records();
+            Run(":click " + ResourceManager.Instance.GetString("RankingMenuAchievement"));
+            Assert.True(GameHost.WaitFor(() => GameHost.Describe().Contains("[Update]")));
+            Run(":click Update");
+            Assert.True(GameHost.WaitFor(() => GameHost.Describe().Contains(ResourceManager.Instance.GetString("Login"))));
+            Run(":set 1 alice", ":set 2 wrong", ":click " + ResourceManager.Instance.GetString("ButtonOK"));
+            Assert.True(GameHost.WaitFor(() => GameHost.Describe().Contains("!! " + ResourceManager.Instance.GetString("ErrorUserAuth"))), GameHost.Describe());
+
+            Run(":ok", ":set 2 pw", ":click " + ResourceManager.Instance.GetString("ButtonOK"));
+            Assert.True(GameHost.WaitFor(() => GameHost.Describe().Contains(ResourceManager.Instance.GetString("WordAll"))), GameHost.Describe());
+        }
+
+        [Fact]
+        public async Task AScoreWhoseListIsNotByAKnownAuthorCannotBeUploaded()
+        {
+            History history = WeatherTypingApplication.Instance.GetHistory();
+            HistoryItem item = Score("WeatherTyping Project");
+            HeadlessForms.Invoke(() => history.Results.Add(item));
+            await history.UpdateCache();
+            Assert.False(item.IsEnableUpload);
+        }
+    }
+}
