@@ -31,6 +31,9 @@ namespace Tests.Web
             http.Execute(Server.URL + "ranking/users", "PUT").Wait();
         }
 
+        readonly com.garvilin.Common.Log.LogWriter _log = com.garvilin.Common.Log.LogWriter.Instance;
+        readonly com.garvilin.Common.CommonNative _native = com.garvilin.Common.CommonNative.Instance;
+
         public WebTests()
         {
             GameHost.Start(new[] { "/server", "localhost:" + Port });
@@ -40,6 +43,17 @@ namespace Tests.Web
         public void Dispose()
         {
             GameHost.Stop();
+            // The game's end releases the log and native layer that later tests go on with.
+            com.garvilin.Common.Log.LogWriter.Instance = _log;
+            if (_native == null)
+            {
+                com.garvilin.Common.CommonNative.Instance = new com.garvilin.Common.CommonNative();
+                com.garvilin.Common.CommonNative.Instance.Initialize();
+            }
+            else
+            {
+                com.garvilin.Common.CommonNative.Instance = _native;
+            }
         }
 
         static void Run(params string[] lines)
