@@ -83,7 +83,7 @@ namespace Headless
 
         /// <summary>
         /// A line of text is typed key by key; a line starting with ':' is a command:
-        /// :key NAME|CODE, :click TEXT, :set N VALUE, :file PATH, :ok, :cancel (an alert's answer),
+        /// :key [ctrl+]NAME|CODE, :click TEXT, :set N VALUE, :file PATH, :ok, :cancel (an alert's answer),
         /// :wait MS, :show, :quit.
         /// </summary>
         public static void Execute(string line)
@@ -101,7 +101,10 @@ namespace Headless
             switch (words[0])
             {
                 case "key":
-                    Press(Keys.TryGetValue(arg, out int code) ? code : int.Parse(arg));
+                    // ctrl+NAME|CODE holds Ctrl through the key, as Ctrl+; (zoom) or Ctrl+Z (undo).
+                    bool ctrl = arg.StartsWith("ctrl+");
+                    arg = ctrl ? arg.Substring(5) : arg;
+                    Press(Keys.TryGetValue(arg, out int code) ? code : int.Parse(arg), false, ctrl);
                     break;
                 case "click":
                     Click(arg);
@@ -155,16 +158,18 @@ namespace Headless
         /// As the host does with a key: the current page hears the press, and the press and the
         /// release go where the game reads keys.
         /// </summary>
-        private static void Press(int code, bool shift = false)
+        private static void Press(int code, bool shift = false, bool ctrl = false)
         {
             if (shift) Key(IOKeyCode.Shift, true);
+            if (ctrl) Key(IOKeyCode.Ctrl, true);
             var page = CurrentPage;
             if (page is IKeyboardListener listener)
             {
-                HeadlessForms.Invoke(() => listener.OnKey(shift ? code | IOKeyCode.Shift : code));
+                HeadlessForms.Invoke(() => listener.OnKey(code | (shift ? IOKeyCode.Shift : 0) | (ctrl ? IOKeyCode.Ctrl : 0)));
             }
             Key(code, true);
             Key(code, false);
+            if (ctrl) Key(IOKeyCode.Ctrl, false);
             if (shift) Key(IOKeyCode.Shift, false);
         }
 
@@ -199,12 +204,13 @@ namespace Headless
                     case Editor editor: editor.Text = value; break;
                     case Switch toggle: toggle.IsToggled = value == "on"; break;
                     case Picker picker: picker.SelectedIndex = picker.Items.IndexOf(value); break;
+                    case Slider slider: slider.Value = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture); break;
                     default: Console.WriteLine("no input " + index); break;
                 }
             });
         }
 
-        private static bool IsInput(Element e) => e is Entry || e is Editor || e is Switch || e is Picker;
+        private static bool IsInput(Element e) => e is Entry || e is Editor || e is Switch || e is Picker || e is Slider;
 
         private static Page CurrentPageOnMain()
         {
@@ -217,7 +223,8 @@ namespace Headless
         }
 
         /// <summary>
-        /// The page's name and, in order, what it shows: texts, [buttons], #N inputs, list rows.
+        /// The page's name and, in order, what it shows: texts, [buttons] ((off) when disabled),
+        /// #N inputs, list rows.
         /// </summary>
         public static string Describe()
         {
@@ -234,11 +241,12 @@ namespace Headless
                 {
                     switch (e)
                     {
-                        case Button b: lines.Add("[" + b.Text + "]"); break;
+                        case Button b: lines.Add("[" + b.Text + "]" + (b.IsEnabled ? "" : " (off)")); break;
                         case Label l when !string.IsNullOrEmpty(l.Text): lines.Add(l.Text); break;
                         case Entry en: lines.Add("#" + ++inputs + " <" + en.Text + ">"); break;
                         case Editor ed: lines.Add("#" + ++inputs + " <" + ed.Text + ">"); break;
                         case Switch s: lines.Add("#" + ++inputs + " (" + (s.IsToggled ? "on" : "off") + ")"); break;
+                        case Slider sl: lines.Add("#" + ++inputs + " [" + sl.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + "]"); break;
                         case Picker p: lines.Add("#" + ++inputs + " {" + (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "") + "} of " + string.Join(", ", p.Items)); break;
                     }
                 }

@@ -633,7 +633,7 @@ namespace com.garvilin.WeatherTyping.game
 
 			int prevcomposite = _localplayer.PrePlayer.CompositeCorrect;
 			bool detectCancel, detectComplete;
-			_localplayer.PrePlayer.SetComposite(text, out detectCancel, out detectComplete);
+			_localplayer.PrePlayer.SetComposite(text, out detectComplete, out detectCancel);
 			if (detectCancel)
 			{
 				LogWriter.Instance.Out("Commit(false)", LogWriter.LogLevel.Important);
@@ -1179,6 +1179,7 @@ namespace com.garvilin.WeatherTyping.game
 			SendCommand("Started false", "");
 			WordHistory = new List<string>();
 			_history = new History();
+			await ReadHistory();
 			PlayerID = WeatherTypingConfig.Instance.PlayerID;
 
 			Initialized = true;
@@ -2338,7 +2339,7 @@ namespace com.garvilin.WeatherTyping.game
 				if (GetGameMode() != GameMode.Replay && !IsGallery)
 				{
 					_history.Calc(item, true);
-					_history.Insert(item, false);
+					_history.Insert(item, true);
 				}
 				else
 				{
@@ -2365,9 +2366,9 @@ namespace com.garvilin.WeatherTyping.game
 				File file = null;
 				Folder foldertmp = null;
 
-				// A name containing a backslash is opened from its own folder; otherwise it is
-				// looked up in the replay folder.
-				if (filename.Contains('\\'))
+				// A name containing a folder separator is opened from its own folder; otherwise it
+				// is looked up in the replay folder.
+				if (filename.Contains(Path.DirectorySeparatorChar))
 				{
 					foldertmp = new Folder(Path.GetDirectoryName(filename));
 				}

@@ -129,9 +129,9 @@ namespace com.garvilin.WeatherTyping.game
         public bool IsDisplayKeyArray { get; set; }
 
         /// <summary>
-        /// The text size rate, changed by ZoomUp and ZoomDown.
+        /// The text size rate, FontSize's: changed by ZoomUp and ZoomDown, and by the zoom tool.
         /// </summary>
-        public double Zoom { get; set; } = 1.0;
+        public double Zoom { get => view.FontSize.Instance.FontRate; set => view.FontSize.Instance.FontRate = value; }
 
         public bool IsBackgroundImage { get; set; }
         public bool IsBackgroundCenter { get; set; }

@@ -174,6 +174,7 @@ namespace com.garvilin.WeatherTyping.view
         /// </summary>
         public async Task Init()
         {
+            _initialized = true;
             UpdateFilter(true);
             UpdateRank();
 

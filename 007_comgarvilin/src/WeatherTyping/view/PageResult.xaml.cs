@@ -48,14 +48,21 @@ namespace com.garvilin.WeatherTyping.view
         }
 
         /// <summary>
-        /// The players' scores, the best first; galleries have none.
+        /// The players' scores, ranked the best first by the rule's winner (total points or words);
+        /// galleries, and the watcher of a replay, have none.
         /// </summary>
         public IEnumerable<HistoryItem.PlayerScore> Scores
         {
             get
             {
-                return _result?.PlayerScores.Cast<HistoryItem.PlayerScore>().Where(x => !x.IsGallery).OrderBy(x => x.Rank)
-                    ?? Enumerable.Empty<HistoryItem.PlayerScore>();
+                var scores = (_result?.PlayerScores.Cast<HistoryItem.PlayerScore>() ?? Enumerable.Empty<HistoryItem.PlayerScore>())
+                    .Where(x => !x.IsGallery && (x.Player == null || WeatherTypingApplication.Instance.GetPlayers().Contains(x.Player)))
+                    .OrderByDescending(x => WeatherTypingConfig.Instance.RuleResult.WinAll == model.Rule.WinAllType.Word ? x.Complete : x.TotalPoint).ToList();
+                for (int i = 0; i < scores.Count; i++)
+                {
+                    scores[i].Rank = i + 1;
+                }
+                return scores;
             }
         }
 

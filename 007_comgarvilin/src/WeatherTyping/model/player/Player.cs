@@ -301,6 +301,7 @@ namespace com.garvilin.WeatherTyping.model.player
         /// word.
         /// </summary>
         protected InputAutomaton _current;
+        private InputAutomaton _start;
 
         private string _typed = "";
         private bool _accepted;
@@ -342,7 +343,7 @@ namespace com.garvilin.WeatherTyping.model.player
                 WordLanguages.Add(language);
             }
             IInputFilter filter = CurrentInputMethod?.InputFilter;
-            _current = filter == null ? null : InputAutomaton.Build(filter, hira);
+            _current = _start = filter == null ? null : InputAutomaton.Build(filter, hira);
             _typed = "";
             _accepted = false;
             _completed = false;
@@ -431,11 +432,11 @@ namespace com.garvilin.WeatherTyping.model.player
         }
 
         /// <summary>
-        /// Drops the word being typed.
+        /// Drops what was typed of the word: it starts again.
         /// </summary>
         public virtual void CancelWord()
         {
-            _current = null;
+            _current = _start;
             _typed = "";
             _accepted = false;
             _isMiss = false;
