@@ -46,6 +46,8 @@ namespace Headless
             });
             com.garvilin.WeatherTyping.App.NativeParameters = args;
             App = HeadlessForms.Invoke(() => new com.garvilin.WeatherTyping.App());
+            // The window renders the main page, which shows the game's alerts.
+            HeadlessForms.Invoke(() => App.MainPage.IsPlatformEnabled = true);
             HeadlessForms.LoadApplication(App);
         }
 
@@ -200,8 +202,12 @@ namespace Headless
                 var input = Visible(CurrentPageOnMain()).Where(IsInput).ElementAtOrDefault(index - 1);
                 switch (input)
                 {
-                    case Entry entry: entry.Text = value; break;
-                    case Editor editor: editor.Text = value; break;
+                    case InputView field:
+                        // As a user does: the field takes the focus, gets the text, and leaves it.
+                        ((IVisualElementController)field).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                        field.Text = value;
+                        ((IVisualElementController)field).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                        break;
                     case Switch toggle: toggle.IsToggled = value == "on"; break;
                     case Picker picker: picker.SelectedIndex = picker.Items.IndexOf(value); break;
                     case Slider slider: slider.Value = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture); break;

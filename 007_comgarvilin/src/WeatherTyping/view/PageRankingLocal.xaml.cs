@@ -325,7 +325,7 @@ namespace com.garvilin.WeatherTyping.view
         {
             _current = (sender as Element)?.BindingContext as HistoryItem;
             if (_current != null)
-                _comment = _current.Comment;
+                _comment = _current.Comment ?? "";
         }
         public void OnEditCommentEnd(object sender, EventArgs e)
         {

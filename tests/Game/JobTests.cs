@@ -1,0 +1,209 @@
+using System;
+using System.IO;
+using System.Linq;
+using com.garvilin.Common;
+using PathManager = com.garvilin.Common.IO.PathManager;
+using com.garvilin.Common.Log;
+using com.garvilin.Common.Resource;
+using com.garvilin.WeatherTyping.game;
+using com.garvilin.WeatherTyping.model.history;
+using com.garvilin.WeatherTyping.view;
+using Headless;
+using Xunit;
+
+namespace Tests.Game
+{
+    /// <summary>
+    /// The player's jobs, each from the title page on what is typed and clicked there, through the
+    /// game's headless start.
+    /// </summary>
+    public class JobTests
+    {
+        static JobTests()
+        {
+            TestSetup.Init();
+            com.garvilin.CommonLobby.CommonLobby.Init();
+        }
+
+        private static string Write(string name) => Path.Combine(PathManager.GetWritePath(), name);
+
+        /// <summary>
+        /// Starts the game on the title page, runs the job, and ends the game as its window does.
+        /// </summary>
+        private static void Game(Action job, params string[] args)
+        {
+            LogWriter log = LogWriter.Instance;
+            CommonNative native = CommonNative.Instance;
+            GameHost.Start(args);
+            try
+            {
+                Assert.True(GameHost.WaitFor(() => GameHost.CurrentPage is PageTitle || GameHost.CurrentPage is PageEditRule));
+                Do(":wait 0");
+                job();
+            }
+            finally
+            {
+                GameHost.Stop();
+                LogWriter.Instance = log;
+                CommonNative.Instance = native ?? CommonNative.Instance;
+            }
+        }
+
+        private static void Do(params string[] lines)
+        {
+            // As the headless start does: the page settles after each line.
+            foreach (string line in lines)
+            {
+                GameHost.Execute(line);
+                System.Threading.Thread.Sleep(300);
+                HeadlessForms.WaitIdle();
+            }
+        }
+
+        private static T On<T>(int milliseconds = 10000) where T : class
+        {
+            Assert.True(GameHost.WaitFor(() => GameHost.CurrentPage is T, milliseconds), typeof(T).Name + " not shown: " + GameHost.Describe());
+            return GameHost.CurrentPage as T;
+        }
+
+        /// <summary>
+        /// Plays one word of the English list, typing the word the page shows, to the result.
+        /// </summary>
+        private static PageResult PlayOne()
+        {
+            Do(":click Single play", ":set 7 Basic English words", ":set 5 1", ":click OK");
+            On<PageGame>();
+            Assert.True(GameHost.WaitFor(() => !GameStateGame().IsWaiting && GameStateGame().Kanji != ""));
+            Do(GameStateGame().Kanji);
+            return On<PageResult>();
+        }
+
+        private static com.garvilin.WeatherTyping.viewmodel.GameStateGame GameStateGame() => com.garvilin.WeatherTyping.viewmodel.GameStateGame.Instance;
+
+        [Fact]
+        public void SinglePlayShowsTheResultAndWritesHistoryAndReplay()
+        {
+            Game(() =>
+            {
+                int before = WeatherTypingApplication.Instance.GetHistory().Results.Count;
+                var result = PlayOne();
+                var score = result.Scores.Single();
+                Assert.Equal((1, 1, 100), (score.Rank, score.Complete, score.Accuracy));
+                Assert.True(GameHost.WaitFor(() => File.Exists(Write("replay/" + result.Result.Replay))));
+                Assert.Equal(before + 1, WeatherTypingApplication.Instance.GetHistory().Results.Count);
+            });
+        }
+
+        [Fact]
+        public void PreferencesAreKeptAcrossARestart()
+        {
+            File.Delete(Write(ResourceManager.Instance.GetString("ConfigFileWT")));
+            Game(() =>
+            {
+                Do(":click Preferences", ":set 1 6", ":set 9 off", ":click OK");
+                On<PageTitle>();
+            });
+            Game(() =>
+            {
+                Do(":click Preferences");
+                On<PagePreference>();
+                string page = GameHost.Describe();
+                Assert.Contains("#1 {6}", page);
+                Assert.Contains("#9 (off)", page);
+            });
+        }
+
+        [Fact]
+        public void TheCpuTypesTheWordItIsGiven()
+        {
+            Game(() =>
+            {
+                Do(":click Play against the CPU", ":set 7 Basic English words", ":set 5 1", ":set 13 1500 kpm", ":click OK");
+                var cpu = On<PageResult>(20000).Scores.First();
+                Assert.Equal(("CPU 1500 kpm", 1, 1), (cpu.Name, cpu.Rank, cpu.Complete));
+            });
+        }
+
+        /// <summary>
+        /// A game's replay, given to the program as its one argument, plays faster on PageUp and
+        /// ends in the same score.
+        /// </summary>
+        [Fact]
+        public void AReplayPlaysTheGameAgainFaster()
+        {
+            HistoryItem.PlayerScore played = null;
+            string replay = null;
+            Game(() =>
+            {
+                var result = PlayOne();
+                played = result.Scores.Single();
+                Assert.True(GameHost.WaitFor(() => (replay = result.Result.Replay) != null));
+            });
+            Game(() =>
+            {
+                Do(":click OK");
+                On<PageGame>();
+                Do(":key pageup");
+                Assert.Equal(5, WeatherTypingApplication.Instance.FPSRate);
+                var score = On<PageResult>().Scores.Single();
+                Assert.Equal((played.Name, played.Complete, played.TotalPoint), (score.Name, score.Complete, score.TotalPoint));
+            }, Write("replay/" + replay));
+        }
+
+        /// <summary>
+        /// From an empty history, a score played is listed at the next start; its comment is kept;
+        /// its replay is exported; deleted, it comes back with an undo and with an import of the
+        /// score file.
+        /// </summary>
+        [Fact]
+        public void TheLocalRankingListsEditsExportsAndImportsScores()
+        {
+            string saved = Path.Combine(Path.GetTempPath(), "jobtests");
+            Directory.CreateDirectory(Path.Combine(saved, "replay"));
+            File.Delete(Write("history.wt"));
+            string replay = null;
+            Game(() => replay = PlayOne().Result.Replay);
+            Game(() =>
+            {
+                Do(":click Records", ":set 1 well typed", ":file " + saved + "/replay/" + replay, ":click Export replay");
+                Assert.Contains("#1 <well typed>", GameHost.Describe());
+                Assert.True(File.Exists(saved + "/replay/" + replay));
+                File.Copy(Write("history.wt"), saved + "/history.wt", true);
+                Do(":click Delete", ":ok");
+                var results = WeatherTypingApplication.Instance.GetHistory().Results;
+                Assert.Empty(results);
+                Do(":key ctrl+225");
+                Assert.Single(results);
+                Do(":click Delete", ":ok", ":file " + saved + "/history.wt", ":click Import");
+                Assert.Equal(("well typed", replay), (results.Single().Comment, results.Single().Replay));
+                Assert.True(File.Exists(Write("replay/" + replay)));
+            });
+        }
+
+        /// <summary>
+        /// A word list imported and chosen, another input method and a remapped key played, the
+        /// text zoomed in the game, the list deleted.
+        /// </summary>
+        [Fact]
+        public void WordListsInputMethodsKeysAndZoom()
+        {
+            string words = Path.Combine(Path.GetTempPath(), "onlyrain.txt");
+            File.WriteAllText(words, "rain\nrain\n");
+            File.Delete(Write(ResourceManager.Instance.GetString("ConfigFileWT")));
+            Game(() =>
+            {
+                double zoom = WeatherTypingConfig.Instance.Zoom;
+                Do(":click Single play", ":file " + words, ":click +", ":set 3 QWERTY (English)", ":click IMENONCONVERT", ":key space", ":set 5 1", ":click OK");
+                On<PageGame>();
+                Do(":key ctrl+505", ":click Key layout", "rain");
+                Assert.Equal(("onlyrain", 1), (On<PageResult>().Result.WordName, On<PageResult>().Scores.Single().Complete));
+                Assert.Equal(zoom + 0.1, WeatherTypingConfig.Instance.Zoom, 3);
+                var im = WeatherTypingConfig.Instance.UserInputMethod;
+                Assert.Equal("QWERTY (English)", im.Name);
+                Assert.Equal(com.garvilin.WeatherTyping.plugin.input.WTKeyCode.SPACE, WeatherTypingConfig.Instance.UserKeyCustom[im].GetMappedKey(im.KeyFilter.GetNames()[0]));
+                Do(":click Back", ":click Single play", ":click -");
+                Assert.False(File.Exists(Write("word/onlyrain.txt")));
+            });
+        }
+    }
+}
