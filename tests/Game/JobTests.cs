@@ -25,6 +25,16 @@ namespace Tests.Game
             com.garvilin.CommonLobby.CommonLobby.Init();
         }
 
+        /// <summary>
+        /// Each job starts without a settings file, in English (the settings this process read
+        /// before stay; the jobs choose what they use).
+        /// </summary>
+        public JobTests()
+        {
+            File.Delete(Write(ResourceManager.Instance.GetString("ConfigFileWT")));
+            WeatherTypingConfig.Instance.Language = ResourceManager.Instance.GetString("PreferenceLanguageEnglish");
+        }
+
         private static string Write(string name) => Path.Combine(PathManager.GetWritePath(), name);
 
         /// <summary>
@@ -71,14 +81,18 @@ namespace Tests.Game
         /// </summary>
         private static PageResult PlayOne()
         {
-            Do(":click Single play", ":set 7 Basic English words", ":set 5 1", ":click OK");
-            On<PageGame>();
-            Assert.True(GameHost.WaitFor(() => !GameStateGame().IsWaiting && GameStateGame().Kanji != ""));
-            Do(GameStateGame().Kanji);
+            Do(":click Single play", ":set 3 QWERTY", ":set 4 106 keyboard", ":set 7 Basic English words", ":set 5 1", ":click OK");
+            TypeTheWord();
             return On<PageResult>();
         }
 
-        private static com.garvilin.WeatherTyping.viewmodel.GameStateGame GameStateGame() => com.garvilin.WeatherTyping.viewmodel.GameStateGame.Instance;
+        private static void TypeTheWord()
+        {
+            var game = com.garvilin.WeatherTyping.viewmodel.GameStateGame.Instance;
+            On<PageGame>();
+            Assert.True(GameHost.WaitFor(() => !game.IsWaiting && game.Kanji != ""));
+            Do(game.Kanji);
+        }
 
         [Fact]
         public void SinglePlayShowsTheResultAndWritesHistoryAndReplay()
@@ -97,7 +111,6 @@ namespace Tests.Game
         [Fact]
         public void PreferencesAreKeptAcrossARestart()
         {
-            File.Delete(Write(ResourceManager.Instance.GetString("ConfigFileWT")));
             Game(() =>
             {
                 Do(":click Preferences", ":set 1 6", ":set 9 off", ":click OK");
@@ -118,7 +131,7 @@ namespace Tests.Game
         {
             Game(() =>
             {
-                Do(":click Play against the CPU", ":set 7 Basic English words", ":set 5 1", ":set 13 1500 kpm", ":click OK");
+                Do(":click Play against the CPU", ":set 3 QWERTY", ":set 4 106 keyboard", ":set 7 Basic English words", ":set 5 1", ":set 12 Constant", ":set 13 1500 kpm", ":click OK");
                 var cpu = On<PageResult>(20000).Scores.First();
                 Assert.Equal(("CPU 1500 kpm", 1, 1), (cpu.Name, cpu.Rank, cpu.Complete));
             });
@@ -189,18 +202,19 @@ namespace Tests.Game
         {
             string words = Path.Combine(Path.GetTempPath(), "onlyrain.txt");
             File.WriteAllText(words, "rain\nrain\n");
-            File.Delete(Write(ResourceManager.Instance.GetString("ConfigFileWT")));
             Game(() =>
             {
-                double zoom = WeatherTypingConfig.Instance.Zoom;
-                Do(":click Single play", ":file " + words, ":click +", ":set 3 QWERTY (English)", ":click IMENONCONVERT", ":key space", ":set 5 1", ":click OK");
+                var config = WeatherTypingConfig.Instance;
+                (double zoom, bool keys) = (config.Zoom, config.IsDisplayKeyArray);
+                Do(":click Single play", ":file " + words, ":click +", ":set 3 QWERTY (English)", ":set 4 106 keyboard", ":click IMENONCONVERT", ":key space", ":set 5 1", ":click OK");
                 On<PageGame>();
-                Do(":key ctrl+505", ":click Key layout", "rain");
+                Do(":key ctrl+505", ":click Key layout");
+                TypeTheWord();
                 Assert.Equal(("onlyrain", 1), (On<PageResult>().Result.WordName, On<PageResult>().Scores.Single().Complete));
-                Assert.Equal(zoom + 0.1, WeatherTypingConfig.Instance.Zoom, 3);
-                var im = WeatherTypingConfig.Instance.UserInputMethod;
+                Assert.Equal((Math.Round(zoom + 0.1, 3), !keys), (Math.Round(config.Zoom, 3), config.IsDisplayKeyArray));
+                var im = config.UserInputMethod;
                 Assert.Equal("QWERTY (English)", im.Name);
-                Assert.Equal(com.garvilin.WeatherTyping.plugin.input.WTKeyCode.SPACE, WeatherTypingConfig.Instance.UserKeyCustom[im].GetMappedKey(im.KeyFilter.GetNames()[0]));
+                Assert.Equal(com.garvilin.WeatherTyping.plugin.input.WTKeyCode.SPACE, config.UserKeyCustom[im].GetMappedKey(im.KeyFilter.GetNames()[0]));
                 Do(":click Back", ":click Single play", ":click -");
                 Assert.False(File.Exists(Write("word/onlyrain.txt")));
             });
