@@ -2456,9 +2456,12 @@ namespace com.garvilin.WeatherTyping.game
 
 			SendCommand("ShutUp false", "");
 
+			// The players leave their game and wait again, so that the next Start syncs anew.
 			foreach (Player player in _players)
 			{
 				player.ResetInputMethod();
+				ChangeState(player, null);
+				player.IsWaiting = false;
 			}
 		}
 
