@@ -131,7 +131,8 @@ namespace Tests.Game
         {
             Game(() =>
             {
-                Do(":click Play against the CPU", ":set 3 QWERTY", ":set 4 106 keyboard", ":set 7 Basic English words", ":set 5 1", ":set 12 Constant", ":set 13 1500 kpm", ":click OK");
+                var constant = com.garvilin.WeatherTyping.model.player.AutoPlayerFactory.AutoPlayers.OfType<com.garvilin.WeatherTyping.model.player.AutoPlayerConstant>().Single();
+                Do(":click Play against the CPU", ":set 3 QWERTY", ":set 4 106 keyboard", ":set 7 Basic English words", ":set 5 1", ":set 12 " + constant.Name, ":set 13 1500 kpm", ":click OK");
                 var cpu = On<PageResult>(20000).Scores.First();
                 Assert.Equal(("CPU 1500 kpm", 1, 1), (cpu.Name, cpu.Rank, cpu.Complete));
             });
