@@ -83,7 +83,17 @@ namespace Tests.Game
         {
             Do(":click Single play", ":set 3 QWERTY", ":set 4 106 keyboard", ":set 7 Basic English words", ":set 5 1", ":click OK");
             TypeTheWord();
-            return On<PageResult>();
+            return Written(On<PageResult>());
+        }
+
+        /// <summary>
+        /// Waits for the game's replay and history to be written after the result shows.
+        /// </summary>
+        private static PageResult Written(PageResult result)
+        {
+            Assert.True(GameHost.WaitFor(() => result.Result.Replay != null));
+            Do(":wait 200");
+            return result;
         }
 
         private static void TypeTheWord()
@@ -103,7 +113,7 @@ namespace Tests.Game
                 var result = PlayOne();
                 var score = result.Scores.Single();
                 Assert.Equal((1, 1, 100), (score.Rank, score.Complete, score.Accuracy));
-                Assert.True(GameHost.WaitFor(() => File.Exists(Write("replay/" + result.Result.Replay))));
+                Assert.True(File.Exists(Write("replay/" + result.Result.Replay)));
                 Assert.Equal(before + 1, WeatherTypingApplication.Instance.GetHistory().Results.Count);
             });
         }
@@ -126,16 +136,24 @@ namespace Tests.Game
             });
         }
 
+        /// <summary>
+        /// The CPU wins a word the player leaves untyped; the game is in the history at the next
+        /// start.
+        /// </summary>
         [Fact]
         public void TheCpuTypesTheWordItIsGiven()
         {
+            string check = null;
             Game(() =>
             {
                 var constant = com.garvilin.WeatherTyping.model.player.AutoPlayerFactory.AutoPlayers.OfType<com.garvilin.WeatherTyping.model.player.AutoPlayerConstant>().Single();
                 Do(":click Play against the CPU", ":set 3 QWERTY", ":set 4 106 keyboard", ":set 7 Basic English words", ":set 5 1", ":set 12 " + constant.Name, ":set 13 1500 kpm", ":click OK");
-                var cpu = On<PageResult>(20000).Scores.First();
+                var result = Written(On<PageResult>(20000));
+                var cpu = result.Scores.First();
                 Assert.Equal(("CPU 1500 kpm", 1, 1), (cpu.Name, cpu.Rank, cpu.Complete));
+                check = result.Result.Check;
             });
+            Game(() => Assert.Contains(WeatherTypingApplication.Instance.GetHistory().Results, x => x.Check == check));
         }
 
         /// <summary>
@@ -150,8 +168,7 @@ namespace Tests.Game
             Game(() =>
             {
                 var result = PlayOne();
-                played = result.Scores.Single();
-                Assert.True(GameHost.WaitFor(() => (replay = result.Result.Replay) != null));
+                (played, replay) = (result.Scores.Single(), result.Result.Replay);
             });
             Game(() =>
             {

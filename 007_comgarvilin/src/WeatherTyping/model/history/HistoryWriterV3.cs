@@ -84,11 +84,12 @@ namespace com.garvilin.WeatherTyping.model.history
 		}
 
 		/// <summary>
-		/// Joins with commas, a null entry as an empty one, as HistoryReaderV2 decodes.
+		/// Joins with commas, a null entry as "-", which HistoryReaderV2 decodes as null (a lone
+		/// empty entry would read back as no entry at all).
 		/// </summary>
 		private string Encode(System.Collections.Generic.List<int?> list)
 		{
-			return string.Join(",", (list ?? new System.Collections.Generic.List<int?>()).Select(x => x.HasValue ? x.Value.ToString(CultureInfo.InvariantCulture) : ""));
+			return string.Join(",", (list ?? new System.Collections.Generic.List<int?>()).Select(x => x.HasValue ? x.Value.ToString(CultureInfo.InvariantCulture) : "-"));
 		}
 	}
 }
