@@ -3602,8 +3602,8 @@ namespace com.garvilin.WeatherTyping.game
 				// V4 2回目以降
 				waiting = WeatherTypingConfig.Instance.AfterWordTime;
 			}
-			// The continuation runs on a thread-pool thread, not the UI thread. It reads _word and
-			// _players, which the frame loop may change in the meantime.
+			// The continuation runs on the UI thread between frames, so the frame loop does not
+			// change _word and _players, or send the CPU's first action, in the middle of it.
 			Task.Delay(waiting).ContinueWith(_ =>
 			{
 				// AfterWordTime時間が経過した後で実行する
@@ -3631,7 +3631,7 @@ namespace com.garvilin.WeatherTyping.game
 				WordHistory.Add(_word.Kanji);
 
 				ClearKey();
-			});
+			}, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 
 		public bool DetermineWordV4()
