@@ -633,7 +633,7 @@ namespace com.garvilin.WeatherTyping.game
 
 			int prevcomposite = _localplayer.PrePlayer.CompositeCorrect;
 			bool detectCancel, detectComplete;
-			_localplayer.PrePlayer.SetComposite(text, out detectCancel, out detectComplete);
+			_localplayer.PrePlayer.SetComposite(text, out detectComplete, out detectCancel);
 			if (detectCancel)
 			{
 				LogWriter.Instance.Out("Commit(false)", LogWriter.LogLevel.Important);
@@ -1179,6 +1179,7 @@ namespace com.garvilin.WeatherTyping.game
 			SendCommand("Started false", "");
 			WordHistory = new List<string>();
 			_history = new History();
+			await ReadHistory();
 			PlayerID = WeatherTypingConfig.Instance.PlayerID;
 
 			Initialized = true;
@@ -2338,7 +2339,7 @@ namespace com.garvilin.WeatherTyping.game
 				if (GetGameMode() != GameMode.Replay && !IsGallery)
 				{
 					_history.Calc(item, true);
-					_history.Insert(item, false);
+					_history.Insert(item, true);
 				}
 				else
 				{
@@ -2365,9 +2366,9 @@ namespace com.garvilin.WeatherTyping.game
 				File file = null;
 				Folder foldertmp = null;
 
-				// A name containing a backslash is opened from its own folder; otherwise it is
-				// looked up in the replay folder.
-				if (filename.Contains('\\'))
+				// A name containing a folder separator is opened from its own folder; otherwise it
+				// is looked up in the replay folder.
+				if (filename.Contains(Path.DirectorySeparatorChar))
 				{
 					foldertmp = new Folder(Path.GetDirectoryName(filename));
 				}
@@ -2455,9 +2456,12 @@ namespace com.garvilin.WeatherTyping.game
 
 			SendCommand("ShutUp false", "");
 
+			// The players leave their game and wait again, so that the next Start syncs anew.
 			foreach (Player player in _players)
 			{
 				player.ResetInputMethod();
+				ChangeState(player, null);
+				player.IsWaiting = false;
 			}
 		}
 
@@ -3598,8 +3602,8 @@ namespace com.garvilin.WeatherTyping.game
 				// V4 2回目以降
 				waiting = WeatherTypingConfig.Instance.AfterWordTime;
 			}
-			// The continuation runs on a thread-pool thread, not the UI thread. It reads _word and
-			// _players, which the frame loop may change in the meantime.
+			// The continuation runs on the UI thread between frames, so the frame loop does not
+			// change _word and _players, or send the CPU's first action, in the middle of it.
 			Task.Delay(waiting).ContinueWith(_ =>
 			{
 				// AfterWordTime時間が経過した後で実行する
@@ -3627,7 +3631,7 @@ namespace com.garvilin.WeatherTyping.game
 				WordHistory.Add(_word.Kanji);
 
 				ClearKey();
-			});
+			}, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 
 		public bool DetermineWordV4()
