@@ -36,7 +36,13 @@ namespace Headless
             DependencyService.RegisterSingleton<IAppVersion>(new AppVersion());
             DependencyService.RegisterSingleton<IWindowOperation>(new WindowOperation());
             DependencyService.RegisterSingleton<IPluginLoader>(new PluginLoader());
-            // The page's alerts wait here for an answer (:ok, :cancel), as a window's dialog would.
+            // The page's alerts wait here for an answer (:ok, :cancel), as a window's dialog would;
+            // a new start has none yet.
+            lock (_alerts)
+            {
+                _alerts.Clear();
+            }
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(typeof(GameHost), Page.AlertSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(typeof(GameHost), Page.AlertSignalName, (page, alert) =>
             {
                 lock (_alerts)

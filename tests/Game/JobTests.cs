@@ -65,8 +65,27 @@ namespace Tests.Game
             foreach (string line in lines)
             {
                 GameHost.Execute(line);
-                System.Threading.Thread.Sleep(300);
+                Settle();
+            }
+        }
+
+        /// <summary>
+        /// Waits until what the page shows stops changing (3 s at most): navigation, lists and
+        /// files are done on other threads after a click.
+        /// </summary>
+        private static void Settle()
+        {
+            string before = null;
+            for (int i = 0; i < 20; i++)
+            {
+                System.Threading.Thread.Sleep(150);
                 HeadlessForms.WaitIdle();
+                string now = GameHost.Describe();
+                if (now == before)
+                {
+                    return;
+                }
+                before = now;
             }
         }
 
@@ -79,28 +98,31 @@ namespace Tests.Game
         /// <summary>
         /// Plays one word of the English list, typing the word the page shows, to the result.
         /// </summary>
-        private static PageResult PlayOne()
+        private static PageResult PlayOne(int pause = 0)
         {
+            DateTime start = DateTime.Now;
             Do(":click Single play", ":set 3 QWERTY", ":set 4 106 keyboard", ":set 7 Basic English words", ":set 5 1", ":click OK");
-            TypeTheWord();
-            return Written(On<PageResult>());
+            TypeTheWord(pause);
+            return Written(On<PageResult>(), start);
         }
 
         /// <summary>
         /// Waits for the game's replay and history to be written after the result shows.
         /// </summary>
-        private static PageResult Written(PageResult result)
+        private static PageResult Written(PageResult result, DateTime start)
         {
-            Assert.True(GameHost.WaitFor(() => result.Result.Replay != null));
+            // The result page is one page for every game: it shows this game's once its date is.
+            Assert.True(GameHost.WaitFor(() => result.Result.Replay != null && result.Result.Date >= start.AddSeconds(-1)));
             Do(":wait 200");
             return result;
         }
 
-        private static void TypeTheWord()
+        private static void TypeTheWord(int pause = 0)
         {
             var game = com.garvilin.WeatherTyping.viewmodel.GameStateGame.Instance;
             On<PageGame>();
             Assert.True(GameHost.WaitFor(() => !game.IsWaiting && game.Kanji != ""));
+            System.Threading.Thread.Sleep(pause);
             Do(game.Kanji);
         }
 
@@ -147,8 +169,9 @@ namespace Tests.Game
             Game(() =>
             {
                 var constant = com.garvilin.WeatherTyping.model.player.AutoPlayerFactory.AutoPlayers.OfType<com.garvilin.WeatherTyping.model.player.AutoPlayerConstant>().Single();
+                DateTime start = DateTime.Now;
                 Do(":click Play against the CPU", ":set 3 QWERTY", ":set 4 106 keyboard", ":set 7 Basic English words", ":set 5 1", ":set 12 " + constant.Name, ":set 13 1500 kpm", ":click OK");
-                var result = Written(On<PageResult>(20000));
+                var result = Written(On<PageResult>(20000), start);
                 var cpu = result.Scores.First();
                 Assert.Equal(("CPU 1500 kpm", 1, 1), (cpu.Name, cpu.Rank, cpu.Complete));
                 check = result.Result.Check;
@@ -167,15 +190,16 @@ namespace Tests.Game
             string replay = null;
             Game(() =>
             {
-                var result = PlayOne();
+                // A word typed after 3 s, so that the replay runs long enough to be sped up.
+                var result = PlayOne(3000);
                 (played, replay) = (result.Scores.Single(), result.Result.Replay);
             });
             Game(() =>
             {
                 Do(":click OK");
                 On<PageGame>();
-                Do(":key pageup");
-                Assert.Equal(5, WeatherTypingApplication.Instance.FPSRate);
+                GameHost.Execute(":key pageup");
+                Assert.True(GameHost.WaitFor(() => WeatherTypingApplication.Instance.FPSRate == 5, 3000));
                 var score = On<PageResult>().Scores.Single();
                 Assert.Equal((played.Name, played.Complete, played.TotalPoint), (score.Name, score.Complete, score.TotalPoint));
             }, Write("replay/" + replay));
@@ -202,10 +226,11 @@ namespace Tests.Game
                 File.Copy(Write("history.wt"), saved + "/history.wt", true);
                 Do(":click Delete", ":ok");
                 var results = WeatherTypingApplication.Instance.GetHistory().Results;
-                Assert.Empty(results);
+                Assert.True(GameHost.WaitFor(() => results.Count == 0));
                 Do(":key ctrl+225");
-                Assert.Single(results);
+                Assert.True(GameHost.WaitFor(() => results.Count == 1));
                 Do(":click Delete", ":ok", ":file " + saved + "/history.wt", ":click Import");
+                Assert.True(GameHost.WaitFor(() => results.Count == 1 && results.Single().Comment == "well typed"));
                 Assert.Equal(("well typed", replay), (results.Single().Comment, results.Single().Replay));
                 Assert.True(File.Exists(Write("replay/" + replay)));
             });
