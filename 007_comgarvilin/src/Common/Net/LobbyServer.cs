@@ -251,7 +251,8 @@ namespace com.garvilin.Common.Net
                 Members[client].Platform = joinCommand.Platform;
                 Members[client].Link = user.Link;
                 Members[client].AppVersion = joinCommand.AppVersion;
-                Members[client].Address = joinCommand.Address;
+                // A member that sends no address (an Internet host) is reached at the one it joined from.
+                Members[client].Address = string.IsNullOrEmpty(joinCommand.Address) ? client.Address.Substring(0, client.Address.LastIndexOf(':')).Trim('[', ']') : joinCommand.Address;
                 Members[client].CanHost = joinCommand.CanHost;
                 Members[client].ID = joinCommand.ID;
                 Members[client].Server = joinCommand.Server;

@@ -34,9 +34,9 @@ namespace com.garvilin.Lobby.view
 			IsVisible = false;
 			_lines.ItemTemplate = new DataTemplate(() =>
 			{
-				var cell = new TextCell { TextColor = Color.White };
-				cell.SetBinding(TextCell.TextProperty, "Message");
-				return cell;
+				var label = new Label { TextColor = Color.White };
+				label.SetBinding(Label.TextProperty, "Message");
+				return new ViewCell { View = label };
 			});
 			_say.Completed += (s, e) => Say();
 			RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });

@@ -226,9 +226,12 @@ namespace com.garvilin.Lobby.view
 			}
 		}
 
-		public virtual void Save()
+		/// <summary>
+		/// Keeps the inputs in the config; a new player's only when committed (the connection).
+		/// </summary>
+		public virtual void Save(bool commit = false)
 		{
-			if (IsCreateUser)
+			if (IsCreateUser && !commit)
 			{
 				return;
 			}
@@ -277,7 +280,7 @@ namespace com.garvilin.Lobby.view
 			try
 			{
 				// Saved first, so GameInfo.Update reads the current name and colour.
-				Save();
+				Save(true);
 				await GameInfo.Instance.Update(LobbyConfig.Instance);
 
 				LobbyCS.Init((connection == LobbyCS.ConnectionType.Host) ? CreateLobbyServer() : null, CreateLobbyClient(), Utility.Instance.UPnPInstance);

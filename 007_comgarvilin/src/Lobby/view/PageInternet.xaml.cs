@@ -54,9 +54,9 @@ namespace com.garvilin.Lobby.view
 		{
 			return new LobbyClientProxy();
 		}
-		public override void Save()
+		public override void Save(bool commit = false)
 		{
-			base.Save();
+			base.Save(commit);
 			if (Selected != null && !Selected.Host)
 			{
 				LobbyConfig.Instance.GameKey = AppName;

@@ -2563,7 +2563,7 @@ namespace com.garvilin.WeatherTyping.game
 					}
 					if (disconnectIfHost)
 					{
-						if (player.IsHost && !(player is PlayerLocal) && LobbyCS.Instance.Connection == ConnectionID.Host)
+						if (player.IsHost && !(player is PlayerLocal) && LobbyCS.Instance?.Connection == ConnectionID.Host)
 						{
 							OnError(ResourceManager.Instance.GetString("ErrorDisconnect"));
 							await BackPrevAsync();
