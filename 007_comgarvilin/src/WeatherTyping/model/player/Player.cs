@@ -466,7 +466,8 @@ namespace com.garvilin.WeatherTyping.model.player
             _wordMiss = 0;
             _wordTime = 0;
             _completed = false;
-            ClearActions();
+            // Queued actions stay: every peer plays the same actions from the first one sent,
+            // whichever peer reached the game's start first.
             CancelWord();
         }
 
