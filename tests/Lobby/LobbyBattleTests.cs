@@ -1,21 +1,26 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
+using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
+using com.garvilin.Common.Net;
+using com.garvilin.Common.Primitive;
 using com.garvilin.Common.Resource;
 using Xunit;
 
 namespace Tests.Lobby
 {
-    public class LanBattleTests
+    public class LobbyBattleTests
     {
-        static LanBattleTests()
+        static LobbyBattleTests()
         {
             TestSetup.Init();
             com.garvilin.CommonLobby.CommonLobby.Init();
+            Headless.HeadlessForms.Init();
         }
 
         private static string R(string key) => ResourceManager.Instance.GetString(key);
@@ -144,6 +149,46 @@ namespace Tests.Lobby
                 Assert.Contains("\nAlice\n", result);
                 Assert.Contains("\nBob\n", result);
                 Assert.Contains("100%", result);
+            }
+        }
+
+        private static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 250 && !condition(); i++) await Task.Delay(20);
+        }
+
+        /// <summary>
+        /// An Internet host sends no address of its own (a LAN host sends its machine name); the
+        /// lobby gives the guest that connects the address the host joined from.
+        /// </summary>
+        [Fact]
+        public async Task AGuestConnectsToTheAddressAnInternetHostJoinedFrom()
+        {
+            var server = new LobbyServer(new List<LobbyApp> { new LobbyApp("WeatherTyping", true, "Weather Typing", new Dictionary<string, string>()) });
+            server.Start();
+            try
+            {
+                var host = new LobbyClientProxy();
+                var guest = new LobbyClientProxy();
+                var connects = new List<LobbyCommandConnect>();
+                guest.AddCallback("connect", c => connects.Add((LobbyCommandConnect)c));
+                foreach (var (client, name) in new[] { (host, "Alice"), (guest, "Bob") })
+                {
+                    await client.Init(new HTTP(), "127.0.0.1", LobbyServer.LobbyPort);
+                    client.Join(false, "WeatherTyping", "Weather Typing", "410", false, name, "", new Color(1, 2, 3), "", "", "Windows", "", true, name + "-id", "");
+                    await Until(() => client.IsLogin());
+                }
+                host.Host(false);
+                await Until(() => guest.GetMember("Alice")?.Host == true);
+                guest.Connect("Alice", false);
+                await Until(() => connects.Count > 0);
+                Assert.True(IPAddress.IsLoopback(IPAddress.Parse(Assert.Single(connects).AddressTo)));
+                host.Bye();
+                guest.Bye();
+            }
+            finally
+            {
+                server.Shutdown();
             }
         }
     }
