@@ -235,8 +235,8 @@ namespace Headless
                     switch (e)
                     {
                         case Button b: lines.Add("[" + b.Text + "]"); break;
-                        case Label l when l.FormattedText != null && l.FormattedText.Spans.Count > 0: lines.Add(string.Concat(l.FormattedText.Spans.Select(x => x.Text))); break;
                         case Label l when !string.IsNullOrEmpty(l.Text): lines.Add(l.Text); break;
+                        case Label l when l.FormattedText != null && l.FormattedText.Spans.Count > 0: lines.Add(string.Concat(l.FormattedText.Spans.Select(x => x.Text))); break;
                         case Entry en: lines.Add("#" + ++inputs + " <" + en.Text + ">"); break;
                         case Editor ed: lines.Add("#" + ++inputs + " <" + ed.Text + ">"); break;
                         case Switch s: lines.Add("#" + ++inputs + " (" + (s.IsToggled ? "on" : "off") + ")"); break;
