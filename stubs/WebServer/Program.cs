@@ -12,6 +12,8 @@ namespace WebServer
         public static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
+            // The lobby's rooms update their lists through the Xamarin.Forms main thread.
+            Headless.HeadlessForms.Init();
             com.garvilin.Common.Common.Init();
             com.garvilin.CommonWT.CommonWT.Init();
             com.garvilin.CommonLobby.CommonLobby.Init();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -44,7 +45,9 @@ namespace Tests.Lobby
                 string tests = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
                 string bin = Path.Combine(tests, "..", "..", "..", "..", "stubs", "HeadlessStart", "bin", Path.GetFileName(Path.GetDirectoryName(tests)), Path.GetFileName(tests));
                 Assert.True(File.Exists(Path.Combine(bin, "HeadlessStart.dll")), "build the solution first: " + bin);
-                foreach (string file in Directory.GetFiles(bin, "*", SearchOption.AllDirectories))
+                // The program only: a former start's data there (its settings hold the player's
+                // ID) would give both starts one player.
+                foreach (string file in Directory.GetFiles(bin).Where(x => !Regex.IsMatch(Path.GetFileName(x), @"\.(config|xml|log|wt)$|^Version$")))
                 {
                     string to = Path.Combine(_folder, Path.GetRelativePath(bin, file));
                     Directory.CreateDirectory(Path.GetDirectoryName(to));

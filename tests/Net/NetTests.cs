@@ -14,9 +14,26 @@ namespace Tests.Net
     /// <summary>
     /// The lobby and P2P over loopback, on the fixed ports of the code (56730, 56731).
     /// </summary>
-    public class NetTests
+    public class NetTests : IClassFixture<NetTests.Lobby>
     {
-        static readonly LobbyServer Server;
+        static LobbyServer Server;
+
+        /// <summary>
+        /// The lobby server of these tests, on the lobby port while they run.
+        /// </summary>
+        public class Lobby : IDisposable
+        {
+            public Lobby()
+            {
+                Server = new LobbyServer(new List<LobbyApp> { new LobbyApp("WeatherTyping", true, "Weather Typing", new Dictionary<string, string>()) });
+                Server.Start();
+            }
+
+            public void Dispose()
+            {
+                Server.Shutdown();
+            }
+        }
 
         static NetTests()
         {
@@ -27,8 +44,6 @@ namespace Tests.Net
             P2PMessageBuilder.AddFactory(P2PMessageAddPlayer.MessageType, new P2PMessageAddPlayerFactory());
             P2PMessageBuilder.AddFactory(P2PMessageRemovePlayer.MessageType, new P2PMessageRemovePlayerFactory());
             P2PMessageBuilder.AddFactory(P2PMessageError.MessageType, new P2PMessageErrorFactory());
-            Server = new LobbyServer(new List<LobbyApp> { new LobbyApp("WeatherTyping", true, "Weather Typing", new Dictionary<string, string>()) });
-            Server.Start();
         }
 
         class Version410 : ApplicationVersion
