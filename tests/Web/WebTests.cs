@@ -108,6 +108,25 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void AnInternetHostReachesTheLobbyAtTheLocationTheServerGives()
+        {
+            var lobby = new LobbyServer(new List<LobbyApp> { new LobbyApp("WeatherTyping", true, "Weather Typing", new Dictionary<string, string>()) });
+            lobby.Start();
+            Server.LobbyLocation = "localhost:" + LobbyServer.LobbyPort;
+            try
+            {
+                Run(":click " + ResourceManager.Instance.GetString("TitleLobbyName"));
+                Assert.True(GameHost.WaitFor(() => GameHost.Describe().Contains("[" + ResourceManager.Instance.GetString("ConnectMethodInternet") + "]")));
+                Run(":click " + ResourceManager.Instance.GetString("ConnectMethodInternet"), ":set 1 Alice", ":set 2 " + ResourceManager.Instance.GetString("ConnectServerClientNo"));
+                Assert.True(GameHost.WaitFor(() => GameHost.CurrentPage is PageEditRule && GameHost.Describe().Contains(ResourceManager.Instance.GetString("BattleHelp2a"))), GameHost.Describe());
+            }
+            finally
+            {
+                lobby.Shutdown();
+            }
+        }
+
+        [Fact]
         public async Task AScoreWhoseListIsNotByAKnownAuthorCannotBeUploaded()
         {
             History history = WeatherTypingApplication.Instance.GetHistory();
