@@ -264,9 +264,8 @@ namespace com.garvilin.Common.IO {
 			var number = new List<int>();
 			var matches = _re.Matches(name);
 			foreach (var f in matches) {
-				// int.Parse throws OverflowException when a digit run is longer than an int can
-				// hold.
-				number.Add(int.Parse(f.ToString()));
+				// A digit run longer than an int can hold counts as the largest int.
+				number.Add(int.TryParse(f.ToString(), out int n) ? n : int.MaxValue);
 			}
 			return number;
 		}

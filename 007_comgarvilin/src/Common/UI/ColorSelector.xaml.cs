@@ -53,8 +53,9 @@ namespace com.garvilin.Common.UI
 		public event EventHandler ColorChanged;
 		public ColorSelector()
 		{
-			InitializeComponent();
+			// Names first: the picker takes them when its list is bound.
 			InitColor();
+			InitializeComponent();
 			// Binds the inner picker's SelectedColor two-way to this control's SelectedColor, so a
 			// native pick reaches callers bound to the selector.
 			_picker.BindingContext = this;
