@@ -12,15 +12,14 @@ namespace com.garvilin.Common.Log
         /// </summary>
         public enum LogLevel
         {
-            Finest = 0,
             Trace = 1,
             Verbose = 2,
-            Debug = 3, DEBUG = 3, DebugAPI = 3, levelMore = 3,
-            Info = 4, INFO = 4, info = 4, Normal = 4, NORMAL = 4, levelNormal = 4, typeInfo = 4, Event = 4, Network = 4,
-            Notice = 5, Important = 5, System = 5,
+            Debug = 3, DEBUG = 3,
+            Info = 4, INFO = 4, info = 4, NORMAL = 4, typeInfo = 4,
+            Important = 5, System = 5,
             Warning = 6, WARNING = 6, WARN = 6, warning = 6, LOG_WARN = 6,
-            Error = 7, ERROR = 7, error = 7, ERR = 7, levelError = 7, typeError = 7, LOG_ERROR = 7, FAULT = 7,
-            Fatal = 8, Critical = 8,
+            Error = 7, ERROR = 7, error = 7, ERR = 7, typeError = 7, LOG_ERROR = 7, FAULT = 7,
+            Fatal = 8,
         }
 
         public static LogWriter Instance { get; set; }
