@@ -10,15 +10,5 @@ namespace com.garvilin.Common.Primitive
             X = x;
             Y = y;
         }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Point p && p.X == X && p.Y == Y;
-        }
-
-        public override int GetHashCode()
-        {
-            return X.GetHashCode() ^ (Y.GetHashCode() * 31);
-        }
     }
 }
