@@ -1,3 +1,4 @@
+using com.garvilin.WeatherTyping.plugin.input;
 namespace com.garvilin.WeatherTyping.input
 {
     public class InputAutomatonBuilder50 : InputAutomatonBuilderKana
@@ -11,7 +12,7 @@ namespace com.garvilin.WeatherTyping.input
         /// Builds the whole table in one pass. The base call must run first so this class's entries
         /// are added on top of whatever the base sets up.
         /// </summary>
-        public override void init(InputMethodCustom inputMethodCustom)
+        public override void init(IInputFilter inputMethodCustom)
         {
             base.init(inputMethodCustom);
             // One buffer is reused for every entry. Each InsertMap call is written as if keys

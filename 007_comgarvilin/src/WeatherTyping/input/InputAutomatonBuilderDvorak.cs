@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using com.garvilin.Common.Util;
+using com.garvilin.WeatherTyping.plugin.input;
 
 
 namespace com.garvilin.WeatherTyping.input
@@ -19,7 +20,7 @@ namespace com.garvilin.WeatherTyping.input
         /// language. The symbol entries that follow depend on the keyboard language. Any entry this
         /// method adds comes after whatever base.init registers.
         /// </summary>
-        public override void init(InputMethodCustom inputMethodCustom)
+        public override void init(IInputFilter inputMethodCustom)
         {
             // The base initialization runs first, so every entry below is added to whatever the
             // romaji builder has already set up for this inputMethodCustom.
@@ -1458,11 +1459,10 @@ namespace com.garvilin.WeatherTyping.input
             VectorPushBack(stroke, 410);
             InsertMap(" ", stroke, " ", InputCustom.USE_NO_CUSTOM);//$NON-NLS-1$ //$NON-NLS-2$
 
-            // An explicit cast is used here, so inputMethodCustom must be an
-            // InputMethodCustomDvorak. Any other type throws InvalidCastException at this point,
-            // after the shared entries are already inserted. Only the Japanese language takes this
-            // branch; every other kind uses the else branch.
-            if (((InputMethodCustomDvorak)inputMethodCustom).Language.Kind == InputMethodLanguage.Japanese)//$NON-NLS-1$
+            // The keys of the symbols are taken from the input method's key maps (the input
+            // filter puts each connection under the keys that type its letter), so the Japanese
+            // table, whose full-width symbols add to the ASCII ones, serves every layout.
+            if (true)//$NON-NLS-1$
             {
                 // 使用されているコードのみ
 

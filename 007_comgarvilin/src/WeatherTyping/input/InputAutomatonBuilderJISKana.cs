@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
 using com.garvilin.WeatherTyping.game;
+using com.garvilin.WeatherTyping.plugin.input;
 
 namespace com.garvilin.WeatherTyping.input
 {
@@ -21,7 +22,7 @@ namespace com.garvilin.WeatherTyping.input
         /// kana reached through codes with the 1024 bit, then symbols, digits and letters. The
         /// shifted-kana entries are added last, and only when the version allows them.
         /// </summary>
-        public override void init(InputMethodCustom inputMethodCustom)
+        public override void init(IInputFilter inputMethodCustom)
         {
             // The base table is filled first, so every entry below is added on top of it.
             base.init(inputMethodCustom);
@@ -1047,7 +1048,7 @@ namespace com.garvilin.WeatherTyping.input
 
             // Shifted kana are optional. They are added only when the running version allows them,
             // so builds without the flag never get these sequences.
-            if (WeatherTypingApplication.Instance.GetVersion().EnableInputShiftKana() == true)
+            if (VersionWeatherTyping.InstanceApp.EnableInputShiftKana() == true)
             {
                 // Shift入力対応
                 VectorPushBack(stroke, 1243);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using com.garvilin.WeatherTyping.plugin.input;
 
 namespace com.garvilin.WeatherTyping.input
 {
@@ -23,7 +24,7 @@ namespace com.garvilin.WeatherTyping.input
         public const int RSShift = 16384;		// 右親指シフトキー
 
         // キー入力配列を初期化する
-        public override void init(InputMethodCustom inputMethodCustom)
+        public override void init(IInputFilter inputMethodCustom)
         {
             // Must stay first, so the base setup exists before this layout adds its own entries.
             base.init(inputMethodCustom);
