@@ -155,6 +155,10 @@ namespace Tests.Game
                 string page = GameHost.Describe();
                 Assert.Contains("#1 {6}", page);
                 Assert.Contains("#9 (off)", page);
+                Do(":set 2 Japanese", ":click OK");
+                On<PageTitle>();
+                Assert.Contains("[シングルプレイ]", GameHost.Describe());
+                Do(":click " + ResourceManager.Instance.GetString("TitlePreferenceName"), ":set 2 English", ":click OK");
             });
         }
 

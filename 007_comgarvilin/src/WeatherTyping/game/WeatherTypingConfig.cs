@@ -203,6 +203,11 @@ namespace com.garvilin.WeatherTyping.game
 
                 if (cultureChange)
                 {
+                    // The pages built in the old language are dropped; the next Instance call
+                    // builds them in the new one.
+                    view.PageTitle.Reconstruct();
+                    view.PagePreference.Reconstruct();
+                    view.PageEditRule.Reconstruct();
                     Common.Properties.Resources.Culture = _language;
                     CommonWT.Properties.Resources.Culture = _language;
                     Lobby.Properties.Resources.Culture = _language;

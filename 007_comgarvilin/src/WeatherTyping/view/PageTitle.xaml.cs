@@ -30,6 +30,14 @@ namespace com.garvilin.WeatherTyping.view
         }
 
         /// <summary>
+        /// Drops the page, so that the next Instance call builds it in the current language.
+        /// </summary>
+        public static void Reconstruct()
+        {
+            _instance = null;
+        }
+
+        /// <summary>
         /// The version of the program, when the platform tells it.
         /// </summary>
         public string Version
