@@ -206,9 +206,10 @@ namespace Tests.Game
         }
 
         /// <summary>
-        /// From an empty history, a score played is listed at the next start; its comment is kept;
-        /// its replay is exported; deleted, it comes back with an undo and with an import of the
-        /// score file.
+        /// From an empty history, a score played is listed at the next start; its comment is kept,
+        /// and so is an undone edit of it; its replay is exported; deleted, it comes back with an
+        /// undo and with an import of the score file; imported again, nothing is added, and an
+        /// undo takes nothing away.
         /// </summary>
         [Fact]
         public void TheLocalRankingListsEditsExportsAndImportsScores()
@@ -220,7 +221,7 @@ namespace Tests.Game
             Game(() => replay = PlayOne().Result.Replay);
             Game(() =>
             {
-                Do(":click Records", ":set 1 well typed", ":file " + saved + "/replay/" + replay, ":click Export replay");
+                Do(":click Records", ":set 1 well typed", ":set 1 changed", ":key ctrl+225", ":file " + saved + "/replay/" + replay, ":click Export replay");
                 Assert.Contains("#1 <well typed>", GameHost.Describe());
                 Assert.True(File.Exists(saved + "/replay/" + replay));
                 File.Copy(Write("history.wt"), saved + "/history.wt", true);
@@ -233,6 +234,8 @@ namespace Tests.Game
                 Assert.True(GameHost.WaitFor(() => results.Count == 1 && results.Single().Comment == "well typed"));
                 Assert.Equal(("well typed", replay), (results.Single().Comment, results.Single().Replay));
                 Assert.True(File.Exists(Write("replay/" + replay)));
+                Do(":click Back", ":click Records", ":file " + saved + "/history.wt", ":click Import", ":key ctrl+225");
+                Assert.True(results.Count == 1 && File.Exists(Write("replay/" + replay)));
             });
         }
 

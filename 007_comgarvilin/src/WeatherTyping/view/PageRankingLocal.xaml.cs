@@ -299,7 +299,7 @@ namespace com.garvilin.WeatherTyping.view
                 IHistoryReader reader = await new HistoryReaderFactory().CreateHistoryReader(file);
                 History history = new History();
                 await reader.Read(history, file);
-                // Pushes one undo entry for the whole import.
+                // Pushes one undo entry for the scores the import adds, none when it adds none.
                 await AddScore(history.Results, true, source);
                 if (files.Count() > 0)
                     _directory = Path.GetDirectoryName(files[0].fileName);
@@ -401,7 +401,7 @@ namespace com.garvilin.WeatherTyping.view
         }
 
         /// <summary>
-        /// With pushundo false and edit false, this method does nothing.
+        /// The history is written on every call, undo and redo included.
         /// </summary>
         private async void ChangeComment(HistoryItem item, string oldComment, string newComment, bool pushundo, bool edit = false)
         {
@@ -410,8 +410,8 @@ namespace com.garvilin.WeatherTyping.view
             if (pushundo)
             {
                 _undoInfo.Push(new EditInfo { Kind = EditKind.EditChangeComment, Items = new List<HistoryItem> { item }, OldComment = oldComment, NewComment = newComment });
-                await WeatherTypingApplication.Instance.WriteHistory();
             }
+            await WeatherTypingApplication.Instance.WriteHistory();
         }
         private async Task AddScore(IEnumerable<HistoryItem> items, bool pushundo, Folder sourceFolder = null)
         {
@@ -419,15 +419,17 @@ namespace com.garvilin.WeatherTyping.view
             // The source is copied first because it can be the list held by an undo entry or the
             // history being changed in the loop.
             List<HistoryItem> snapshot = new List<HistoryItem>();
+            List<HistoryItem> added = new List<HistoryItem>();
             foreach (var file in items)
                 snapshot.Add(file);
             foreach (var item in snapshot)
             {
                 // Scores that InsertCheck rejects, such as ones already present, are skipped. The
-                // undo entry still lists the whole snapshot.
+                // undo entry lists only the scores added.
                 if (WeatherTypingApplication.Instance.GetHistory().InsertCheck(item, true))
                 {
                     WeatherTypingApplication.Instance.GetHistory().Insert(item, true);
+                    added.Add(item);
                     // An undo or redo re-add renames the deleted replay back. A new import copies
                     // the replay from the source folder.
                     if (!pushundo)
@@ -445,8 +447,8 @@ namespace com.garvilin.WeatherTyping.view
             UpdateFilter(false);
             UpdateRank();
             await WeatherTypingApplication.Instance.GetHistory().UpdateCache();
-            if (pushundo)
-                _undoInfo.Push(new EditInfo { Kind = EditKind.EditScoreAdd, Items = new List<HistoryItem>(snapshot) });
+            if (pushundo && added.Count > 0)
+                _undoInfo.Push(new EditInfo { Kind = EditKind.EditScoreAdd, Items = added });
             await WeatherTypingApplication.Instance.WriteHistory();
         }
         private async Task DeleteScore(IEnumerable<HistoryItem> items, bool pushundo)
