@@ -124,25 +124,31 @@ namespace com.garvilin.WeatherTyping.view
 
             // 認証パネルのコールバックを追加
             Login login = ParentPage.LoginPopup;
-            // When the login popup closes without being cancelled, the ranking is loaded. On any
-            // failure the popup is reopened so the player can retry.
-            login.CloseCallback += async (cancel) =>
-            {
-                if (!cancel)
-                {
-                    if (!await UpdateRanking())
-                    {
-                        // リトライ
-                        ParentPage.LoginPopup.IsOpen = true;
-                    }
-                }
-            };
+            // Init runs on each visit to this one page: the handler is added once.
+            login.CloseCallback -= OnLoginClose;
+            login.CloseCallback += OnLoginClose;
 
             _root.IsVisible = false;
 
             await Task.Delay(100);
 
             _root.IsVisible = true;
+        }
+
+        /// <summary>
+        /// When the login popup closes without being cancelled, the ranking is loaded. On any
+        /// failure the popup is reopened so the player can retry.
+        /// </summary>
+        private async void OnLoginClose(bool cancel)
+        {
+            if (!cancel)
+            {
+                if (!await UpdateRanking())
+                {
+                    // リトライ
+                    ParentPage.LoginPopup.IsOpen = true;
+                }
+            }
         }
 
         /// <summary>終了処理を行います</summary>
