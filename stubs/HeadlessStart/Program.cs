@@ -1,7 +1,8 @@
 // Stand-in for the game's Windows exe (007/src/WeatherTypingM/WPF), which can't run on this
 // machine: it starts the game headless and reads lines from standard input, a line of text typed
 // key by key or a command (see Headless.GameHost.Execute), and after each prints what the current
-// page shows. The end of the input, or :quit, closes the game as the window's closing does.
+// page shows. The end of the input, :quit, or the game's End (a quit the platform raises) closes
+// the game as the window's closing does.
 using System;
 using System.Threading;
 using Headless;
@@ -12,11 +13,13 @@ namespace HeadlessStart
     {
         public static void Main(string[] args)
         {
+            bool quit = false;
+            HeadlessForms.Quit += (sender, e) => quit = true;
             GameHost.Start(args);
             GameHost.WaitFor(() => !(GameHost.CurrentPage is com.garvilin.WeatherTyping.view.PageEmpty));
             Show();
             string line;
-            while ((line = Console.ReadLine()) != null && line != ":quit")
+            while (!quit && (line = Console.ReadLine()) != null && line != ":quit")
             {
                 GameHost.Execute(line);
                 Show();
