@@ -398,7 +398,7 @@ namespace com.garvilin.WeatherTyping
         /// 独自情報をバイナリ化して渡されたバイナリデータに書き込みまス。
         /// </summary>
         /// <param name="binary">書き込み先のバイナリデータ</param>
-        public override void CustomToBinary(byte[] binary)
+        public override void CustomToBinary([System.Runtime.InteropServices.Out] byte[] binary)
         {
             // The buffer must hold at least 19 bytes, or indexing throws. The byte order here is
             // the stored format, and CustomFromBinary must read the fields in the same order. New

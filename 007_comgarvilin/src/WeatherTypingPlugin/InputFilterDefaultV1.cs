@@ -61,11 +61,13 @@ namespace com.garvilin.WeatherTyping.plugin.input
         }
 
         /// <summary>
-        /// Every keyboard: the key maps hold the keys, a keyboard only where they are.
+        /// Every keyboard: the key maps hold the keys, a keyboard only where they are. In the plugin
+        /// domain those are the host's, which its loader keeps there as the domain's data named
+        /// after InputKeyboardFactory.
         /// </summary>
         public IList<InputKeyboard> SupportedKeyboard
         {
-            get { return InputKeyboardFactory.InputKeyboards.Cast<InputKeyboard>().ToList(); }
+            get { return ((AppDomain.CurrentDomain.GetData(typeof(InputKeyboardFactory).FullName) as IEnumerable<InputKeyboard>) ?? InputKeyboardFactory.InputKeyboards).ToList(); }
         }
 
         public void InitKeyMap()

@@ -7,9 +7,12 @@ namespace com.garvilin.Common.Resource
     /// The strings of every registered library, looked up by key in the current language.
     /// Loaders added under a module name answer the module form of GetString first.
     /// </summary>
-    public class ResourceManager
+    public class ResourceManager : System.MarshalByRefObject
     {
-        public static ResourceManager Instance { get; } = new ResourceManager();
+        /// <summary>
+        /// In the plugin domain, the host's (PluginUtil.Initialize).
+        /// </summary>
+        public static ResourceManager Instance { get; internal set; } = new ResourceManager();
 
         private readonly List<(string module, ResourceLoader loader)> _loaders = new List<(string, ResourceLoader)>();
         private CultureInfo _culture;

@@ -5,9 +5,10 @@ namespace com.garvilin.WeatherTyping.input
 {
     /// <summary>
     /// Base option set for an input method; the virtual members are no-ops so methods without
-    /// options need not override them.
+    /// options need not override them. It stays in the plugin domain, where the option masks are
+    /// set, and the host holds a reference to it.
     /// </summary>
-    public class InputCustom : IInputCustom
+    public class InputCustom : System.MarshalByRefObject, IInputCustom
     {
         /// <summary>
         /// Every option bit array is this many bits long; USE_NO_CUSTOM is all false, so OR-ing it
@@ -35,7 +36,7 @@ namespace com.garvilin.WeatherTyping.input
             return 0;
         }
 
-        public virtual void CustomToBinary(byte[] binary)
+        public virtual void CustomToBinary([System.Runtime.InteropServices.Out] byte[] binary)
         {
         }
 

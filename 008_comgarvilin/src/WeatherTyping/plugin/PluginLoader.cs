@@ -3,11 +3,14 @@ using com.garvilin.Common.Log;
 using com.garvilin.Common.Plugin;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Security;
+using com.garvilin.WeatherTyping.model.input;
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Lifetime;
 using System.Security;
 using System.Security.Permissions;
 using System.Security.Policy;
@@ -64,14 +67,21 @@ namespace com.garvilin.WeatherTyping.plugin
                 ApplicationBase = path.PathName
             };
             var assmly = typeof(PluginUtil).Assembly;
-            StrongName shex = assmly.Evidence.GetHostEvidence<StrongName>();
+            AssemblyName name = assmly.GetName();
+            StrongName shex = new StrongName(new StrongNamePublicKeyBlob(name.GetPublicKey()), name.Name, name.Version);
 
             _domain = AppDomain.CreateDomain(domainName, null, setup, ps, shex);
+            // What the sandbox holds of the host's (its strings and keyboards) doesn't expire.
+            LifetimeServices.LeaseTime = TimeSpan.Zero;
+            // Created from Common's file, PluginUtil brings the program's assemblies into the sandbox.
+            Util = Activator.CreateInstanceFrom(_domain, assmly.Location, typeof(PluginUtil).FullName).Unwrap() as PluginUtil;
             _domain.Load(typeof(IPluginInfo).Assembly.FullName);
 
             //↓Initializeが終わらないうちにPluginInfoが取りに来るとおかしくなることがあるので処理全体をここに持ってきとく
-            Util = _domain.CreateInstanceAndUnwrap(assmly.FullName, typeof(PluginUtil).FullName) as PluginUtil;
-            Util.Initialize();
+            Util.Initialize(ResourceManager.Instance);
+            NotifyCollectionChangedEventHandler keyboards = (s, e) => _domain.SetData(typeof(InputKeyboardFactory).FullName, InputKeyboardFactory.InputKeyboards.ToList<InputKeyboard>());
+            keyboards(null, null);
+            InputKeyboardFactory.InputKeyboards.CollectionChanged += keyboards;
         }
         #endregion
         #region CheckSignature

@@ -3,13 +3,16 @@ using com.garvilin.Common.Plugin;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Security;
 using com.garvilin.Common.Log;
+using com.garvilin.WeatherTyping.model.input;
 using com.garvilin.WeatherTyping.plugin;
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Text;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Remoting.Lifetime;
 using System.Security;
 using System.Security.Policy;
 using System.Security.Permissions;
@@ -43,16 +46,23 @@ namespace com.garvilin.WeatherTyping.WPF.DI
             };
 
             Assembly assembly = typeof(PluginUtil).Assembly;
-            StrongName strongName = assembly.Evidence.GetHostEvidence<StrongName>();
+            AssemblyName name = assembly.GetName();
+            StrongName strongName = new StrongName(new StrongNamePublicKeyBlob(name.GetPublicKey()), name.Name, name.Version);
             _domain = AppDomain.CreateDomain(
                             domainName,
                             null,
                             domaininfo,
                             permSet,
                             strongName);
+            // What the sandbox holds of the host's (its strings and keyboards) doesn't expire.
+            LifetimeServices.LeaseTime = TimeSpan.Zero;
+            // Created from Common's file, PluginUtil brings the program's assemblies into the sandbox.
+            Util = Activator.CreateInstanceFrom(_domain, assembly.Location, typeof(PluginUtil).FullName).Unwrap() as PluginUtil;
             _domain.Load(typeof(IPluginInfo).Assembly.FullName);
-            Util = _domain.CreateInstanceAndUnwrap(assembly.FullName, typeof(PluginUtil).FullName) as PluginUtil;
-            Util.Initialize();
+            Util.Initialize(ResourceManager.Instance);
+            NotifyCollectionChangedEventHandler keyboards = (s, e) => _domain.SetData(typeof(InputKeyboardFactory).FullName, InputKeyboardFactory.InputKeyboards.ToList<InputKeyboard>());
+            keyboards(null, null);
+            InputKeyboardFactory.InputKeyboards.CollectionChanged += keyboards;
         }
 
         public async Task<String> CheckSignature(string moduleName)

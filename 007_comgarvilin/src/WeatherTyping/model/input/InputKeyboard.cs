@@ -1,9 +1,10 @@
 namespace com.garvilin.WeatherTyping.model.input
 {
     /// <summary>
-    /// A keyboard as named by an input filter or a player: author, name and version.
+    /// A keyboard as named by an input filter or a player: author, name and version. The plugin
+    /// domain holds references to the host's (InputFilterDefaultV1.SupportedKeyboard).
     /// </summary>
-    public class InputKeyboard
+    public class InputKeyboard : System.MarshalByRefObject
     {
         public string ID
         {

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Runtime.InteropServices;
 
 namespace com.garvilin.WeatherTyping.plugin.input
 {
@@ -13,7 +14,11 @@ namespace com.garvilin.WeatherTyping.plugin.input
         /// </summary>
         void SetCustom(BitArray custom);
         int GetCustomBinarySize();
-        void CustomToBinary(byte[] binary);
+        /// <summary>
+        /// Writes GetCustomBinarySize bytes into binary, which comes back from the plugin domain
+        /// ([Out], as on each implementation).
+        /// </summary>
+        void CustomToBinary([Out] byte[] binary);
         void CustomFromBinary(byte[] binary);
     }
 }

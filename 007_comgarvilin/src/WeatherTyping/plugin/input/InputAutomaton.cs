@@ -5,14 +5,17 @@ namespace com.garvilin.WeatherTyping.plugin.input
 {
     /// <summary>
     /// One state of the automaton that accepts the key sequences of a text: each key code leads
-    /// along a connection to the next state, and a state with no connection accepts.
+    /// along a connection to the next state, and a state with no connection accepts. It leaves the
+    /// plugin domain by value.
     /// </summary>
+    [System.Serializable]
     public class InputAutomaton
     {
         /// <summary>
         /// A connection: the state it leads to, the option bits of the spelling it belongs to and
         /// the text it adds.
         /// </summary>
+        [System.Serializable]
         public class Connect
         {
             public InputAutomaton Automaton { get; set; }

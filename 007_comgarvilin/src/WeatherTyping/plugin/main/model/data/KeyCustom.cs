@@ -4,8 +4,10 @@ using com.garvilin.WeatherTyping.plugin.input;
 namespace com.garvilin.WeatherTyping.plugin.main.model.data
 {
     /// <summary>
-    /// A player's choice of key for each named key of a key filter.
+    /// A player's choice of key for each named key of a key filter; it crosses to and from the
+    /// plugin domain by value.
     /// </summary>
+    [System.Serializable]
     public class KeyCustom : IKeyCustom
     {
         /// <summary>
