@@ -40,7 +40,7 @@ namespace Headless
                     return;
                 }
                 _main = new MainThread();
-                Device.PlatformServices = new PlatformServices(_main);
+                Device.PlatformServices = new PlatformServices(_main, OnQuit);
                 Device.Info = new DeviceInfo();
                 Device.SetIdiom(TargetIdiom.Desktop);
                 DependencyService.RegisterSingleton<Xamarin.Forms.Internals.ISystemResourcesProvider>(new SystemResourcesProvider());

@@ -1,6 +1,7 @@
 // Stand-in for a real Xamarin.Forms platform on a machine with none: the services Xamarin.Forms
 // asks its platform for (main thread, timers, animation ticker, sizes, hashes, web and file
-// access), the device description and the system resources, all without a screen.
+// access), the device description and the system resources, all without a screen. The WPF
+// stand-in (stubs/XamarinFormsPlatformWPF) builds them too, with its own MainThread.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,10 +21,12 @@ namespace Headless
     {
         private static readonly HttpClient _http = new HttpClient();
         private readonly MainThread _main;
+        private readonly Action _quit;
 
-        public PlatformServices(MainThread main)
+        public PlatformServices(MainThread main, Action quit)
         {
             _main = main;
+            _quit = quit;
         }
 
         public bool IsInvokeRequired => !_main.IsCurrent;
@@ -125,7 +128,7 @@ namespace Headless
 
         public void QuitApplication()
         {
-            HeadlessForms.OnQuit();
+            _quit();
         }
 
         /// <summary>
@@ -218,7 +221,7 @@ namespace Headless
     /// </summary>
     internal sealed class IsolatedStorage : IIsolatedStorageFile
     {
-        private static readonly string Root = Path.Combine(Path.GetTempPath(), "Headless-" + Path.GetFileNameWithoutExtension(Environment.ProcessPath ?? "app"));
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "Headless-" + Path.GetFileNameWithoutExtension(System.Diagnostics.Process.GetCurrentProcess().MainModule?.FileName ?? "app"));
 
         private static string Full(string path) => Path.Combine(Root, path);
 

@@ -1,9 +1,11 @@
 // Stand-in for the Xamarin.Forms WPF backend (Xamarin.Forms.Platform.WPF), which no package
 // registry serves on this machine. It holds only the members that the game's WPF host and its
-// renderers call, so that they build. It is not a renderer: it starts the Xamarin.Forms
-// application and hands each renderer its element, but draws nothing of the pages itself.
+// renderers call. Forms.Init installs the platform Xamarin.Forms asks for (the headless platform's
+// services of stubs/Headless, on the WPF dispatcher); LoadApplication starts the application. It
+// is not a renderer: it draws nothing of the pages.
 using System;
 using System.Windows;
+using System.Windows.Threading;
 
 namespace Xamarin.Forms
 {
@@ -22,9 +24,45 @@ namespace Xamarin.Forms
     {
         public static bool IsInitialized { get; private set; }
 
+        /// <summary>
+        /// Installs the platform services, the device and the system resources, with the dispatcher
+        /// of the calling (UI) thread as the main thread; the application's quit shuts WPF down.
+        /// </summary>
         public static void Init()
         {
+            if (IsInitialized)
+            {
+                return;
+            }
+            Device.PlatformServices = new Headless.PlatformServices(new Headless.MainThread(Dispatcher.CurrentDispatcher), () => System.Windows.Application.Current?.Shutdown());
+            Device.Info = new Headless.DeviceInfo();
+            Device.SetIdiom(TargetIdiom.Desktop);
+            DependencyService.RegisterSingleton<Xamarin.Forms.Internals.ISystemResourcesProvider>(new Headless.SystemResourcesProvider());
             IsInitialized = true;
+        }
+    }
+}
+
+namespace Headless
+{
+    /// <summary>
+    /// The main thread of the headless platform's services (stubs/Headless/PlatformServices.cs):
+    /// here a WPF dispatcher, which also runs their timers' and ticker's callbacks.
+    /// </summary>
+    internal sealed class MainThread
+    {
+        private readonly Dispatcher _dispatcher;
+
+        public MainThread(Dispatcher dispatcher)
+        {
+            _dispatcher = dispatcher;
+        }
+
+        public bool IsCurrent => _dispatcher.CheckAccess();
+
+        public void Post(Action action)
+        {
+            _dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
         }
     }
 }
