@@ -47,8 +47,10 @@ namespace Tests.WT
             Assert.Equal(ResourceManager.Instance.GetString("KB101"), read.UserKeyboard[nicola].Name);
             Assert.Same(simulation, read.AutoPlayer);
             Assert.Equal(7, read.AutoPlayerLevel[simulation]);
-            // The language is the process's: the tests after this one read English.
+            // The language is the process's, and the config keeps what it wrote: the tests after
+            // this one read English.
             config.Language = ResourceManager.Instance.GetString("PreferenceLanguageEnglish");
+            await config.WriteConfig();
         }
     }
 }
