@@ -197,11 +197,12 @@ namespace WebServer
         }
 
         /// <summary>
-        /// A field of an upload by name, case-insensitively: "TotalPoint" is totalPoint.
+        /// A field of an upload by name, case-insensitively: "TotalPoint" is totalPoint, and
+        /// "Name", as the web ranking page offers it, is the player's name under user.
         /// </summary>
         private static string Field(XElement item, string name)
         {
-            var e = item.Elements().FirstOrDefault(x => string.Equals(x.Name.LocalName, name, StringComparison.OrdinalIgnoreCase));
+            var e = item.Elements().Append(item.Element("user").Element("name")).FirstOrDefault(x => string.Equals(x.Name.LocalName, name, StringComparison.OrdinalIgnoreCase));
             return e == null ? null : e.HasElements ? (string)e.Element("name") : (string)e;
         }
 

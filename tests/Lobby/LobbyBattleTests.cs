@@ -135,6 +135,7 @@ namespace Tests.Lobby
                 guest.Say("Hello Alice");
                 host.Say("Hi Bob");
                 host.Expect(@"\[Bob\] Hello Alice");
+                host.Expect(@"\[Alice\] Hi Bob");
                 guest.Expect(@"\[Alice\] Hi Bob");
 
                 host.Send(":set " + host.Expect(@"#(\d+) \{30\} of 1, ").Groups[1].Value + " 1", ":click " + R("ButtonShutUp"));

@@ -90,6 +90,11 @@ namespace Tests.Web
             Run(":click " + ResourceManager.Instance.GetString("RankingMenuWeb"));
             Assert.True(GameHost.WaitFor(() => GameHost.Describe().Contains("4321")), GameHost.Describe());
             Assert.Contains("alice", GameHost.Describe());
+
+            // The filter's search by the field "Name" finds the player's score.
+            string filter = ResourceManager.Instance.GetString("ButtonFilter");
+            Run(":click " + filter, ":set 1 Name", ":set 2 alice", ":click " + filter);
+            Assert.True(GameHost.WaitFor(() => GameHost.Describe().Contains("4321")), GameHost.Describe());
         }
 
         [Fact]

@@ -102,7 +102,8 @@ namespace com.garvilin.Lobby
         /// <summary>
         /// NoConnect: the lobby, where players host and join battles by hand; Host: this player
         /// opened the LAN or Internet lobby and hosts its battle; Guest: this player joined one
-        /// and connects to its host; Direct: a battle hosted without a lobby.
+        /// and connects to its host; Direct: this player hosts a battle from the lobby (NoConnect
+        /// again once it is cancelled).
         /// </summary>
         public enum ConnectionType
         {
@@ -402,6 +403,11 @@ namespace com.garvilin.Lobby
 
                                                                                         if (ClientInstance.LocalMember.Name.Equals(commandHost.MemberName, StringComparison.OrdinalIgnoreCase))
                                                                                         {
+                                                                                            // A battle hosted in the lobby, which has no LAN or Internet lobby of its own.
+                                                                                            if (Connection == ConnectionType.NoConnect)
+                                                                                            {
+                                                                                                Connection = ConnectionType.Direct;
+                                                                                            }
                                                                                             GameInfo.Instance.Host(true, "localhost", commandHost.IsGallery);
                                                                                         }
                                                                                         return;
@@ -570,7 +576,8 @@ namespace com.garvilin.Lobby
 
         /// <summary>
         /// Closes every recorded port and forgets it, so a later StartLobby or Host starts from an
-        /// empty list. Also called by the game when its battle ends.
+        /// empty list. Also called by the game when its battle ends; a Direct host is back in the
+        /// lobby.
         /// </summary>
         public void Cancel()
         {
@@ -580,6 +587,10 @@ namespace com.garvilin.Lobby
                 _infos.Clear();
             }
 
+            if (Connection == ConnectionType.Direct)
+            {
+                Connection = ConnectionType.NoConnect;
+            }
             if (ClientInstance != null)
             {
                 ClientInstance.Cancel();

@@ -569,8 +569,9 @@ namespace com.garvilin.Common.Net
 		private void OnSend(LobbyCommand command)
 		{
 			var sendCommand = command as LobbyCommandSend;
-			// Own chat lines are skipped, presumably because the sender already shows them. This
-			// is a case-sensitive check, unlike the other name checks.
+			// Own chat lines are skipped: the sender shows them itself (the lobby page by its "send"
+			// callback, ChatView when it says one). This is a case-sensitive check, unlike the
+			// other name checks.
 			if (sendCommand.MemberName != _localName)
 			{
 				AddMessage(new LobbyMessage()

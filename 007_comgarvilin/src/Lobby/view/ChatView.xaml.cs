@@ -117,6 +117,8 @@ namespace com.garvilin.Lobby.view
 				return;
 			}
 			LobbyCS.Instance.ClientInstance.SendMessage(_say.Text);
+			// The lobby's echo of this player's own line is skipped (LobbyClientProxy.OnSend).
+			LobbyCS.Instance.ClientInstance.AddMessage(new LobbyMessage { Type = LobbyMessage.MessageType.Chat, Message = "[" + LobbyCS.Instance.PlayerName + "] " + _say.Text });
 			_say.Text = "";
 		}
 	}

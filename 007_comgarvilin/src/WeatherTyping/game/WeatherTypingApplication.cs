@@ -270,7 +270,7 @@ namespace com.garvilin.WeatherTyping.game
 				if (_isEnd)
 					return;
 
-				if (LobbyCS.Instance != null && LobbyCS.Instance.Connection == ConnectionID.Host)
+				if (LobbyCS.Instance != null && (LobbyCS.Instance.Connection == ConnectionID.Host || LobbyCS.Instance.Connection == LobbyCS.ConnectionType.Direct))
 				{
 					LobbyCS.Instance.Cancel();
 					OnErrorAndNavigate(GetError(error), PageChat.Instance());
