@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.Net;
+using com.garvilin.WeatherTyping.model.word;
+using File = com.garvilin.Common.IO.File;
 
 namespace WebServer
 {
@@ -18,6 +20,9 @@ namespace WebServer
             com.garvilin.CommonWT.CommonWT.Init();
             com.garvilin.CommonLobby.CommonLobby.Init();
             LogWriter.Instance = new LogWriterFile(System.IO.Path.Combine(AppContext.BaseDirectory, "WebServer.log"));
+            // The word list picks its words with the native random.
+            com.garvilin.Common.CommonNative.Instance = new com.garvilin.Common.CommonNative();
+            com.garvilin.Common.CommonNative.Instance.Initialize();
 
             var lobby = new LobbyServer(new List<LobbyApp>
             {
@@ -27,6 +32,7 @@ namespace WebServer
 
             var server = new WebServer(port);
             server.LobbyLocation = "localhost:" + LobbyServer.LobbyPort;
+            server.Words = new WordSourceFactory().CreateWordSource(new File(System.IO.Path.Combine(AppContext.BaseDirectory, "word1jp.xml")), false).Result;
             server.Start();
             Console.WriteLine("listening on " + server.URL + ", lobby on port " + LobbyServer.LobbyPort + "; end with Enter");
             // Without a console to read from, it runs until it is stopped.

@@ -1,7 +1,8 @@
 // Stand-in for the web server behind Hosts.ServerName, which is not ours and can't be had. It
 // listens on loopback and answers what the game asks of it: the lobby location, the ranking
-// location, and the ranking service (rankings listed and uploaded, users checked, created and
-// changed). It keeps what it is sent in memory, for as long as it runs.
+// location, the ranking service (rankings listed and uploaded, users checked, created and
+// changed), and the words of the network word list. It keeps what it is sent in memory, for as
+// long as it runs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,6 +12,7 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using com.garvilin.WeatherTyping.model.word;
 
 namespace WebServer
 {
@@ -34,6 +36,16 @@ namespace WebServer
         /// What cgi-bin/lobby_location.cgi answers: "host:port" of the central lobby.
         /// </summary>
         public string LobbyLocation { get; set; } = "error:ロビーがありません:There is no lobby";
+
+        /// <summary>
+        /// The word list that cgi-bin/words.cgi picks its words from.
+        /// </summary>
+        public WordSource Words { get; set; }
+
+        /// <summary>
+        /// How many words one answer of cgi-bin/words.cgi holds.
+        /// </summary>
+        private const int WordsPerAnswer = 10;
 
         public WebServer(int port)
         {
@@ -88,6 +100,10 @@ namespace WebServer
                 else if (path == "/cgi-bin/ranking_location.cgi")
                 {
                     Reply(context, 200, URL + "ranking/");
+                }
+                else if (path == "/cgi-bin/words.cgi")
+                {
+                    Reply(context, 200, PickWords());
                 }
                 else if (path == "/ranking/rankings" && request.HttpMethod == "GET")
                 {
@@ -193,6 +209,20 @@ namespace WebServer
                 new XElement("inputMethodName", (string)x.Element("inputMethodName")),
                 new XElement("words", (string)x.Element("words")),
                 new XElement("date", (string)x.Element("date")))));
+            return root.ToString();
+        }
+
+        /// <summary>
+        /// Words picked at random from Words, in the form WordSourceNetwork reads.
+        /// </summary>
+        private string PickWords()
+        {
+            var root = new XElement("words");
+            for (int i = 0; i < WordsPerAnswer; i++)
+            {
+                var word = Words.NextWord().Result;
+                root.Add(new XElement("word", new XElement("display", word.Kanji), new XElement("characters", word.Hira)));
+            }
             return root.ToString();
         }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using com.garvilin.Common.Net;
 using com.garvilin.Common.Primitive;
@@ -8,6 +10,7 @@ using com.garvilin.Common.Resource;
 using com.garvilin.WeatherTyping.game;
 using com.garvilin.WeatherTyping.model.history;
 using com.garvilin.WeatherTyping.model.ranking;
+using com.garvilin.WeatherTyping.model.word;
 using com.garvilin.WeatherTyping.view;
 using Headless;
 using Xunit;
@@ -26,6 +29,7 @@ namespace Tests.Web
         {
             TestSetup.Init();
             com.garvilin.CommonLobby.CommonLobby.Init();
+            Server.Words = new WordSourceFactory().CreateWordSource(new com.garvilin.Common.IO.File(Path.Combine(AppContext.BaseDirectory, "word1jp.xml")), false).Result;
             Server.Start();
             var http = new HTTP { ContentType = "application/xml", ReqData = "<user><name>alice</name><newPassword>pw</newPassword><newLink /><create>true</create></user>" };
             http.Execute(Server.URL + "ranking/users", "PUT").Wait();
@@ -128,6 +132,24 @@ namespace Tests.Web
             finally
             {
                 lobby.Shutdown();
+            }
+        }
+
+        [Fact]
+        public async Task TheServerWordListPointedAtTheStandInGivesWordsOfItsList()
+        {
+            // A copy of the shipped list with its URL at the stand-in, as the README imports it.
+            string path = Path.Combine(Path.GetTempPath(), "wordserver-test.xml");
+            using (var reader = new StreamReader(typeof(com.garvilin.CommonWT.CommonWT).Assembly.GetManifestResourceStream("com.garvilin.CommonWT.resource.word.wordserverjp.xml")))
+            {
+                File.WriteAllText(path, reader.ReadToEnd().Replace("http://garvilin.example/", Server.URL), new UTF8Encoding(true));
+            }
+            WordSource source = await new WordSourceFactory().CreateWordSource(new com.garvilin.Common.IO.File(path), false);
+            var words = ((WordSourceLocal)Server.Words).Words.SelectMany(x => x).Cast<Words.Word>().Select(x => (x.Kanji, x.Hira)).ToList();
+            for (int i = 0; i < 15; i++)
+            {
+                Words.Word word = await source.NextWord();
+                Assert.Contains((word.Kanji, word.Hira), words);
             }
         }
 
