@@ -112,14 +112,24 @@ namespace Headless
                     // ctrl+NAME|CODE holds Ctrl through the key, as Ctrl+; (zoom) or Ctrl+Z (undo).
                     bool ctrl = arg.StartsWith("ctrl+");
                     arg = ctrl ? arg.Substring(5) : arg;
-                    Press(Keys.TryGetValue(arg, out int code) ? code : int.Parse(arg), false, ctrl);
+                    if (!Keys.TryGetValue(arg, out int code) && !int.TryParse(arg, out code))
+                    {
+                        Console.WriteLine("no key " + arg);
+                        break;
+                    }
+                    Press(code, false, ctrl);
                     break;
                 case "click":
                     Click(arg);
                     break;
                 case "set":
                     string[] pair = arg.Split(new[] { ' ' }, 2);
-                    Set(int.Parse(pair[0]), pair.Length > 1 ? pair[1] : "");
+                    if (!int.TryParse(pair[0], out int index))
+                    {
+                        Console.WriteLine("no input " + pair[0]);
+                        break;
+                    }
+                    Set(index, pair.Length > 1 ? pair[1] : "");
                     break;
                 case "file":
                     FilePicker.Hand(arg);

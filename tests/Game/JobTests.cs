@@ -7,6 +7,7 @@ using com.garvilin.Common.Log;
 using com.garvilin.Common.Resource;
 using com.garvilin.WeatherTyping.game;
 using com.garvilin.WeatherTyping.model.history;
+using com.garvilin.WeatherTyping.model.input;
 using com.garvilin.WeatherTyping.view;
 using Headless;
 using Xunit;
@@ -158,7 +159,16 @@ namespace Tests.Game
                 Do(":set 2 Japanese", ":click OK");
                 On<PageTitle>();
                 Assert.Contains("[シングルプレイ]", GameHost.Describe());
-                Do(":click " + ResourceManager.Instance.GetString("TitlePreferenceName"), ":set 2 English", ":click OK");
+            });
+            // As a new process: English, and no input method loaded yet.
+            WeatherTypingConfig.Instance.Language = ResourceManager.Instance.GetString("PreferenceLanguageEnglish");
+            InputMethodFactory.InputMethods.Clear();
+            Game(() =>
+            {
+                // The NICOLA thumb shifts are named in the saved language.
+                Do(":click シングルプレイ", ":set 3 NICOLA");
+                Assert.Contains("左親指シフト", GameHost.Describe());
+                Do(":click 戻る", ":click " + ResourceManager.Instance.GetString("TitlePreferenceName"), ":set 2 English", ":click OK");
             });
         }
 

@@ -230,11 +230,11 @@ namespace com.garvilin.WeatherTyping.game
         /// </summary>
         public async Task ReadConfig()
         {
-            // The factories are initialized before the config file is read, since the choices
-            // read name their input methods, keyboards and CPU players.
+            // The factories are initialized before the choices are read, since the choices name
+            // their input methods, keyboards and CPU players; the input methods after the saved
+            // language is in force, since their filters take their key names in it.
             await WordSourceFactory.Init();
             await InputKeyboardFactory.Init();
-            await InputMethodFactory.Init();
             if (AutoPlayerFactory.AutoPlayers.Count == 0)
             {
                 await AutoPlayerFactory.Init();
@@ -263,6 +263,7 @@ namespace com.garvilin.WeatherTyping.game
             // Without a stored language the UI culture picks the default: Japanese for ja-JP,
             // English for anything else.
             Language = GetString("Setting", "Language", ResourceManager.Instance.GetString(CultureInfo.CurrentUICulture.Name == "ja-JP" ? "PreferenceLanguageJapanese" : "PreferenceLanguageEnglish"));
+            await InputMethodFactory.Init();
 
             PlayerID = GetString("Player", "ID", null) ?? Guid.NewGuid().ToString();
             PlayerName = GetString("Player", "Name", ResourceManager.Instance.GetString("ConfigPlayerNameDefault"));
