@@ -55,7 +55,7 @@ namespace com.garvilin.Common.Graphics
 		public XElement Save()
 		{
 			// 図形情報を設定ファイルへ保存する
-			return new XElement(Name, Figures.Select(x => x.Save()));
+			return new XElement(Name, Figures.Where(x => x != null).Select(x => x.Save()));
 		}
 		/// <summary>
 		/// Same as Load, for elements given without the wrapping element.
@@ -77,13 +77,14 @@ namespace com.garvilin.Common.Graphics
 		public IEnumerable<XElement> SaveOld()
 		{
 			// 図形情報を設定ファイルへ保存する
-			return Figures.Select(figure => figure.Save());
+			return Figures.Where(figure => figure != null).Select(figure => figure.Save());
 		}
 		public void Rotate(Point center, double angle)
 		{
 			foreach (IFigure figure in Figures)
 			{
-				figure.Rotate(center, angle);
+				if (figure != null)
+					figure.Rotate(center, angle);
 			}
 		}
 	}
