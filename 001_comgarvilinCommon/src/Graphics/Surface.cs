@@ -99,9 +99,9 @@ namespace com.garvilin.Common.Graphics
             pathFigure.StartPoint = new Point(x1, y1);
             arcSegment.Point = new Point(x2, y2);
             // Radius x is the horizontal span; radius y is 40 for spans above 10 and 20 otherwise.
-            // With x2 less than or equal to x1 the x radius is zero or negative and no arc is
-            // drawn.
-            arcSegment.Size = new Size(x2 - x1, x2 - x1 > 10 ? 40 : 20);
+            // With x2 less than or equal to x1 the x radius is clamped to zero and a straight line
+            // is drawn instead of an arc.
+            arcSegment.Size = new Size(System.Math.Max(0, x2 - x1), x2 - x1 > 10 ? 40 : 20);
             arcSegment.IsLargeArc = false;
             // dirInvalid falls through to Counterclockwise, the same as dirDown.
             arcSegment.SweepDirection = dir == Direction.dirUp ? SweepDirection.Clockwise : SweepDirection.Counterclockwise;
