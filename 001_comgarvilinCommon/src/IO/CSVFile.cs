@@ -48,8 +48,9 @@ namespace com.garvilin.Common.IO
 			for (string line = await sr.ReadLineAsync(); line != null; line = await sr.ReadLineAsync())
 			{
 				fline = line;
-				List<string> newline = new List<string>(columns);
-				buf.Add(newline);
+				// While a quoted field is still open, the line continues the current row.
+				List<string> newline = quote ? buf[buf.Count - 1] : new List<string>(columns);
+				if (!quote) { buf.Add(newline); }
 				for (int i = 0; i < fline.Length; i++)
 				{
 					if (quote)
@@ -104,6 +105,11 @@ namespace com.garvilin.Common.IO
 							field.Append(fline[i]);
 						}
 					}
+				}
+				if (quote)
+				{
+					field.Append("\n");
+					continue;
 				}
 				// A trailing empty field is not added. The padding below restores it, so every row
 				// has the widest row's field count.
