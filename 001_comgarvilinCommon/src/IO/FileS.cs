@@ -28,14 +28,14 @@ namespace com.garvilin.Common.IO
         // 暗号化している入力ストリームの取得
         public override System.IO.Stream GetInputStreamNoAsync()
         {
-            return new CryptoStream(System.IO.File.Open(this.Name, FileMode.Open, FileAccess.Read), _p.CreateEncryptor(), CryptoStreamMode.Read);
+            return new CryptoStream(System.IO.File.Open(this.Name, FileMode.Open, FileAccess.Read), _p.CreateDecryptor(), CryptoStreamMode.Read);
         }
 
         // 暗号化している出力ストリームの取得
         public override System.IO.Stream GetOutputStreamNoAsync()
         {
-            // FileMode.Open needs an existing file and does not truncate it.
-            return new CryptoStream(System.IO.File.Open(this.Name, FileMode.Open, FileAccess.Write), _p.CreateEncryptor(), CryptoStreamMode.Write);
+            // FileMode.Create creates the file or truncates an existing one.
+            return new CryptoStream(System.IO.File.Open(this.Name, FileMode.Create, FileAccess.Write), _p.CreateEncryptor(), CryptoStreamMode.Write);
         }
     }
 }
