@@ -84,12 +84,11 @@ namespace com.garvilin.Common.IO
         // すべてのファイル
         public async Task<File[]> GetFiles(string filter = "")
         {
-            // The default filter "" is passed as-is to Directory.GetFiles; ListFiles defaults to
-            // "*" instead.
+            // The default filter "" is treated as "*", matching ListFiles.
             try
             {
                 List<File> list = new List<File>();
-                list.AddRange(Directory.GetFiles(PathName, filter, SearchOption.AllDirectories).Select(x => new File(x)));
+                list.AddRange(Directory.GetFiles(PathName, filter == "" ? "*" : filter, SearchOption.AllDirectories).Select(x => new File(x)));
                 return await Task.FromResult(list.ToArray());
             }
             catch(DirectoryNotFoundException)
