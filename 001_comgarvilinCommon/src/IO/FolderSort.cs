@@ -78,8 +78,9 @@ namespace com.garvilin.Common.IO
 			{
 				current = result;
 				string[] parts = fpath.Split(new char[] { _separator });
-				foreach (string part in parts)
+				for (int j = 0; j < parts.Length; j++)
 				{
+					string part = parts[j];
 					// Children are keyed by segment text, so a path repeated in list keeps the
 					// index of its first occurrence, and the later copy never reaches indexMap.
 					if (!current.Children.ContainsKey(part))
@@ -88,7 +89,7 @@ namespace com.garvilin.Common.IO
 						{
 							Name = part,
 							Index = i,
-							Folder = part != parts.Last(),
+							Folder = j != parts.Length - 1,
 							Numbers = ExtractNumber(part)
 						});
 					}
@@ -109,6 +110,7 @@ namespace com.garvilin.Common.IO
 			List<NumItem> foldernum = new List<NumItem>();
 			// フォルダ内のファイルをナチュラルソートする
 			SortFile(filelist);
+			int insertAt = indexMap.Count;
 
 			// フォルダを先にするかどうか
 			if (_folderfirst)
@@ -130,7 +132,8 @@ namespace com.garvilin.Common.IO
 			// インデックスリストへ格納する
 			foreach (NumItem item in foldernum)
 			{
-				indexMap.AddRange(item.Items);
+				indexMap.InsertRange(_folderfirst ? insertAt : indexMap.Count, item.Items);
+				insertAt += item.Items.Count;
 			}
 		}
 
