@@ -175,6 +175,7 @@ namespace com.garvilin.Common.Net
                         {
                             retry = res.StatusDescription;
                         }
+                        res.Close();
                     }
                     else
                     {
