@@ -157,8 +157,8 @@ namespace com.garvilin.Common.Net
                     }
                 );
 
-                // This removal runs after the lock has been released.
-                Rooms.Remove(removeRoom);
+                // This removal takes the lock again through RemoveRoom.
+                RemoveRoom(removeRoom);
             }
         }
     }
