@@ -207,16 +207,19 @@ namespace com.garvilin.Common.Net
     /// </summary>
     public LobbyMember GetMember(string name)
     {
-      var ms = from x in GetMembers()
-               where x.Name.Equals(name, StringComparison.OrdinalIgnoreCase)
-               select x;
-
-      if(ms.Count() == 1)
+      lock(this)
       {
-        return ms.First();
-      }
+        var ms = from x in GetMembers()
+                 where x.Name.Equals(name, StringComparison.OrdinalIgnoreCase)
+                 select x;
 
-      return null;
+        if(ms.Count() == 1)
+        {
+          return ms.First();
+        }
+
+        return null;
+      }
     }
 
     /// <summary>
@@ -225,26 +228,29 @@ namespace com.garvilin.Common.Net
     /// </summary>
     public LobbyRoom GetRoom(string name)
     {
-      if(GetRooms().Count == 0)
+      lock(this)
       {
+        if(GetRooms().Count == 0)
+        {
+          return null;
+        }
+
+        if(name == null)
+        {
+          return GetRooms()[0];
+        }
+
+        var rs = from x in GetRooms()
+                 where x.Name.Equals(name, StringComparison.OrdinalIgnoreCase)
+                 select x;
+
+        if(rs.Count() == 1)
+        {
+          return rs.First();
+        }
+
         return null;
       }
-
-      if(name == null)
-      {
-        return GetRooms()[0];
-      }
-
-      var rs = from x in GetRooms()
-               where x.Name.Equals(name, StringComparison.OrdinalIgnoreCase)
-               select x;
-
-      if(rs.Count() == 1)
-      {
-        return rs.First();
-      }
-
-      return null;
     }
 
     /// <summary>
