@@ -944,6 +944,7 @@ namespace com.garvilin.Common.Net
 		}
 
 		private LobbyCommandBuilder commandBuffer = new LobbyCommandBuilder();
+		private Decoder receiveDecoder = Encoding.UTF8.GetDecoder();
 
 		/// <summary>
 		/// 受信
@@ -953,10 +954,13 @@ namespace com.garvilin.Common.Net
 		/// <param name="len"></param>
 		private void ReceiveCommand(TcpEndPoint endpoint, byte[] buffer, int len)
 		{
-			LogWriter.Instance.Out("Client Received: " + Encoding.UTF8.GetString(buffer, 0, len), LogWriter.LogLevel.levelMore);
-			// Each chunk is decoded on its own. A multibyte UTF-8 character split across two reads
-			// turns into replacement characters. commandBuffer holds partial frames between reads.
-			foreach (LobbyCommand command in commandBuffer.Input(Encoding.UTF8.GetString(buffer, 0, len)))
+			char[] chars = new char[receiveDecoder.GetCharCount(buffer, 0, len)];
+			int charCount = receiveDecoder.GetChars(buffer, 0, len, chars, 0);
+			string text = new string(chars, 0, charCount);
+			LogWriter.Instance.Out("Client Received: " + text, LogWriter.LogLevel.levelMore);
+			// receiveDecoder keeps the bytes of a multibyte UTF-8 character split across two reads
+			// until the rest arrives. commandBuffer holds partial frames between reads.
+			foreach (LobbyCommand command in commandBuffer.Input(text))
 			{
 				LogWriter.Instance.Out("Client Received: " + command.GetMessageType(), LogWriter.LogLevel.levelMore);
 				// Message types with no entry in the table are ignored, and their extra callbacks
