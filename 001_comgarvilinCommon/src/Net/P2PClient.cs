@@ -266,10 +266,7 @@ namespace com.garvilin.Common.Net
                 {
                     _clients.Remove(endpoint);
                 }
-                foreach (var client in new Dictionary<TcpEndPoint, PlayerInfo>(_clients))
-                {
-                    this.Send(new P2PMessageRemovePlayer() { PlayerID = playerID });
-                }
+                this.Send(new P2PMessageRemovePlayer() { PlayerID = playerID });
             }
         }
 
@@ -341,6 +338,8 @@ namespace com.garvilin.Common.Net
             foreach (var message in builder.Input(buffer, len))
             {
                 var add = message as P2PMessageAddPlayer;
+                lock (this)
+                {
                 if (add != null)
                 {
                     // 加入しているプレイヤーを追加メッセージを送る
@@ -370,6 +369,7 @@ namespace com.garvilin.Common.Net
                         var buffer2 = builder2.Output(message);
                         client.Key.Send(buffer2, buffer2.Length);
                     }
+                }
                 }
             }
         }
