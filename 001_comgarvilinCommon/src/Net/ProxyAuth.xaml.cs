@@ -75,7 +75,8 @@ namespace com.garvilin.Common.Net
 			switch(e.Key)
 			{
 			case Key.Return: 
-				OnOK(null,null);
+				if (IsCheck)
+					OnOK(null,null);
 				return;
 			case Key.Escape: 
 				OnCancel(null,null);
