@@ -74,11 +74,12 @@ namespace com.garvilin.Common.Net
             {
                 lock (_receiveLock)
                 {
-                    if (_socket == null) return;
+                    Socket socket = _socket;
+                    if (socket == null) return;
                     // A new buffer is made for every receive, so the next receive never overwrites
                     // a buffer already handed to OnReceive.
                     byte[] buffer = new byte[4096];
-                    _socket.BeginReceive(buffer, 0, 4096, 0, ar =>
+                    socket.BeginReceive(buffer, 0, 4096, 0, ar =>
                     {
                         try
                         {
@@ -87,8 +88,9 @@ namespace com.garvilin.Common.Net
                             // the socket before this callback ran.
                             lock (_receiveLock)
                             {
-                                if (_socket == null) return;
-                                read = _socket.EndReceive(ar);
+                                Socket current = _socket;
+                                if (current == null) return;
+                                read = current.EndReceive(ar);
                             }
                             // Zero bytes read means the remote side closed the connection.
                             if (read <= 0)
@@ -192,6 +194,11 @@ namespace com.garvilin.Common.Net
                         catch (ObjectDisposedException)
                         {
                             LogWriter.Instance.Out("TcpEndPoint[" + _name + "] EndSend ObjectDisposedException");
+                        }
+                        catch (SocketException se)
+                        {
+                            LogWriter.Instance.Out("TcpEndPoint[" + _name + "] EndSend:" + se.Message);
+                            Destroy();
                         }
                     }, null);
                 }
