@@ -166,7 +166,7 @@ namespace com.garvilin.Common.Net
                         }
                         endpoint.Init();
                         // The accept for the next client is posted only after this one is set up.
-                        // An exception above ends accepting on this listener.
+                        // Any exception above other than a connection reset ends accepting on this listener.
                         Accept(listener);
                     }
                     catch (ObjectDisposedException)
@@ -179,6 +179,8 @@ namespace com.garvilin.Common.Net
                         LogWriter.Instance.Out("TcpServer[" + _name + "] EndAcceptSocket SocketException" + ex.Message);
                         if (OnError != null)
                             OnError(ResourceManager.Instance.GetString("TcpServer_Network"));
+                        if (ex.ErrorCode == WSAECONNRESET)
+                            Accept(listener);
                     }
                 }, null);
             }
