@@ -82,7 +82,7 @@ namespace com.garvilin.Common.Security
 				using(StreamReader sr = new StreamReader(filename, Encoding.GetEncoding("UTF-8")))
 				{
 					// A missing file just means no key has been saved yet. Other read errors are
-					// logged and ignored, so Read continues with whatever values were loaded.
+					// logged and rethrown, so a stored key is never replaced by a new one.
 					reader.Read(this, sr);
 				}
 			}
@@ -94,6 +94,7 @@ namespace com.garvilin.Common.Security
 			{
 				LogWriter.Instance.Out("KeyManager:Read:" + e.Message, LogWriter.LogLevel.typeError);
 				LogWriter.Instance.Out(e.ToString(), LogWriter.LogLevel.typeError);
+				throw;
 			}
 
 			// キー情報の確認
@@ -130,20 +131,24 @@ namespace com.garvilin.Common.Security
 			SetString("Security", "Name", Name);
 
 			// 保存
-			using(StreamWriter sr = new StreamWriter(filename, false, Encoding.GetEncoding("UTF-8")))
+			string tempname = filename + ".tmp";
+			using(StreamWriter sr = new StreamWriter(tempname, false, Encoding.GetEncoding("UTF-8")))
 			{
 				try
 				{
-					// If serialising fails the error is logged, but the file has already been
-					// opened with overwrite set, so it may be left empty or partly written.
+					// The data is written to a temporary file first. If serialising fails the
+					// error is logged and rethrown, and the existing key file is left untouched.
 					writer.Write(this, sr);
 				}
 				catch(Exception e)
 				{
 					LogWriter.Instance.Out("KeyManager:Write:" + e.Message, LogWriter.LogLevel.typeError);
 					LogWriter.Instance.Out(e.ToString(), LogWriter.LogLevel.typeError);
+					throw;
 				}
 			}
+			System.IO.File.Copy(tempname, filename, true);
+			System.IO.File.Delete(tempname);
 		}
 	}
 }
