@@ -119,14 +119,14 @@ namespace com.garvilin.Common.Sound
 			// Track Count
 			int trackCount = ReadInt(reader, 2);
 			// The track list is sized from the header here, and ReadTrack reads exactly this many
-			// chunks.
+			// MTrk chunks; other chunks are skipped.
 			music.InitMusicTrack(trackCount);
 
 			// TimeUnit[ppqn]
 			music.TimeUnit = ReadInt(reader, 2);
-			// A value above 0xF000 has its top bit set, which marks SMPTE timing instead of ticks
+			// A value with its top bit set marks SMPTE timing instead of ticks
 			// per quarter note. That timing mode is not supported.
-			if(music.TimeUnit > 0xF000)
+			if((music.TimeUnit & 0x8000) != 0)
 			{
 				LogWriter.Instance.Out("MusicReaderMIDI:ReadHeader:Invalid TimeUnit:" + music.TimeUnit, LogWriter.LogLevel.typeError);
 				throw new MusicReaderNotSupportException();
@@ -159,8 +159,7 @@ namespace com.garvilin.Common.Sound
 
 				// Track Size
 				int trackSize = ReadInt(reader, 4);
-				// A chunk that is not "MTrk" has its body skipped. The loop below still runs with
-				// that chunk's size.
+				// A chunk that is not "MTrk" has its body skipped and does not count as a track.
 				if(string.Compare(Encoding.ASCII.GetString(signature), 0, "MTrk", 0, 4) != 0)
 				{
 					for(int i = 0; i < trackSize; i++)
@@ -168,6 +167,8 @@ namespace com.garvilin.Common.Sound
 						byte[] data = new byte[1];
 						ReadBytes(reader, data, 1);
 					}
+					n--;
+					continue;
 				}
 
 				int num = 0;
@@ -258,7 +259,7 @@ namespace com.garvilin.Common.Sound
 						// Data Bit Length
 						dataBit = ReadLength(reader, ref memoryAddress);
 					}
-					else if(musicEvent.State == 0xf0)
+					else if(musicEvent.State == 0xf0 || musicEvent.State == 0xf7)
 					{
 						// Data is system exlusive data.
 						musicEvent.Event = Music.EventType.typeSysEx;
