@@ -47,7 +47,7 @@ namespace com.garvilin.Common.Sound
 		/// Create sound
 		/// </summary>
 		/// <param name="file">Source file</param>
-		public override void Create(File file)
+		public override void Create(global::com.garvilin.Common.IO.File file)
 		{
 			// The file name without its extension becomes the native sound's key. Two files whose
 			// names match without the extension would use the same key.
