@@ -16,7 +16,7 @@ namespace com.garvilin.Common.UI
         {
             // OnClick is raised before the base handling. Clearing Handled afterwards lets the
             // event keep bubbling even if the base handling marked it handled.
-            OnClick(this);
+            OnClick?.Invoke(this);
             base.OnMouseLeftButtonDown(e);
             e.Handled = false;
         }
