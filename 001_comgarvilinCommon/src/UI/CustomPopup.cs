@@ -36,6 +36,7 @@ namespace com.garvilin.Common.UI
 
         protected override void OnOpened(EventArgs e)
         {
+            base.OnOpened(e);
             // The popup window is created topmost; SWP_NOMOVE|SWP_NOSIZE changes only its Z order,
             // so zero coordinates and size are ignored.
             SetWindowPos(
@@ -77,10 +78,11 @@ namespace com.garvilin.Common.UI
             // Waiting on the thread pool keeps the UI thread free; the continuation resumes on the
             // captured UI context.
             await System.Threading.Tasks.Task.Factory.StartNew(() => _closing.WaitOne());
+            int result = _result;
             IsOpen = false;
             _opening = false;
 
-            return _result;
+            return result;
         }
 
         public void Close(int result)
