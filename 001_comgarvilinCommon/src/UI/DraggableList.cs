@@ -450,9 +450,9 @@ namespace com.garvilin.Common.UI
                 DragCancel();
                 return;
             }
-            // Dropping onto the start row or the row just after it leaves the order unchanged,
-            // e.g. from 3 to 4.
-            if (_drag_from == _drag_to || _drag_from + 1 == _drag_to)
+            // Dropping outside any row (-1), onto the start row or the row just after it leaves the
+            // order unchanged, e.g. from 3 to 4.
+            if (_drag_to == -1 || _drag_from == _drag_to || _drag_from + 1 == _drag_to)
             {
                 DragCancel();
                 return;
