@@ -25,7 +25,7 @@ namespace com.garvilin.Common.UI
         {
             // なぜか更新されていない
             // Bindingが機能していない？
-            this.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+            this.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
 
             base.OnTextChanged(e);
         }
