@@ -265,9 +265,9 @@ namespace com.garvilin.Common.UI
 
 		public static readonly DependencyProperty OriginProperty = DependencyProperty.Register("Origin", typeof(string), typeof(LineChart), new PropertyMetadata("0"));
 
-		public Visibility Origin
+		public string Origin
 		{
-			get { return (Visibility)GetValue(OriginProperty); }
+			get { return (string)GetValue(OriginProperty); }
 			set { SetValue(OriginProperty, value); }
 		}
 
