@@ -38,8 +38,8 @@ namespace com.garvilin.Common.UI.WPF
 		public bool Editable
 		{
 			get { return _editable; }
-			// Raises "IsEditable", not "Editable", so bindings on Editable are not notified.
-			set { _editable = value; CallPropertyChanged("IsEditable"); }
+			// Raises "Editable" so bindings on Editable are notified.
+			set { _editable = value; CallPropertyChanged("Editable"); }
 		}
 
 		/// <summary>
