@@ -29,6 +29,8 @@ namespace com.garvilin.WeatherTyping.game
     /// Volatile because End sets it on the caller's thread while Run polls it on the loop thread.
     /// </summary>
     private volatile bool _end;
+    // Number of the loop that Start began last.
+    private volatile int _run;
 
     public int FPSRate
     {
@@ -86,11 +88,16 @@ namespace com.garvilin.WeatherTyping.game
     {
       LogWriter.Instance.Out("Application:Start start", LogWriter.LogLevel.levelNormal);
       OnStartApp();
-      if(_thread == null)
+      lock(this)
       {
-        _end = false;
-        _thread = new Thread(new ThreadStart(Run));
-        _thread.Start();
+        // After End, a loop that has not left yet sees a newer run number and stops by itself.
+        if(_thread == null || _end)
+        {
+          _end = false;
+          int run = ++_run;
+          _thread = new Thread(() => Run(run));
+          _thread.Start();
+        }
       }
       LogWriter.Instance.Out("Application:Start end", LogWriter.LogLevel.levelNormal);
     }
@@ -109,7 +116,7 @@ namespace com.garvilin.WeatherTyping.game
     /// the number of whole frames that have elapsed, so a late frame still advances the game by the
     /// right amount.
     /// </summary>
-    public void Run()
+    public void Run(int run)
     {
       var lastTime = _sw.ElapsedMilliseconds;
       bool first = true;
@@ -121,7 +128,7 @@ namespace com.garvilin.WeatherTyping.game
 
       LogWriter.Instance.Out("Application thread start", LogWriter.LogLevel.levelNormal);
 
-      while(!_end)
+      while(!_end && run == _run)
       {
         long time = _sw.ElapsedMilliseconds;
 
@@ -188,8 +195,14 @@ namespace com.garvilin.WeatherTyping.game
 
       }
 
-      // Cleared so a later Start can create a new thread.
-      _thread = null;
+      // Cleared so a later Start can create a new thread, unless a newer loop has started.
+      lock(this)
+      {
+        if(run == _run)
+        {
+          _thread = null;
+        }
+      }
 
       LogWriter.Instance.Out("Application thread end", LogWriter.LogLevel.levelNormal);
 
