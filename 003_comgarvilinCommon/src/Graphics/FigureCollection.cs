@@ -43,12 +43,12 @@ namespace com.garvilin.Common.Graphics {
 
 		public void Load(XElement storage) {
 
-			// Elements whose names the factory does not know are added as null entries.
+			// Elements whose names the factory does not know are skipped.
 			Figures = new List<IFigure>();
 			var ff = new FigureFactory();
 			Figures.AddRange(
 				storage.Elements().Select(
-					figure => ff.CreateFigure(figure)));
+					figure => ff.CreateFigure(figure)).Where(figure => figure != null));
 		}
 		public XElement Save() {
 
@@ -61,11 +61,12 @@ namespace com.garvilin.Common.Graphics {
 		/// </summary>
 		public void LoadOld(IEnumerable<XElement> storage) {
 
+			// Elements whose names the factory does not know are skipped.
 			Figures = new List<IFigure>();
 			var ff = new FigureFactory();
 			Figures.AddRange(
 				storage.Select(
-					figure => ff.CreateFigure(figure)));
+					figure => ff.CreateFigure(figure)).Where(figure => figure != null));
 
 		}
 		public IEnumerable<XElement> SaveOld() {
