@@ -2,6 +2,7 @@ using System;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 using com.garvilin.Common.Primitive;
 
@@ -80,9 +81,9 @@ namespace com.garvilin.Common.Graphics {
 					StrokeThickness),
 				String.Join(" ", Points.Select(
 					pt => {
-						// Three decimals, written in the current culture, which Load must match;
-						// the default double.Parse also uses the current culture.
-						return pt.X.ToString("F3") + "," + pt.Y.ToString("F3");
+						// Three decimals, written in the invariant culture, which Load must match;
+						// Load also parses with the invariant culture.
+						return pt.X.ToString("F3", CultureInfo.InvariantCulture) + "," + pt.Y.ToString("F3", CultureInfo.InvariantCulture);
 					})));
 		}
 
@@ -90,15 +91,15 @@ namespace com.garvilin.Common.Graphics {
 
 			var rgb = ((string)storage.Attribute("Color")).Split(',');
 			var thk = ((string)storage.Attribute("Thickness"));
-			// Points are separated by spaces and x,y by commas, so an empty stroke's text fails to
-			// parse.
-			var xyarr = ((string)storage).Split(' ');
+			// Points are separated by spaces and x,y by commas; an empty stroke's text gives no
+			// points.
+			var xyarr = ((string)storage).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
 			StrokeColor = new Color(byte.Parse(rgb[0]), byte.Parse(rgb[1]), byte.Parse(rgb[2]));
-			StrokeThickness = double.Parse(thk);
+			StrokeThickness = double.Parse(thk, CultureInfo.InvariantCulture);
 
 			Points = xyarr.Select(point => new { point, xy = point.Split(',') })
-				.Select(a => new Point(double.Parse(a.xy[0]), double.Parse(a.xy[1])))
+				.Select(a => new Point(double.Parse(a.xy[0], CultureInfo.InvariantCulture), double.Parse(a.xy[1], CultureInfo.InvariantCulture)))
 				.ToList();
 		}
 
