@@ -56,7 +56,8 @@ namespace com.garvilin.WeatherTyping.model
                         index_line++;
                         if (buf.Equals(string.Empty))
                         {
-                            index_parts++;
+                            if (ws.Words.Count > index_parts)
+                                index_parts++;
                             continue;
                         }
                         Words.Word w = new Words.Word();

@@ -67,8 +67,8 @@ namespace com.garvilin.WeatherTyping.model.word {
                 using (Stream stream = await _file.GetInputStream()) {
                     using (StreamReader sr = new StreamReader(stream, encoding)) {
                         int lines = 0;
-                        // Words come in line pairs: a display line, then a reading line; each
-                        // blank line between pairs starts a new part.
+                        // Words come in line pairs: a display line, then a reading line; a run of
+                        // blank lines between pairs starts one new part.
                         while ((line = sr.ReadLine()) != null) {
                             lines++;
 
