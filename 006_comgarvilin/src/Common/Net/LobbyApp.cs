@@ -103,8 +103,8 @@ namespace com.garvilin.Common.Net
             foreach (var room in removeRooms)
             {
                 Lobby.SendToApp(member, new LobbyCommandDestroyRoom(){Room = room.Name});
-                // This removal runs outside the lock.
-                Rooms.Remove(room);
+                // This removal takes the lock again through RemoveRoom.
+                RemoveRoom(room);
             }
         }
     }
