@@ -44,6 +44,8 @@ namespace com.garvilin.Common.Net
         /// TCP reads is still assembled. One builder is kept for the life of this proxy.
         /// </summary>
         private LobbyCommandBuilder commandBuffer = new LobbyCommandBuilder();
+        private Decoder _decoder = Encoding.UTF8.GetDecoder();
+        private CommandDelegate _createUserCallback;
 
         /// <summary>
         /// ログイン状態を取得
@@ -145,6 +147,17 @@ namespace com.garvilin.Common.Net
             {
                 _ping.Stop();
             }
+            TcpEndPoint endpoint;
+            lock (this)
+            {
+                endpoint = _endpoint;
+                _endpoint = null;
+            }
+            if (endpoint != null)
+            {
+                endpoint.Destroy();
+            }
+            _login = false;
         }
 
         /// <summary>
@@ -157,6 +170,7 @@ namespace com.garvilin.Common.Net
             {
                 return;
             }
+            Destroy();
             _localName = playerName;
             TcpClient client = null;
             // The constructor argument is a label that includes the player name.
@@ -182,9 +196,13 @@ namespace com.garvilin.Common.Net
                 if (createUser)
                 {
                     // Join is held back until the server answers createuser, so login uses the
-                    // account that was just created. The callback stays registered, so a later
-                    // createuser reply would send join again.
-                    AddCallback("createuser", (command) =>
+                    // account that was just created. The callback is removed after its first
+                    // createuser reply.
+                    if (_createUserCallback != null && CallbackTable.ContainsKey("createuser"))
+                    {
+                        CallbackTable["createuser"].Remove(_createUserCallback);
+                    }
+                    _createUserCallback = (command) =>
                     {
                         SendCommand(new LobbyCommandJoin()
                         {
@@ -200,7 +218,8 @@ namespace com.garvilin.Common.Net
                             CanHost = canhost
                         });
                         return true;
-                    });
+                    };
+                    AddCallback("createuser", _createUserCallback);
                     SendCommand(new LobbyCommandCreateUser() { App = appName, Name = playerName, Password = playerPassword, Link = link });
                 }
                 else
@@ -487,6 +506,7 @@ namespace com.garvilin.Common.Net
             this.ClearRoom();
             this.ClearMember();
             _localName = null;
+            _currentRoom = null;
 
             _login = false;
 
@@ -814,8 +834,10 @@ namespace com.garvilin.Common.Net
         }
         private void ReceiveCommand(TcpEndPoint endpoint, Byte[] buffer, int len)
         {
-            LogWriter.Instance.Out("Client Received: " + Encoding.UTF8.GetString(buffer, 0, len), LogWriter.LogLevel.Finest);
-            foreach (LobbyCommand command in commandBuffer.Input(Encoding.UTF8.GetString(buffer, 0, len)))
+            char[] chars = new char[_decoder.GetCharCount(buffer, 0, len)];
+            String text = new String(chars, 0, _decoder.GetChars(buffer, 0, len, chars, 0));
+            LogWriter.Instance.Out("Client Received: " + text, LogWriter.LogLevel.Finest);
+            foreach (LobbyCommand command in commandBuffer.Input(text))
             {
                 LogWriter.Instance.Out("Client Received: " + command.GetMessageType(), LogWriter.LogLevel.Finest);
                 if (this._receiveTable.ContainsKey(command.GetMessageType()))
@@ -832,8 +854,12 @@ namespace com.garvilin.Common.Net
                             foreach (CommandDelegate callback in CallbackTable[command.GetMessageType()])
                             {
                                 callback(command);
+                                if (callback == _createUserCallback)
+                                {
+                                    removeList.Add(callback);
+                                }
                             }
-                            // removeList is never filled, so no callback is ever removed.
+                            // Only the one-shot createuser callback is removed.
                             this.CallbackTable[command.GetMessageType()].RemoveAll(x => removeList.Contains(x));
                         }
 
