@@ -281,9 +281,9 @@ namespace com.garvilin.Common.Net
 
                 if ( PropertyChanged != null )
                 {
-                    // DisplayInfo reads ConnectTo.Name but is not raised here; a view only shows a
-                    // new partner once Connect, Host, Info or Start changes.
+                    // DisplayInfo reads ConnectTo.Name, so it is raised here as well.
                     PropertyChanged.Invoke( this, new PropertyChangedEventArgs( "ConnectTo" ) );
+                    PropertyChanged.Invoke( this, new PropertyChangedEventArgs( "DisplayInfo" ) );
                 }
             }
         }
