@@ -79,6 +79,13 @@ namespace com.garvilin.Common.Net
 				client.OnReceive += new TcpEndPoint.ReceiveCallback(delegate(TcpEndPoint endpoint, byte[] buffer, int len)
 				{
 					int offset = 0;
+					lock (this)
+					{
+						if (!Members.ContainsKey(endpoint))
+						{
+							return;
+						}
+					}
 					if (member.Signature == null)
 					{
 						if (len >= 4)
@@ -182,6 +189,12 @@ namespace com.garvilin.Common.Net
 			lock (this)
 			{
 				if (_apps.Count(x => x.Name.Equals(destroyAppCommand.App, StringComparison.OrdinalIgnoreCase)) == 0)
+				{
+					return true;
+				}
+
+				if (_apps.Count(x => x.Name.Equals(destroyAppCommand.App, StringComparison.OrdinalIgnoreCase) &&
+					(x.Members.Count() > 0 || x.PublicApp)) > 0)
 				{
 					return true;
 				}
