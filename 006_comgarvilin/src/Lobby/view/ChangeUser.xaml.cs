@@ -364,9 +364,9 @@ namespace com.garvilin.Lobby.view
             LobbyConfig.Instance.PlayerColor = PlayerColor;
             LobbyConfig.Instance.PlayerLink = PlayerLink;
 
-            if (LobbyConfig.Instance.Statuses.Count(MatchesPlayerStatus) == 0)
+            if (StatusItem.Count(MatchesPlayerStatus) == 0)
             {
-                LobbyConfig.Instance.Statuses.Add(new Status
+                StatusItem.Add(new Status
                     {
                         Label = PlayerStatus,
                         IsDefault = false
@@ -422,7 +422,10 @@ namespace com.garvilin.Lobby.view
             switch (e.Key)
             {
                 case Key.Return:
-                    OnExecute(null, null);
+                    if (IsExecuteEnabled)
+                    {
+                        OnExecute(null, null);
+                    }
                     break;
                 case Key.Escape:
                     IsOpen = false;
@@ -472,6 +475,7 @@ namespace com.garvilin.Lobby.view
         {
             Button button = sender as Button;
             LobbyConfig.Instance.Statuses.Remove((Status) button.Tag);
+            StatusItem.Remove((Status) button.Tag);
         }
         #endregion
 
