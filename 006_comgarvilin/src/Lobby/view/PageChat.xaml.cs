@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -367,7 +368,8 @@ namespace com.garvilin.Lobby.view
 			        if (LobbyCS.Instance.Connection == LobbyCS.ConnectionType.NoConnect)
 			        {
 			            // The continuation runs on the synchronization context current when this
-			            // callback runs. The profile is resent only when the game info text
+			            // callback runs, or on the thread pool when there is none. The profile is
+			            // resent only when the game info text
 			            // actually changed.
 			            GameInfo.Instance.Update(LobbyConfig.Instance).ContinueWith(t =>
 			            {
@@ -388,7 +390,7 @@ namespace com.garvilin.Lobby.view
 			                        LobbyConfig.Instance.PlayerLink
 			                    );
 			                }
-                        }, TaskScheduler.FromCurrentSynchronizationContext());
+                        }, SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Default);
 			        }
 			    }
 
