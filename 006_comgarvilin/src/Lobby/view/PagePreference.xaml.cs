@@ -253,7 +253,7 @@ namespace com.garvilin.Lobby.view {
 
 				// 言語
 				var menulanguage = PreferenceMenus.Where(x => x.ID == "Language");
-				if (menulanguage != null && menulanguage.Count() > 0) {
+				if (menulanguage != null && menulanguage.Count() > 0 && (menulanguage.First() as MenuItemComboBox).Selected != null) {
 					LobbyConfig.Instance.Language = (menulanguage.First() as MenuItemComboBox).Selected.Name;
 				}
 
