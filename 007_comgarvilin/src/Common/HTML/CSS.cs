@@ -16,10 +16,10 @@ namespace com.garvilin.Common.HTML
     {
         //CSS2.1特殊字列正規表現
         static Regex _identRE = new Regex(@"[-]?([_a-zA-Z]|[^\u0000-\u00ed]|((\\[0-9a-fA-F]{1,6}(\r\n|[ \n\r\t\f])?)|\\[^\n\r\f0-9a-fA-F]))([_a-zA-Z0-9-]|[^\u0000-\u00ed]|((\\[0-9a-fA-F]{1,6}(\r\n|[ \n\r\t\f])?)|\\[^\n\r\f0-9a-fA-F]))*");
-        static Regex _numRE = new Regex(@"([0-9]+)|([0-9]*\.[0-9]+)");
+        static Regex _numRE = new Regex(@"[-]?([0-9]*\.[0-9]+|[0-9]+)");
         static Regex _string1RE = new Regex(@"\""([^\n\r\f\\""]|\\(\n|\r\n|\r|\f)|((\\[0-9a-fA-F]{1,6}(\r\n|[ \n\r\t\f])?)|\\[^\n\r\f0-9a-fA-F]))*\""");
         static Regex _string2RE = new Regex(@"\'([^\n\r\f\\']|\\(\n|\r\n|\r|\f)|((\\[0-9a-fA-F]{1,6}(\r\n|[ \n\r\t\f])?)|\\[^\n\r\f0-9a-fA-F]))*\'");
-        static Regex _nmcharRE = new Regex(@"#[_a-zA-Z0-9-]|[^\0-\237]|((\\[0-9a-fA-F]{1,6}(\r\n|[ \n\r\t\f])?)|\\[^\n\r\f0-9a-fA-F])");
+        static Regex _nmcharRE = new Regex(@"[_a-zA-Z0-9-]|[^\0-\237]|((\\[0-9a-fA-F]{1,6}(\r\n|[ \n\r\t\f])?)|\\[^\n\r\f0-9a-fA-F])");
         static Regex _unicoderangeRE = new Regex(@"u\+[0-9a-fA-F?]{1,6}(-[0-9a-fA-F]{1,6})?");
         static Regex _uriRE = new Regex(@"[^\)]+");
 
@@ -88,10 +88,11 @@ namespace com.garvilin.Common.HTML
         //コメント？
         private bool IsComment()
         {
-            // Both checks test for a match starting exactly at _pos. "<!--" is skipped up to "-->"
-            // like a comment.
+            // Each check tests for a match starting exactly at _pos. "<!--" and "-->" are skipped
+            // on their own, like whitespace.
             if (_contents.IndexOf("/*", _pos) == _pos) { return true; }
             if (_contents.IndexOf("<!--", _pos) == _pos) { return true; }
+            if (_contents.IndexOf("-->", _pos) == _pos) { return true; }
             return false;
         }
         //コメント
@@ -113,14 +114,10 @@ namespace com.garvilin.Common.HTML
             else if (_contents.IndexOf("<!--", _pos) == _pos)
             {
                 _pos += 4;
-                int newpos = _contents.IndexOf("-->", _pos);
-                if (newpos == -1)
-                {
-                    LogWriter.Instance.Out("Invalid Comment", LogWriter.LogLevel.NORMAL);
-                    throw new FormatException();
-                }
-
-                _pos = newpos + 3;
+            }
+            else if (_contents.IndexOf("-->", _pos) == _pos)
+            {
+                _pos += 3;
             }
         }
         // スタイルシート解析
@@ -336,6 +333,7 @@ namespace com.garvilin.Common.HTML
 
             if (_contents[_pos] == '#')
             {
+                sb.Append('#');
                 for (_pos++; ; )
                 {
                     Match nmchar = _nmcharRE.Match(_contents, _pos);
