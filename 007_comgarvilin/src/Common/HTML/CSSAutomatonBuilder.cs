@@ -107,7 +107,7 @@ namespace com.garvilin.Common.HTML
                         {
                             pos += name.Value.Count();
 
-                            if (elem[pos] == '=')
+                            if (elem.Length > pos && elem[pos] == '=')
                             {
                                 //分からん
                                 Match m_val = _nameRE.Match(elem, pos);
@@ -123,9 +123,9 @@ namespace com.garvilin.Common.HTML
                     }
                 }
                 m.SetConnect(cond, con);
-                // Before any "*", ">" or "+" is seen, a self-loop lets this state pass over
-                // elements that do not match. The flags are never reset, so no later part gets
-                // such a loop.
+                // Unless this part starts with "*", "." or "#" or follows ">" or "+", a self-loop
+                // lets this state pass over elements that do not match. The flags are cleared
+                // after each part.
                 if (!alreadySet_sibling && !alreadySet_any && !alreadySet_child)
                 {
                     m.SetConnect(new CSSCondition() { Any = true },
@@ -135,6 +135,9 @@ namespace com.garvilin.Common.HTML
                             Next = m,       //自分自身への遷移
                         });
                 }
+                alreadySet_any = false;
+                alreadySet_child = false;
+                alreadySet_sibling = false;
                 m = next;
             }
             // The state reached after the last part is the accepting state.
