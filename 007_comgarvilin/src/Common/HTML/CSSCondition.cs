@@ -31,7 +31,7 @@ namespace com.garvilin.Common.HTML
         public bool IsMatch(XElement element)
         {
             // 要素か* (全部)です
-            if (ElementName != ALL && !String.Equals(ElementName, element.Name.LocalName, StringComparison.OrdinalIgnoreCase))
+            if (!Any && ElementName != ALL && !String.Equals(ElementName, element.Name.LocalName, StringComparison.OrdinalIgnoreCase))
                 return false;
 
             // たぶん、要素が持っている属性
