@@ -207,7 +207,7 @@ namespace com.garvilin.Common.HTML
     /// is taken. "1.5em" works because the integer branch fails at the "." and the decimal branch
     /// is tried next.
     /// </summary>
-    private static Regex _numberRE = new Regex(@"(?<Number>-?[0-9]+|[0-9]*\.[0-9]+)((?<Percent>%)|(?<Unit>[a-zA-Z][a-zA-Z]))");
+    private static Regex _numberRE = new Regex(@"(?<Number>-?[0-9]+|-?[0-9]*\.[0-9]+)((?<Percent>%)|(?<Unit>[a-zA-Z][a-zA-Z]))");
     private static Dictionary<string, CSSNumber.NumberUnit> _units = new Dictionary<string, CSSNumber.NumberUnit>()
     {
       { "em", CSSNumber.NumberUnit.EM },
@@ -239,9 +239,9 @@ namespace com.garvilin.Common.HTML
             if (match.Groups["Percent"].Success)
             {
               newnumber.Type = CSSNumber.NumberType.Percentage;
-              // Double.Parse uses the current culture. A FormatException here is caught below and
+              // Double.Parse uses the invariant culture. A FormatException here is caught below and
               // leaves the result unset.
-              newnumber.Value = Double.Parse(match.Groups["Number"].Value);
+              newnumber.Value = Double.Parse(match.Groups["Number"].Value, System.Globalization.CultureInfo.InvariantCulture);
               newnumber.Unit = CSSNumber.NumberUnit.NO;
             }
             else
@@ -252,7 +252,7 @@ namespace com.garvilin.Common.HTML
               // assigned.
               if (_units.ContainsKey(unit))
                 newnumber.Unit = _units[unit];
-              newnumber.Value = Double.Parse(match.Groups["Number"].Value);
+              newnumber.Value = Double.Parse(match.Groups["Number"].Value, System.Globalization.CultureInfo.InvariantCulture);
             }
             result.Type = CSSValue<CSSNumber>.ValueType.Value;
             result.Value = newnumber;
@@ -289,6 +289,9 @@ namespace com.garvilin.Common.HTML
       //Third, optionally another value separated by / and then a line-height value:
       if (values[pos].Equals("/"))
       {
+        pos++;
+        if (values.Count() <= pos)
+          return;
         LineHeight.Replace(ReadNumber(values[pos], important));
         pos++;
         if (values.Count() <= pos)
