@@ -84,7 +84,7 @@ namespace com.garvilin.Common.IO
                 }
                 else
                 {
-                    openFlag = FileMode.Truncate;
+                    openFlag = FileMode.Create;
                 }
                 return await Task.FromResult<Stream>(System.IO.File.Open(CachedPathName == null ? PathName : CachedPathName, openFlag, FileAccess.Write));
             }
