@@ -67,7 +67,7 @@ namespace com.garvilin.Common.IO
             try
             {
                 List<File> ret = new List<File>();
-                ret.AddRange(Directory.GetFiles(PathName, filter, SearchOption.AllDirectories).Select(x => new File(x)));
+                ret.AddRange(Directory.GetFiles(PathName, filter == "" ? "*" : filter, SearchOption.AllDirectories).Select(x => new File(x)));
                 return await Task.FromResult(ret.ToArray());
             }
             catch(DirectoryNotFoundException)
