@@ -74,8 +74,8 @@ namespace com.garvilin.Common.NN
                 Array.Copy(this.Raw, this.Offset + srcStart, dest, destStart, length);
             else
             {
-                for (int i = 0; i < Length / Stride; i++)
-                    Array.Copy(this.Raw, GetRawIndex(srcStart + i * Stride), dest, destStart + i * Stride, Stride);
+                for (int i = 0; i < length; i += Stride)
+                    Array.Copy(this.Raw, GetRawIndex(srcStart + i), dest, destStart + i, Math.Min(Stride, length - i));
             }
         }
 
@@ -97,9 +97,9 @@ namespace com.garvilin.Common.NN
             }
             else
             {
-                for (int i = 0; i < dest.Length / dest.Stride; i++)
+                for (int i = 0; i < length; i += dest.Stride)
                 {
-                    Array.Copy(this.Raw, this.Offset + srcStart + i * dest.Stride, dest.Raw, dest.GetRawIndex(destStart + i * dest.Stride), dest.Stride);
+                    Array.Copy(this.Raw, this.Offset + srcStart + i, dest.Raw, dest.GetRawIndex(destStart + i), Math.Min(dest.Stride, length - i));
                 }
             }
         }
@@ -110,8 +110,8 @@ namespace com.garvilin.Common.NN
                 Array.Copy(src, srcStart, this.Raw, this.Offset + destStart, length);
             else
             {
-                for (int i = 0; i < Length / Stride; i++)
-                    Array.Copy(src, srcStart + i * Stride, this.Raw, GetRawIndex(destStart + i * Stride), Stride);
+                for (int i = 0; i < length; i += Stride)
+                    Array.Copy(src, srcStart + i, this.Raw, GetRawIndex(destStart + i), Math.Min(Stride, length - i));
             }
         }
 
@@ -132,9 +132,9 @@ namespace com.garvilin.Common.NN
             }
             else
             {
-                for (int i = 0; i < src.Length / src.Stride; i++)
+                for (int i = 0; i < length; i += src.Stride)
                 {
-                    Array.Copy(src.Raw, src.GetRawIndex(srcStart + i * src.Stride), this.Raw, this.Offset + destStart + i * src.Stride, src.Stride);
+                    Array.Copy(src.Raw, src.GetRawIndex(srcStart + i), this.Raw, this.Offset + destStart + i, Math.Min(src.Stride, length - i));
                 }
             }
         }
