@@ -34,11 +34,11 @@ namespace com.garvilin.Common.NN
 
             // マジックナンバーをスルー
             var magicNumberBuf = new byte[4];
-            await fileStream.ReadAsync(magicNumberBuf, 0, 4);
+            await ReadFullyAsync(fileStream, magicNumberBuf, 4);
 
             // デライム的な画像数情報の取得
             var imagesBuf = new byte[4];
-            await fileStream.ReadAsync(imagesBuf, 0, 4);
+            await ReadFullyAsync(fileStream, imagesBuf, 4);
             // Header integers are big-endian, so the bytes are reversed before BitConverter on
             // little-endian machines.
             var images = BitConverter.ToInt32(imagesBuf.Reverse().ToArray(), 0);
@@ -48,7 +48,7 @@ namespace com.garvilin.Common.NN
 
             var imageBuf = new byte[images];
 
-            await fileStream.ReadAsync(imageBuf, 0, images);
+            await ReadFullyAsync(fileStream, imageBuf, images);
 
             // Labels are one-hot over ten classes; a label byte of 3 sets column 3 of that row.
             result = new Tensor(new[] { images, 10 });
@@ -66,11 +66,11 @@ namespace com.garvilin.Common.NN
         {
             // マジックナンバーをスルー
             var magicNumberBuf = new byte[4];
-            await fileStream.ReadAsync(magicNumberBuf, 0, 4);
+            await ReadFullyAsync(fileStream, magicNumberBuf, 4);
 
             // デライム的な画像数情報の取得
             var imagesBuf = new byte[4];
-            await fileStream.ReadAsync(imagesBuf, 0, 4);
+            await ReadFullyAsync(fileStream, imagesBuf, 4);
             var images = BitConverter.ToInt32(imagesBuf.Reverse().ToArray(), 0);
 
             //リミット調整
@@ -79,13 +79,13 @@ namespace com.garvilin.Common.NN
             // 行という概念がないと思うので
             // ヒント的な情報をスルー
             var rowsBuf = new byte[4];
-            await fileStream.ReadAsync(rowsBuf, 0, 4);
+            await ReadFullyAsync(fileStream, rowsBuf, 4);
             var rows = BitConverter.ToInt32(rowsBuf.Reverse().ToArray(), 0);
 
             // 列という概念がないのでひとまず
             // ヒント的な情報をスルー
             var columnsBuf = new byte[4];
-            await fileStream.ReadAsync(columnsBuf, 0, 4);
+            await ReadFullyAsync(fileStream, columnsBuf, 4);
             var columns = BitConverter.ToInt32(columnsBuf.Reverse().ToArray(), 0);
 
             // 画像の数とそのサイズを確定する
@@ -99,7 +99,7 @@ namespace com.garvilin.Common.NN
                 float[] imageDouble = new float[rows * columns];
 
                 // 画像と正解ラベルのセット
-                await fileStream.ReadAsync(imageBuf, 0, rows * columns);
+                await ReadFullyAsync(fileStream, imageBuf, rows * columns);
                 for (int j = 0; j < rows * columns; j++)
                 {
                     // Pixel bytes 0-255 are scaled into the range 0 to 1.
@@ -112,6 +112,17 @@ namespace com.garvilin.Common.NN
             return result;
         }
 
+
+        private static async Task ReadFullyAsync(Stream stream, byte[] buffer, int count)
+        {
+            int read = 0;
+            while (read < count)
+            {
+                int n = await stream.ReadAsync(buffer, read, count - read);
+                if (n == 0) break;
+                read += n;
+            }
+        }
 
         public void LoadParameter(IAnalyzer analyzer, BinaryReader file)
         {
