@@ -90,9 +90,9 @@ using System;
                     for(var v = 0; v < _hidden + D; v++) {
                         float e;
                         if(v < _hidden) {
-                            e = h[hOffset + n * (_hidden + D + hs2[0]) + v * hs2[1]];
+                            e = h[hOffset + n * (_hidden + hs2[0]) + v * hs2[1]];
                         } else {
-                            e = d[dOffset + n * (T * (_hidden + D) + ds[0]) + t * (_hidden + D + ds[1]) + (v - _hidden) * ds[2]];
+                            e = d[dOffset + n * (T * D + ds[0]) + t * (D + ds[1]) + (v - _hidden) * ds[2]];
                         }
                         c[cOffset] = e;
                         cOffset += cs2[2];
@@ -127,7 +127,7 @@ using System;
                     for(var v = 0; v < _hidden + _hidden; v++) {
                         float e = 0;
                         if(v < _hidden) {
-                            e = h[hOffset + n * (_hidden + _hidden + hs2[0]) + v * hs2[1]];
+                            e = h[hOffset + n * (_hidden + hs2[0]) + v * hs2[1]];
                         } else {
                             e = h1[h1Offset + n * (T * _hidden + h1s[0]) + t * (_hidden + h1s[1]) + (v - _hidden) * h1s[2]];
                         }
@@ -179,7 +179,7 @@ using System;
                 for(var v = 0; v < _hidden; v++) {
                     var acc = 0f;
                     for(var t = 0; t < T; t++) {
-                        acc += c[cOffset + n * (_hidden * T + cs[0]) + v * (T + cs[1]) + t * cs[2]];
+                        acc += c[cOffset + n * (_hidden * T + cs[0]) + t * (_hidden + cs[1]) + v * cs[2]];
                     }
                     d[dOffset + n * (_hidden + ds[0]) + v * ds[1]] = acc;
                 }
