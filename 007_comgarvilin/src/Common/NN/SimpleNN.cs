@@ -215,7 +215,7 @@ namespace com.garvilin.Common.NN
         /// Per layer the write order is B, W, DB, DW. Load reads in the same order into tensors
         /// that already exist, so the network must be initialised with the same shapes first.
         /// </summary>
-        public async void Save(BinaryWriter fileStream)
+        public void Save(BinaryWriter fileStream)
         {
             foreach (var l in WeightedLayers)
             {
@@ -239,11 +239,9 @@ namespace com.garvilin.Common.NN
                     t.Write(fileStream);
                 }
             }
-
-            await Task.FromResult<object>(null);
         }
 
-        public async void Load(BinaryReader fileStream)
+        public void Load(BinaryReader fileStream)
         {
             foreach (var l in WeightedLayers)
             {
@@ -267,8 +265,6 @@ namespace com.garvilin.Common.NN
                     t.Load(fileStream);
                 }
             }
-
-            await Task.FromResult<object>(null);
         }
     }
 }
