@@ -54,7 +54,7 @@ namespace com.garvilin.Common.NN
             {
                 int n = (int)rawT[posT];
                 // Picks the predicted probability of the correct class for each row.
-                rawRes[posRes] = rawY[posY + i * (_y.Shape[1] + stepY[0]) + n * stepY[1]];
+                rawRes[posRes] = n == ignoreLabel ? 1f : rawY[posY + i * (_y.Shape[1] + stepY[0]) + n * stepY[1]];
 
                 posT += stepT[0];
                 posRes += stepRes[0];
@@ -92,7 +92,8 @@ namespace com.garvilin.Common.NN
             {
                 var n = rawT[posT];
                 var (rawdx, posdx, stepdx) = dx.GetRaw();
-                rawdx[posdx + i * (dx.Shape[1] + stepdx[0]) + (int)n * stepdx[1]] -= 1;
+                if ((int)n != ignoreLabel)
+                    rawdx[posdx + i * (dx.Shape[1] + stepdx[0]) + (int)n * stepdx[1]] -= 1;
                 posT += stepT[0];
             }
 
