@@ -99,8 +99,12 @@ namespace com.garvilin.Common.Net {
                 }
             }
             foreach (LobbyRoom del in removeRooms) {
+                lock (this) {
+                    if (del.Members.Count() != 0 || !this.Rooms.Remove(del)) {
+                        continue;
+                    }
+                }
                 this.Lobby.SendToApp(member, new LobbyCommandDestroyRoom() { Room = del.Name });
-                this.Rooms.Remove(del);
             }
         }
     }
