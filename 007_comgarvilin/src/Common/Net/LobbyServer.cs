@@ -79,9 +79,15 @@ namespace com.garvilin.Common.Net
                 }
 
                 LobbyCommandBuilder commandBuffer = new LobbyCommandBuilder();
+                Decoder decoder = Encoding.UTF8.GetDecoder();
+                bool rejected = false;
 
                 client.OnReceive += delegate (TcpEndPoint endpoint, byte[] buffer, int len)
                 {
+                    if (rejected)
+                    {
+                        return;
+                    }
                     int top = 0;
                     if (member.Signature == null)
                     {
@@ -92,10 +98,12 @@ namespace com.garvilin.Common.Net
                                  !member.Signature.Equals(ResourceManager.Instance.GetString("Lobby_Meta", _jp)))
                             {
                                 LogWriter.Instance.Out("Signature Error", LogWriter.LogLevel.Error);
+                                rejected = true;
                                 lock (this)
                                 {
                                     Members.Remove(endpoint);
                                 }
+                                endpoint.Destroy();
 
                                 return;
                             }
@@ -110,7 +118,9 @@ namespace com.garvilin.Common.Net
                     }
 
                     LogWriter.Instance.Out("Server Receive:[" + len.ToString() + " bytes]", LogWriter.LogLevel.Debug);
-                    foreach (LobbyCommand command in commandBuffer.Input(Encoding.UTF8.GetString(buffer, top, len)))
+                    char[] chars = new char[decoder.GetCharCount(buffer, top, len)];
+                    int charLen = decoder.GetChars(buffer, top, len, chars, 0);
+                    foreach (LobbyCommand command in commandBuffer.Input(new string(chars, 0, charLen)))
                     {
                         if (_receiveTable.ContainsKey(command.GetMessageType()) && _server != null)
                         {
@@ -185,7 +195,7 @@ namespace com.garvilin.Common.Net
                     return;
                 }
 
-                _apps.RemoveAll(x => x.Name.Equals(destroyAppCommand.App, StringComparison.OrdinalIgnoreCase));
+                _apps.RemoveAll(x => x.Name.Equals(destroyAppCommand.App, StringComparison.OrdinalIgnoreCase) && !x.PublicApp && x.Members.Count() == 0);
             }
         }
 
@@ -377,7 +387,7 @@ namespace com.garvilin.Common.Net
                     return;
                 }
 
-                if (!Members[client].IsGallery && searchConnected.Count() >= MaxPlayer - 1)
+                if (!connectCommand.IsGallery && searchConnected.Count() >= MaxPlayer - 1)
                 {
                     SendError(client, "PlayerLimit");
                     return;
