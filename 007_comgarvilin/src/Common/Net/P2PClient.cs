@@ -557,17 +557,20 @@ namespace com.garvilin.Common.Net
                 else if(message is P2PMessageAddPlayer addPlayer)
                 {
                     // ゲーム開始確認
-                    var started = _clients.Where(x => x.Value.ID == addPlayer.Host);
                     String error_message = null;
-                    if (started.Count() > 0 && _started.ContainsKey(started.First().Key))
+                    lock (this)
                     {
-                        error_message = _started[started.First().Key];
-                    }
+                        var started = _clients.Where(x => x.Value.ID == addPlayer.Host);
+                        if (started.Count() > 0 && _started.ContainsKey(started.First().Key))
+                        {
+                            error_message = _started[started.First().Key];
+                        }
 
-                    // プレーヤー制限確認
-                    if (started.Count() > 0 && _playerLimit.ContainsKey(started.First().Key) && addPlayer.PlayerType != 1)
-                    {
-                        error_message = _playerLimit[started.First().Key];
+                        // プレーヤー制限確認
+                        if (started.Count() > 0 && _playerLimit.ContainsKey(started.First().Key) && addPlayer.PlayerType != 1)
+                        {
+                            error_message = _playerLimit[started.First().Key];
+                        }
                     }
 
                     // エラーメッセージのみを送る
@@ -633,7 +636,12 @@ namespace com.garvilin.Common.Net
                 }
 
                 // その他の相手
-                foreach (var item in _clients)
+                List<KeyValuePair<TcpEndPoint, PlayerInfo>> targets;
+                lock (this)
+                {
+                    targets = _clients.ToList();
+                }
+                foreach (var item in targets)
                 {
                     if (item.Value.ID != message.PlayerID)
                     {
