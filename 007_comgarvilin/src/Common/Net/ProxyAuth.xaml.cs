@@ -74,7 +74,7 @@ public partial class ProxyAuth : Popup, INotifyPropertyChanged
   {
     switch ( key ) {
     case 402: OnOK( null, null ); return true;
-    case 407: IsOpen = false; return true;
+    case 407: OnCancel( null, null ); return true;
     default: break;
     }
     return false;
