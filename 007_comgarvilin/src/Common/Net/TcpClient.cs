@@ -50,14 +50,14 @@ public class TcpClient
         endpoint = new TcpEndPoint( _name, _socket, false );
         endpoint.OnError += ( TcpEndPoint.ErrorCode error ) => {
             if( OnError != null ) OnError( error );
-            if( added && OnRemoveClient != null ) OnRemoveClient( endpoint );
+            if( added && OnRemoveClient != null ) { added = false; OnRemoveClient( endpoint ); }
         };
         if ( OnAddClient != null ) {
             OnAddClient( endpoint );
             added = true;
         }
         endpoint.OnDisconnect += ( TcpEndPoint endpoint2 ) => {
-            if( added && OnRemoveClient != null ) OnRemoveClient( endpoint );
+            if( added && OnRemoveClient != null ) { added = false; OnRemoveClient( endpoint ); }
         };
         endpoint.Init();
         } catch ( SocketException ec ) {
