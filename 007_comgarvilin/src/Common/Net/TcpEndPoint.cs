@@ -38,7 +38,8 @@ public class TcpEndPoint
       try {
         if ( _socket != null ) {
         for(;;) {
-            if ( _socket == null ) {
+            var socket = _socket;
+            if ( socket == null ) {
                 LogWriter.Instance.Out( "TcpEndPoint: Receive: Client disconnected", LogWriter.LogLevel.Trace );
                 Destroy();
                 if ( OnError != null ) OnError( ErrorCode.Disconnected );
@@ -46,7 +47,7 @@ public class TcpEndPoint
             }
             var buf = new byte[4096];
             var seg = new ArraySegment<byte>( buf, 0, 4096 );
-            int read = await _socket.ReceiveAsync( seg, SocketFlags.None );
+            int read = await socket.ReceiveAsync( seg, SocketFlags.None );
             if ( read <= 0 ) {
                 // semi error occurred or socket disconnected ?
                 LogWriter.Instance.Out( "TcpEndPoint: Receive: Client disconnected", LogWriter.LogLevel.Trace );
@@ -79,26 +80,30 @@ public class TcpEndPoint
 
     public void Destroy() {
       try {
+        bool closed = false;
         lock ( this ) {
         if( _socket != null ) {
+            closed = true;
             LogWriter.Instance.Out( "TcpEndPoint[" + _name + "] Close", LogWriter.LogLevel.Trace );
             try {
             _socket.Shutdown( SocketShutdown.Both );
             } catch ( SocketException ) {
                 LogWriter.Instance.Out( "TcpEndPoint[" + _name + "] Destroy SocketException", LogWriter.LogLevel.Debug );
             } catch( ObjectDisposedException ) { /* intentional */ }
+            _socket.Close();
             _socket = null;
         }
         }
-        if ( OnDisconnect != null ) OnDisconnect( this );
+        if ( closed && OnDisconnect != null ) OnDisconnect( this );
       } catch ( IOException ) { /* intentional */ }
     }
 
     public async void Send( byte[] data, int len ) {
       try {
-        if ( _socket == null ) return;
+        var socket = _socket;
+        if ( socket == null ) return;
         var seg = new ArraySegment<byte>( data, 0, len );
-        await _socket.SendAsync( seg, SocketFlags.None );
+        await socket.SendAsync( seg, SocketFlags.None );
       } catch ( ObjectDisposedException ) {
         LogWriter.Instance.Out( "TcpEndPoint[" + _name + "] BeginSend ObjectDisposedException", LogWriter.LogLevel.Debug );
       } catch ( SocketException se ) {
