@@ -110,6 +110,7 @@ public class TcpServer
             LogWriter.Instance.Out( "TcpServer[" + _name + "] EndAcceptSocket ObjectDisposedException", LogWriter.LogLevel.Debug );
         } catch ( SocketException ec ) {
             LogWriter.Instance.Out( "TcpServer[" + _name + "] EndAcceptSocket SocketException" + ec.Message, LogWriter.LogLevel.Info );
+            if ( ec.SocketErrorCode == SocketError.ConnectionReset ) { Accept( listener ); return; }
             if( OnError != null ) OnError( TcpEndPoint.ErrorCode.CantHost );
         }
     }
