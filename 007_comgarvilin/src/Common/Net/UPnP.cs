@@ -162,7 +162,7 @@ namespace com.garvilin.Common.Net
             IfOperStatusLowerLayerDown = 7
         }
 
-        [StructLayout(LayoutKind.Sequential, Pack = 4)]
+        [StructLayout(LayoutKind.Sequential)]
         private struct SOCKET_ADDRESS
         {
             public IntPtr lpSockaddr;
