@@ -15,7 +15,7 @@ namespace com.garvilin.Common.Security
 
         public void CreateSignature()
         {
-            RSACryptoServiceProvider rsap = new RSACryptoServiceProvider();
+            RSACryptoServiceProvider rsap = new RSACryptoServiceProvider(2048);
             string privateKey = rsap.ToXmlString(true);
             Key = privateKey;
         }
