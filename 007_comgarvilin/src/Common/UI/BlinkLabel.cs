@@ -10,15 +10,17 @@ namespace com.garvilin.Common.UI
     public class BlinkLabel : Label
     {
         /// <summary>
-        /// Setting the bindable property directly, as a binding does, bypasses the CLR setter, so
-        /// the timer and colours change only when IsBlink is assigned in code.
+        /// The timer and colours follow every change of the bindable property, whether it is
+        /// assigned in code or through a binding.
         /// </summary>
         public static readonly BindableProperty IsBlinkProperty =
             BindableProperty.Create("IsBlink",
                                     typeof(bool),
                                     typeof(BlinkLabel),
                                     false,
-                                    BindingMode.TwoWay);
+                                    BindingMode.TwoWay,
+                                    propertyChanged: (bindable, oldValue, newValue) =>
+                                        ((BlinkLabel)bindable).OnIsBlinkChanged((bool)oldValue, (bool)newValue));
 
         /// <summary>
         /// Blinkする
@@ -31,36 +33,37 @@ namespace com.garvilin.Common.UI
             }
             set
             {
-                // The old value is read before SetValue so only a real false-to-true or
-                // true-to-false change starts or stops the timer; setting the same value twice
-                // does nothing.
-                bool oldvalue = (bool)GetValue(IsBlinkProperty);
-                bool newvalue = value;
                 SetValue(IsBlinkProperty, value);
-                if (!oldvalue && newvalue)
+            }
+        }
+
+        // Called by the bindable property only on a real false-to-true or true-to-false change;
+        // setting the same value twice does nothing.
+        private void OnIsBlinkChanged(bool oldvalue, bool newvalue)
+        {
+            if (!oldvalue && newvalue)
+            {
+                // A zero or negative Interval keeps the timer's previous interval instead of
+                // being applied.
+                if (Interval > 0)
                 {
-                    // A zero or negative Interval keeps the timer's previous interval instead of
-                    // being applied.
-                    if (Interval > 0)
-                    {
-                        _timer.Interval = Interval;
-                    }
-                    // The handler is attached on start and detached on stop, so each start adds
-                    // exactly one subscription and ticks never double up.
-                    _timer.Elapsed += OnTimer;
-                    _timer.Start();
-                    TextColor = ColorBlink;
-                    // Opacity is reset on both transitions so a stop mid-cycle never leaves the
-                    // label dimmed.
-                    Opacity = 1.0;
+                    _timer.Interval = Interval;
                 }
-                else if (oldvalue && !newvalue)
-                {
-                    _timer.Stop();
-                    _timer.Elapsed -= OnTimer;
-                    TextColor = ColorNotBlink;
-                    Opacity = 1.0;
-                }
+                // The handler is attached on start and detached on stop, so each start adds
+                // exactly one subscription and ticks never double up.
+                _timer.Elapsed += OnTimer;
+                _timer.Start();
+                TextColor = ColorBlink;
+                // Opacity is reset on both transitions so a stop mid-cycle never leaves the
+                // label dimmed.
+                Opacity = 1.0;
+            }
+            else if (oldvalue && !newvalue)
+            {
+                _timer.Stop();
+                _timer.Elapsed -= OnTimer;
+                TextColor = ColorNotBlink;
+                Opacity = 1.0;
             }
         }
 
