@@ -22,7 +22,11 @@ namespace com.garvilin.Common.UI
 			BindableProperty.Create("Content", typeof(View), typeof(CustomTabPage), null, BindingMode.OneWay, null, OnChangeContent, null, null, null);
 		static void OnChangeContent(BindableObject bindable, object oldValue, object newValue)
 		{
-			(bindable as CustomTabPage).Children.Add(newValue as View);
+			var page = bindable as CustomTabPage;
+			if (oldValue is View oldView)
+				page.Children.Remove(oldView);
+			if (newValue is View newView)
+				page.Children.Add(newView);
 		}
 
 		public View Content
