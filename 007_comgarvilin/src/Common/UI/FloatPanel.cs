@@ -48,15 +48,15 @@ namespace com.garvilin.Common.UI
 
         public void OnMove(double x, double y)
         {
-            // Move deltas accumulate from the press point, and the running total is added to the
-            // current margin on each move.
+            // _left and _top keep the total from the press point; each move's own delta is added to
+            // the current margin, clamped to Root.
             _left += x;
             _top += y;
-            double left = _left;
-            double top = _top;
-            if (left < 0)
+            double left = x;
+            double top = y;
+            if (Margin.Left + left < 0)
             {
-                left = 0;
+                left = -Margin.Left;
             }
             // Clamps so the panel's right edge stays within Root; Root must be set before any
             // move.
@@ -64,15 +64,15 @@ namespace com.garvilin.Common.UI
             {
                 // When the panel is wider than Root this becomes negative, placing it left of the
                 // origin.
-                left = Root.Width - Width;
+                left = Root.Width - Width - Margin.Left;
             }
-            if (top < 0)
+            if (Margin.Top + top < 0)
             {
-                top = 0;
+                top = -Margin.Top;
             }
             if (Margin.Top + top + Height > Root.Height)
             {
-                top = Root.Height - Height;
+                top = Root.Height - Height - Margin.Top;
             }
 
             // Right and bottom margins are always zero, so positioning relies only on the left and
