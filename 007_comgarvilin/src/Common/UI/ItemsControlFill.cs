@@ -165,6 +165,13 @@ namespace com.garvilin.Common.UI
 
 		void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
+			// A Reset carries no items, so every view is built again from the source.
+			if (e.Action == NotifyCollectionChangedAction.Reset)
+			{
+				ItemsChanged(this, ItemsSource, ItemsSource);
+				return;
+			}
+
 			// A Replace carries both OldItems and NewItems, so it removes first and then inserts
 			// at the same index.
 			if (e.OldItems != null)
@@ -179,12 +186,40 @@ namespace com.garvilin.Common.UI
 				int n = 0;
 				foreach (object item in e.NewItems)
 				{
-					View view = CreateView(e.NewItems, n, item);
+					View view = CreateView(sender as IEnumerable, n + e.NewStartingIndex, item);
 
 					Children.Insert(n + e.NewStartingIndex, view);
 
 					n++;
 				}
+			}
+
+			// One star definition per item, and each view placed at its position.
+			if (Orientation == ItemsControlOrientation.Horizontal)
+			{
+				while (ColumnDefinitions.Count < Children.Count)
+				{
+					ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+				}
+				while (ColumnDefinitions.Count > Children.Count)
+				{
+					ColumnDefinitions.RemoveAt(ColumnDefinitions.Count - 1);
+				}
+			}
+			else
+			{
+				while (RowDefinitions.Count < Children.Count)
+				{
+					RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+				}
+				while (RowDefinitions.Count > Children.Count)
+				{
+					RowDefinitions.RemoveAt(RowDefinitions.Count - 1);
+				}
+			}
+			for (int i = 0; i < Children.Count; i++)
+			{
+				Children[i].SetValue(Orientation == ItemsControlOrientation.Horizontal ? ColumnProperty : RowProperty, i);
 			}
 
 			UpdateChildrenLayout();
