@@ -11,7 +11,7 @@ namespace com.garvilin.Common.UI
     {
         // 方向
         public static readonly BindableProperty OrientationProperty =
-            BindableProperty.Create(nameof(Orientation), typeof(LevelBarOrientation), typeof(ItemsControlFill), LevelBarOrientation.Horizontal);
+            BindableProperty.Create(nameof(Orientation), typeof(LevelBarOrientation), typeof(LevelBar), LevelBarOrientation.Horizontal, propertyChanged: OnMax);
         public LevelBarOrientation Orientation
         {
             get { return (LevelBarOrientation)GetValue(OrientationProperty); }
@@ -19,7 +19,7 @@ namespace com.garvilin.Common.UI
         }
         // 増やす方向
         public static readonly BindableProperty DirectionProperty =
-            BindableProperty.Create(nameof(Direction), typeof(LevelBarDirection), typeof(ItemsControlFill), LevelBarDirection.LeftToRight);
+            BindableProperty.Create(nameof(Direction), typeof(LevelBarDirection), typeof(LevelBar), LevelBarDirection.LeftToRight, propertyChanged: OnMax);
         // 増やす方向
         public LevelBarDirection Direction
         {
@@ -138,6 +138,9 @@ namespace com.garvilin.Common.UI
         /// </summary>
         private void Init()
         {
+            this.ColumnDefinitions.Clear();
+            this.RowDefinitions.Clear();
+            this.Children.Clear();
             // With no spacing the bar is drawn as two proportional cells, one filled and one
             // empty; with spacing it gets one cell per level.
             if (this.ColumnSpacing == 0 && this.RowSpacing == 0)
@@ -247,8 +250,8 @@ namespace com.garvilin.Common.UI
                         }
                     }
                 }
-                // Earlier cells are discarded, but the row and column definitions added above are
-                // appended to existing ones, so calling Init again accumulates definitions.
+                // Earlier cells are discarded, and the row and column definitions added above
+                // replace the earlier ones, which Init clears first.
                 this.Children.Clear();
                 for (int i = 0; i < this.MaxLevel; i++)
                 {
