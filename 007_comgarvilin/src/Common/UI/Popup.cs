@@ -158,6 +158,12 @@ namespace com.garvilin.Common.UI
         {
             if (Animation)
             {
+                // Already open: no height change would follow, so no slide is started.
+                if (IsOpen)
+                {
+                    return true;
+                }
+
                 // Wait(0) doesn't block: while a slide holds the slot, the open is refused.
                 if (!_animating.Wait(0))
                 {
