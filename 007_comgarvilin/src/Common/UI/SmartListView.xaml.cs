@@ -391,17 +391,17 @@ namespace com.garvilin.Common.UI
             {
                 var xProp = GetProperty(x, column);
                 var yProp = GetProperty(y, column);
-                if (xProp is Int32)
+                if (xProp is Int32 && yProp is Int32)
                 {
                     return (Int32)xProp == (Int32)yProp ? 0 : ((Int32)xProp < (Int32)yProp ? -1 : 1) * (direction == ListSortDirection.Ascending ? 1 : -1);
                 }
-                else if(xProp is DateTime)
+                else if(xProp is DateTime && yProp is DateTime)
                 {
                     return DateTime.Compare((DateTime)xProp, (DateTime)yProp) * (direction == ListSortDirection.Ascending ? 1 : -1);
                 }
                 else
                 {
-                    return xProp.ToString().CompareTo(yProp.ToString()) * (direction == ListSortDirection.Ascending ? 1 : -1);
+                    return string.Compare(xProp?.ToString(), yProp?.ToString()) * (direction == ListSortDirection.Ascending ? 1 : -1);
                 }
             });
 
@@ -427,7 +427,7 @@ namespace com.garvilin.Common.UI
             string[] names = name.Split('.');
             foreach (var n in names)
             {
-                o = o.GetType().GetProperty(n).GetValue(o);
+                o = o?.GetType().GetProperty(n)?.GetValue(o);
             }
             return o;
         }
