@@ -131,6 +131,8 @@ namespace com.garvilin.Common.UI
         private static void OnChangePane(BindableObject bindable, object oldValue, object newValue)
         {
             var view = (View)newValue;
+            if (oldValue != null) ((SplitView)bindable).Children.Remove((View)oldValue);
+            if (view == null) return;
             view.SetValue(Grid.ColumnProperty, 0);
             view.SetValue(Grid.RowProperty, 1);
             ((SplitView)bindable).Children.Add(view);
@@ -142,6 +144,8 @@ namespace com.garvilin.Common.UI
         private static void OnChangeContent(BindableObject bindable, object oldValue, object newValue)
         {
             var view = (View)newValue;
+            if (oldValue != null) ((SplitView)bindable).Children.Remove((View)oldValue);
+            if (view == null) return;
             view.SetValue(Grid.ColumnProperty, 1);
             view.SetValue(Grid.RowProperty, 1);
             ((SplitView)bindable).Children.Add(view);
