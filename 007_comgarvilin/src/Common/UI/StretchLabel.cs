@@ -147,6 +147,9 @@ namespace com.garvilin.Common.UI {
             }
             // Example: 150 available units for text measured at 300 gives rate 0.5, so an original
             // size of 20 becomes 10.
+            if (_originalWidth == null) {
+                return;
+            }
             var rate = (width - Margin.Left - Margin.Right) / (double)_originalWidth;
             if (rate > 1) {
                 rate = 1;
