@@ -40,7 +40,7 @@ namespace com.garvilin.Common.UI
                 // unchanged.
                 if (_isChecked)
                 {
-                    _main.BorderColor = new Color(126, 180, 234);
+                    _main.BorderColor = Color.FromRgb(126, 180, 234);
                     _main.TextColor = Color.Red;
                 }
                 else
