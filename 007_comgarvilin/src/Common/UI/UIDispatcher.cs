@@ -21,17 +21,22 @@ namespace com.garvilin.Common.UI {
         static int MainThread = System.Environment.CurrentManagedThreadId;
 
         /// <summary>
-        /// Always queues, even on the UI thread; if action throws, the returned task never
-        /// completes.
+        /// Always queues, even on the UI thread; if action throws, the returned task is
+        /// faulted with that exception.
         /// </summary>
         public static Task<T> UIDispatchAsync(Func<Task<T>> action) {
             var tcs = new TaskCompletionSource<T>();
             try {
                 Device.BeginInvokeOnMainThread(async () => {
-                    T rtn = await action();
-                    tcs.SetResult(rtn);
+                    try {
+                        T rtn = await action();
+                        tcs.SetResult(rtn);
+                    }catch(Exception ex) {
+                        tcs.TrySetException(ex);
+                    }
                 });
             }catch(TaskCanceledException) {
+                tcs.TrySetCanceled();
             }
             return tcs.Task;
         }
