@@ -32,14 +32,14 @@ namespace com.garvilin.Common.UI.WPF {
 		/// </summary>
 		public struct CHOOSECOLOR {
 			public int lStructSize;
-			public int hwndOwner;
-			public int hInstance;
+			public IntPtr hwndOwner;
+			public IntPtr hInstance;
 			public int rgbResult;
 			public IntPtr lpCustColors;
 			public int Flags;
-			public int lCustData;
-			public int lpfnHook;
-			public int lpTemplateName;
+			public IntPtr lCustData;
+			public IntPtr lpfnHook;
+			public IntPtr lpTemplateName;
 		}
 
 		/// <summary>
@@ -89,14 +89,14 @@ namespace com.garvilin.Common.UI.WPF {
 			}
 
 			CHOOSECOLOR cc = new CHOOSECOLOR() {
-				hwndOwner = (int)hWndSrc,   //オーナーウィンドウのハンドル。ダイアログがオープン中はオーナーウィンドウは操作不能になる。Win32API FindWindowで取得できる。
-				hInstance = 0,
-				rgbResult = ToColorRef(SelectedColor),   //ダイアログで選択された色。初期色はここでわたす
+				hwndOwner = hWndSrc,   //オーナーウィンドウのハンドル。ダイアログがオープン中はオーナーウィンドウは操作不能になる。Win32API FindWindowで取得できる。
+				hInstance = IntPtr.Zero,
+				rgbResult = SelectedColor == null ? 0 : ToColorRef(SelectedColor),   //ダイアログで選択された色。初期色はここでわたす
 				lpCustColors = _rgb,  //ユーザカスタムパレットへのポインタ。RGBQUAD構造体(w32api)の配列でなければならないようです。for namespaces are System.Runtime.InteropServices.ComTypesとあったので。
 				Flags = CC_FULLOPEN | CC_RGBINIT,   //CC_FULLOPENはフルオープンで開く。CC_SOLIDCOLORを指定するとパレットに無い色が選択できなくなる。CC_RGBINITはrgbResultで指定された色を初期色とする。
-				lCustData = 0,
-				lpfnHook = 0,
-				lpTemplateName = 0
+				lCustData = IntPtr.Zero,
+				lpfnHook = IntPtr.Zero,
+				lpTemplateName = IntPtr.Zero
 			};
 			// Set after the initializer so it measures the finished struct.
 			cc.lStructSize = Marshal.SizeOf(cc);
