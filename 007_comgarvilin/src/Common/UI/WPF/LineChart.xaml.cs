@@ -192,6 +192,7 @@ namespace com.garvilin.Common.UI.WPF
             // Assigned per instance so charts do not share the static default collections.
             LeftAxisUI = new ObservableCollection<AxisScale>();
             BottomAxisUI = new ObservableCollection<AxisScale>();
+            Lines = new ObservableCollection<ChartLine>();
             HorizontalGrid = new ObservableCollection<double>();
             VerticalGrid = new ObservableCollection<double>();
             // Collections exist before InitializeComponent so the XAML bindings find them.
