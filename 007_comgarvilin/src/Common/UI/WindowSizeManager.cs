@@ -167,8 +167,8 @@ namespace com.garvilin.Common.UI {
             if (!s.Children.First(x => x is GridSplitter).IsVisible) {
                 return;
             }
-            // First throws when no entry matches, so the null check never catches a missing name.
-            var match = Splitters.First(x => x.GridName == name);
+            // FirstOrDefault returns null when no entry matches, so a missing name is skipped.
+            var match = Splitters.FirstOrDefault(x => x.GridName == name);
             if (match != null) {
                 for (int i = 0; i < match.Widths.Count(); i++) {
                     if (match.Widths[i] != null) {
@@ -187,7 +187,7 @@ namespace com.garvilin.Common.UI {
             if( Splitters.Count == 0) {
                 return;
             }
-            var match = Splitters.First(x => x.GridName == name);
+            var match = Splitters.FirstOrDefault(x => x.GridName == name);
             if (match != null) {
                 for (int i = 0; i < match.Widths.Count(); i++) {
                     // Only star sizes are saved; absolute or auto sizes become null so they are
@@ -211,7 +211,7 @@ namespace com.garvilin.Common.UI {
         }
 
         public void ColumnInit(SmartListView v, System.Collections.ObjectModel.ObservableCollection<SmartListView.ColumnInfo> infos) {
-            var match = Columns.First(x => x.SmartListViewName == v.Name);
+            var match = Columns.FirstOrDefault(x => x.SmartListViewName == v.Name);
             if (match != null) {
                 for (int i = 0; i < match.ColumnInfo.Count(); i++) {
                     // Saved widths of zero or less and entries beyond the list's column count are
