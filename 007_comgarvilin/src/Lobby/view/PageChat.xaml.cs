@@ -774,7 +774,10 @@ namespace com.garvilin.Lobby.view
             }
 			else if ( key == 407 )
             {
-				CanCancel( null );
+				if ( CanCancel( null ) )
+				{
+					OnCancel ( null );
+				}
             }
 			return true;
 
