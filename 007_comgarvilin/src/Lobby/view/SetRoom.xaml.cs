@@ -255,7 +255,9 @@ namespace com.garvilin.Lobby.view
 			switch(key) {
 				case	402:
 					{
-						OnExecute(null,null);
+						if(Check()) {
+							OnExecute(null,null);
+						}
 						return	true;
 					}
 				case	407:
