@@ -24,7 +24,7 @@ namespace com.garvilin.WeatherTyping.input
             // digits and Latin letters (101 is also "1", 216 is also "q"), so one physical key
             // feeds several targets at once. Changing a code here without changing its partner
             // moves only one of them.
-            VectorPushBack(keys, 101); InsertMap("ア", keys, "a", InputCustom.USE_NO_CUSTOM);
+            VectorPushBack(keys, 101); InsertMap("ア", keys, "あ", InputCustom.USE_NO_CUSTOM);
             VectorPushBack(keys, 102); InsertMap("イ", keys, "い", InputCustom.USE_NO_CUSTOM);
             VectorPushBack(keys, 103); InsertMap("ウ", keys, "う", InputCustom.USE_NO_CUSTOM);
             VectorPushBack(keys, 104); InsertMap("エ", keys, "え", InputCustom.USE_NO_CUSTOM);
