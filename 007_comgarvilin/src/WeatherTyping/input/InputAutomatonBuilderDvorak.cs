@@ -570,8 +570,8 @@ namespace com.garvilin.WeatherTyping.input
             VectorPushBack(stroke, 200);
             InsertMap("ヴャ", stroke, "vya", InputCustom.USE_NO_CUSTOM);//$NON-NLS-1$ //$NON-NLS-2$
 
-            // The "vi" and "vyi" entries both carry USE_NO_VY. ヴェ, by contrast, is split between
-            // USE_NO_VY for "ve" and USE_VY for "vye".
+            // The "vi" entry carries USE_NO_VY and "vyi" carries USE_VY. ヴェ is split the same way,
+            // between USE_NO_VY for "ve" and USE_VY for "vye".
             VectorPushBack(stroke, 509);
             VectorPushBack(stroke, 206);
             InsertMap("ヴィ", stroke, "vi", RomanCustom.USE_NO_VY);//$NON-NLS-1$ //$NON-NLS-2$
@@ -579,7 +579,7 @@ namespace com.garvilin.WeatherTyping.input
             VectorPushBack(stroke, 509);
             VectorPushBack(stroke, 219);
             VectorPushBack(stroke, 206);
-            InsertMap("ヴィ", stroke, "vyi", RomanCustom.USE_NO_VY);//$NON-NLS-1$ //$NON-NLS-2$
+            InsertMap("ヴィ", stroke, "vyi", RomanCustom.USE_VY);//$NON-NLS-1$ //$NON-NLS-2$
 
             VectorPushBack(stroke, 509);
             VectorPushBack(stroke, 219);
