@@ -449,7 +449,7 @@ namespace com.garvilin.WeatherTyping.input
             VectorPushBack(chars, 221);
             VectorPushBack(chars, 224);
             VectorPushBack(chars, 208);
-            InsertMap("ヴィ" /* "\u30f4\u30a3" */, chars, "vyi", RomanCustom.USE_NO_VY);
+            InsertMap("ヴィ" /* "\u30f4\u30a3" */, chars, "vyi", RomanCustom.USE_VY);
             VectorPushBack(chars, 221);
             VectorPushBack(chars, 224);
             VectorPushBack(chars, 220);
