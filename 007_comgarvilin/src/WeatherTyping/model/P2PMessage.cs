@@ -210,8 +210,7 @@ namespace com.garvilin.WeatherTyping.model
             // For the built-in Qwerty and Dvorak layouts, older peers expect a one-byte keyboard
             // flag: 0 for the KB106 layout and 1 for anything else. It takes the place of the
             // KeyCustom bytes; FromBinary reads the first of the two byte fields back as
-            // KeyCustom, so with the extra field written here the peer reads this flag as
-            // KeyCustom.
+            // KeyCustom, so the peer reads this flag as KeyCustom.
             if (!VersionWeatherTyping.InstanceApp.IMPlugin() && InputMethodAuthor == KnownSignature.GarvilinSystem && InputMethodName == "Qwerty")
             {
                 if (InputKeyboardName == ResourceManager.Instance.GetString("KB106"))
@@ -234,7 +233,10 @@ namespace com.garvilin.WeatherTyping.model
                     StreamHelper.PutBytes(writer, new byte[] { 1 });
                 }
             }
-            StreamHelper.PutBytes(writer, KeyCustom!);
+            else
+            {
+                StreamHelper.PutBytes(writer, KeyCustom!);
+            }
             StreamHelper.PutBytes(writer, InputCustom!);
             if (VersionWeatherTyping.InstanceApp.IMPlugin())
             {
