@@ -136,7 +136,7 @@ namespace com.garvilin.WeatherTyping.model.player
             // itself does not recurse again.
             if (!Shifts.Contains(keyCode) && NeedShift(keyCode, out int shiftKeyCode))
             {
-                if (keyCode == (int)KeyCode.LeftShift || keyCode == (int)KeyCode.RightShift)
+                if (shiftKeyCode == (int)KeyCode.LeftShift || shiftKeyCode == (int)KeyCode.RightShift)
                 {
                     var leftCost = CalcTypeCost(finger, (int)KeyCode.LeftShift);
                     var rightCost = CalcTypeCost(finger, (int)KeyCode.RightShift);
