@@ -297,6 +297,7 @@ namespace com.garvilin.WeatherTyping.model.player
             }
 
             long time = 0;
+            long prevStart = StartTime;
             if (StartTime != 0)
             {
                 time = t - StartTime;
@@ -310,7 +311,7 @@ namespace com.garvilin.WeatherTyping.model.player
             {
                 // Once the word is accepted, the time after EndTime is removed. For example,
                 // t=1000, StartTime=900 and EndTime=950 give 100-50=50.
-                time -= (t - EndTime);
+                time -= (t - Math.Max(EndTime, prevStart));
             }
 
             //メッセージにする
