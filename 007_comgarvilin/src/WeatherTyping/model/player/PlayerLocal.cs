@@ -315,7 +315,7 @@ namespace com.garvilin.WeatherTyping.model.player
                 time = t - this.StartTime;
                 // Moving StartTime forward makes Time the active time since the previous message,
                 // less any time after the word was accepted.
-                this.StartTime = t;
+                this.StartTime = (this.EndTime != 0) ? this.EndTime : t;
             }
             if (this.EndTime != 0)
             {
