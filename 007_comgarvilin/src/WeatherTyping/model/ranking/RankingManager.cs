@@ -120,7 +120,7 @@ namespace com.garvilin.WeatherTyping.model.ranking
 			http.Init();
 			http.Accept = "application/xml";
 			string	url = _rankingURL + "user?name=" + WebUtility.UrlEncode(name) + "&password=" + WebUtility.UrlEncode(password);
-			if (!await http.Execute(url, "GET") || http.Code == (int)HttpStatusCode.Unauthorized)
+			if (!await http.Execute(url, "GET") || http.Code != (int)HttpStatusCode.OK)
 			{
 				LogWriter.Instance.Out("WTRankingManager.getUser: " + http.Message, LogWriter.LogLevel.Error);
 				return false;
