@@ -104,8 +104,11 @@ namespace com.garvilin.WeatherTyping.model.word
             var info = new Info();
             using (var reader = XmlReader.Create(s))
             {
-                while (reader.Read())
+                // ReadFrom leaves the reader on the node after the element, so the next Read is skipped.
+                var skipRead = false;
+                while (skipRead || reader.Read())
                 {
+                    skipRead = reader.NodeType == XmlNodeType.Element && reader.Name != root;
                     if (reader.NodeType == XmlNodeType.Element)
                     {
                         if (reader.Name == root)
