@@ -74,10 +74,11 @@ namespace com.garvilin.WeatherTyping.model.word {
 
                             //空行でパートが変わる
                             if (line.Equals(string.Empty)) {
-                                // Several blank lines in a row advance part more than once, but a
-                                // list is added only when a word arrives, so a part index can
-                                // later be missing from Words and the Add below throws.
-                                part++;
+                                // part advances only once the current part holds a word, so blank
+                                // lines in a row or at the start never skip a part index.
+                                if (wordSource.Words.Count > part) {
+                                    part++;
+                                }
                                 continue;
                             }
 
