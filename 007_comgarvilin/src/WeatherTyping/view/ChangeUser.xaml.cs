@@ -224,7 +224,8 @@ namespace com.garvilin.WeatherTyping.view
             switch (e.Key)
             {
                 case Key.Enter:
-                    OnExecute(null, null);
+                    if (IsExecuteEnabled)
+                        OnExecute(null, null);
                     break;
                 case Key.Escape:
                     // Escape closes without sending or saving and is marked handled.
