@@ -22,11 +22,11 @@ namespace com.garvilin.WeatherTyping.view
             {
                 var player = BindingContext as Player;
                 if (player == null) return 0;
-                double progress = Convert.ToDouble(0);
+                double progress = Convert.ToDouble(1);
                 double cmp = Convert.ToDouble(player.Complete);
                 double cnt = Convert.ToDouble(player.WordCount);
-                // progress is always 0 here, so the result is 0 whenever cnt is non-zero; with cnt
-                // 0 the double division gives NaN, not an exception.
+                // With no words there is nothing to complete, so progress is reported as 0.
+                if (cnt == 0) return 0;
                 double result = (progress * cmp) / cnt;
                 return result;
             }
@@ -58,6 +58,8 @@ namespace com.garvilin.WeatherTyping.view
         }
 
         bool _initialized;
+        // The local player's PrePlayer that OnPlayerChanged is subscribed to.
+        PlayerPrePlayer _subscribed;
 
         async void OnAppearing(object sender, EventArgs e)
         {
@@ -109,9 +111,14 @@ namespace com.garvilin.WeatherTyping.view
                         }
                     }
 
-                    // This subscription is never removed in OnDisappearing, so each appearance
-                    // adds one more handler.
-                    WeatherTypingApplication.Instance.GetLocalPlayer().PrePlayer.PropertyChanged += OnPlayerChanged;
+                    // This subscription is removed in OnDisappearing, so each appearance keeps a
+                    // single handler.
+                    if (_subscribed != null)
+                    {
+                        _subscribed.PropertyChanged -= OnPlayerChanged;
+                    }
+                    _subscribed = WeatherTypingApplication.Instance.GetLocalPlayer().PrePlayer;
+                    _subscribed.PropertyChanged += OnPlayerChanged;
                 }
 
                 //ハードウェアキーボードの処理
@@ -142,6 +149,12 @@ namespace com.garvilin.WeatherTyping.view
         void OnDisappearing(object sender, EventArgs e)
         {
             LogWriter.Instance.Out("Game.OnDisappearing", LogWriter.LogLevel.INFO);
+            // The game may already have dropped its local player, so the player subscribed to is kept.
+            if (_subscribed != null)
+            {
+                _subscribed.PropertyChanged -= OnPlayerChanged;
+                _subscribed = null;
+            }
             if (!_initialized)
             {
                 return;
