@@ -304,7 +304,7 @@ namespace com.garvilin.WeatherTyping.view
             }
 
 
-            Current.Page.OnKey(key);
+            Current?.Page.OnKey(key);
 
             //Esc
             if (key == 407)
