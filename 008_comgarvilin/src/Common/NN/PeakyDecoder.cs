@@ -108,11 +108,11 @@ namespace com.garvilin.Common.NN
 						float v;
 						if (h < this._hidden)
 						{
-							v = hsD[hsOF + n * (this._hidden + H + hsG[0]) + h * hsG[1]];
+							v = hsD[hsOF + n * (this._hidden + hsG[0]) + h * hsG[1]];
 						}
 						else
 						{
-							v = xsdata[xsOF + n * (T * (this._hidden + H) + xsG[0]) + t * (this._hidden + H + xsG[1]) + (h - this._hidden) * xsG[2]];
+							v = xsdata[xsOF + n * (T * H + xsG[0]) + t * (H + xsG[1]) + (h - this._hidden) * xsG[2]];
 						}
 						hxXdata[hxOF] = v;
 						hxOF += hxG[2];
@@ -150,7 +150,7 @@ namespace com.garvilin.Common.NN
 						float v = 0;
 						if (h < this._hidden)
 						{
-							v = hsD[hsOF + n * (this._hidden + this._hidden + hsG[0]) + h * hsG[1]];
+							v = hsD[hsOF + n * (this._hidden + hsG[0]) + h * hsG[1]];
 						}
 						else
 						{
@@ -208,7 +208,7 @@ namespace com.garvilin.Common.NN
 					float s = 0;
 					for (var t = 0; t < T; t++)
 					{
-						s = s + sumData[sumOF + n * (this._hidden * T + sumG[0]) + h * (T + sumG[1]) + t * sumG[2]];
+						s = s + sumData[sumOF + n * (T * this._hidden + sumG[0]) + t * (this._hidden + sumG[1]) + h * sumG[2]];
 					}
 					dhsD[dhsOF + n * (this._hidden + dhsG[0]) + h * dhsG[1]] = s;
 				}
