@@ -74,10 +74,10 @@ namespace com.garvilin.WeatherTyping.WTEditor {
             } catch(Exception ex) {
                 LogWriter.Instance.Out($"MainWindow.InitApp[{ex.Message}]");
                 errorMessage = ex.Message;
-                this.ShowError(errorMessage);
-                // Any startup failure ends the process with exit code 0 once the error has been
-                // queued on the dispatcher.
-                Environment.Exit(0);
+                System.Windows.MessageBox.Show(this, errorMessage);
+                // Any startup failure ends the process with a failure exit code once the error has
+                // been shown and dismissed.
+                Environment.Exit(1);
             }
         }
         
