@@ -379,10 +379,10 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
                 }
             }
 
-            // When nothing was saved, the name and author kept at load time are restored and the
+            // When the page closes without saving, the name and author kept at load time are restored and the
             // source is marked not loaded. That way the next open reads the content from disk
             // again instead of reusing the edits that were discarded here.
-            if (!saved && _orgInputMethod != null )
+            if (!saved && result && _orgInputMethod != null )
             {
                 ((InputMethodLocal)InputMethodSource).IsLoaded = false;
                 InputMethodSource.Name = _orgInputMethod.Name;
