@@ -205,10 +205,10 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
                     result = false;
                 }
             }
-            // Unless this call saved, name and author go back to the values captured in Load and
-            // IsLoaded is cleared. New layouts never set _orgInputKeyboard, so nothing is restored
-            // for them.
-            if (!saved && _orgInputKeyboard != null)
+            // When the tab closes without this call saving, name and author go back to the values
+            // captured in Load and IsLoaded is cleared. New layouts never set _orgInputKeyboard, so
+            // nothing is restored for them.
+            if (result && !saved && _orgInputKeyboard != null)
             {
                 InputKeyboard.IsLoaded = false;
                 InputKeyboard.Name = _orgInputKeyboard.Name;
