@@ -51,7 +51,9 @@ namespace com.garvilin.Common.IO {
 				// Each entry is split on the separator into path segments, so "a/b/1.jpg" becomes
 				// three nodes.
 				var elem = e.Split(_separator);
-				foreach (var s in elem) {
+				for (int j = 0; j < elem.Length; j++) {
+
+					var s = elem[j];
 
 					// A repeated segment reuses the first node, which keeps the Index and Folder
 					// flag of the entry that created it.
@@ -60,7 +62,7 @@ namespace com.garvilin.Common.IO {
 						cursor.Children.Add(s, new SortItem {
 							Name = s,
 							Index = index,
-							Folder = s != elem.Last(),
+							Folder = j != elem.Length - 1,
 							Numbers = ExtractNumber(s) });
 					}
 					cursor = cursor.Children[s];
@@ -71,8 +73,7 @@ namespace com.garvilin.Common.IO {
 		}
 
 		/// <summary>
-		/// Lists this node's files before or after its folders, but the folder entries are always
-		/// appended after the files.
+		/// Lists this node's folders before or after its files, as _folderfirst says.
 		/// </summary>
 		private void Traverse(List<int> indexMap, SortItem current, ref int number) {
 
@@ -81,6 +82,7 @@ namespace com.garvilin.Common.IO {
 
 			var foldernum = new List<NumItem>();
 			SortFile(filelist);
+			int insertAt = indexMap.Count;
 			if (_folderfirst) {
 
 				TraverseFolder(folderlist, foldernum);
@@ -93,7 +95,8 @@ namespace com.garvilin.Common.IO {
 			SortFolder(foldernum);
 
 			foreach (var f in foldernum) {
-				indexMap.AddRange(f.Items);
+				indexMap.InsertRange(_folderfirst ? insertAt : indexMap.Count, f.Items);
+				insertAt += f.Items.Count;
 			}
 		}
 
