@@ -26,14 +26,22 @@ namespace com.garvilin.Common.Security
             SignatureInfo = new Signature();
         }
 
+        // Set when a stored key file could not be read, so Write never replaces it with a new key.
+        private bool _readFailed;
+
         public async Task Read()
         {
             ConfigReaderXML reader = new ConfigReaderXML();
             try
             {
-                using (var cr = await (await PathManager.GetWriteFolder().GetFile(ResourceManager.Instance.GetString("KeyFile"), false)).GetInputReader())
+                var keyFile = await PathManager.GetWriteFolder().GetFile(ResourceManager.Instance.GetString("KeyFile"), false);
+                // No key file yet: a key is created below.
+                if (keyFile != null)
                 {
-                    reader.Read(this, cr);
+                    using (var cr = await keyFile.GetInputReader())
+                    {
+                        reader.Read(this, cr);
+                    }
                 }
             }
             catch (FileNotFoundException)
@@ -44,6 +52,7 @@ namespace com.garvilin.Common.Security
             {
                 LogWriter.Instance.Out("KeyManager:Read:" + e.Message, LogWriter.LogLevel.Error);
                 LogWriter.Instance.Out(e.ToString() , LogWriter.LogLevel.Error);
+                _readFailed = true;
             }
             string key = GetString("Security", "Key", "");
             if (string.IsNullOrEmpty(key))
@@ -58,15 +67,24 @@ namespace com.garvilin.Common.Security
         }
         public async Task Write()
         {
+            if (_readFailed)
+            {
+                return;
+            }
             ConfigWriterXML writer = new ConfigWriterXML();
             SetString("Security", "Key", SignatureInfo.Key);
             SetString("Security", "Name", Name);
             try
             {
-                using (StreamWriter outfile = await (await PathManager.GetWriteFolder().GetFile(ResourceManager.Instance.GetString("KeyFile"),true)).GetOutputWriter())
+                // Written to a temporary file first, so a failed write leaves the key file as it was.
+                var folder = PathManager.GetWriteFolder();
+                var tempFile = await folder.GetFile(ResourceManager.Instance.GetString("KeyFile") + ".tmp", true);
+                using (StreamWriter outfile = await tempFile.GetOutputWriter())
                 {
                     writer.Write(this, outfile);
                 }
+                tempFile.Copy(Path.Combine(folder.PathName, ResourceManager.Instance.GetString("KeyFile")));
+                await tempFile.Delete();
             }
             catch(Exception e)
             {
