@@ -176,7 +176,7 @@ namespace com.garvilin.Common.UI.WPF
         public ObservableCollection<double> HorizontalGrid { get; set; }
         public ObservableCollection<double> VerticalGrid { get; set; }
         public Visibility ShowOrigin { get { return (Visibility)GetValue(ShowOriginProperty); } set { SetValue(ShowOriginProperty, value); } }
-        public Visibility Origin { get { return (Visibility)GetValue(OriginProperty); } set { SetValue(OriginProperty, value); } }
+        public String Origin { get { return (String)GetValue(OriginProperty); } set { SetValue(OriginProperty, value); } }
 
         /// <summary>
         /// A tick label and its pixel offset along the axis.
