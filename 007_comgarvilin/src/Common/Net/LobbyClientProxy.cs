@@ -43,6 +43,7 @@ namespace com.garvilin.Common.Net
 		private TcpClient _client;
 		private string _host = "";
 		private LobbyCommandBuilder commandBuffer = new LobbyCommandBuilder();
+		private Decoder receiveDecoder = Encoding.UTF8.GetDecoder();
 
 		public override bool IsLogin()
 		{
@@ -753,14 +754,16 @@ namespace com.garvilin.Common.Net
 			}
 		}
 		/// <summary>
-		/// Bytes are decoded per receive call. A multibyte UTF-8 character split across two reads
-		/// will be decoded wrongly.
+		/// One decoder serves the connection, so a multibyte UTF-8 character split across two
+		/// reads is kept until the rest arrives.
 		/// </summary>
 		private void ReceiveCommand(TcpEndPoint endpoint, byte[] buffer, int len)
 		{
-			LogWriter.Instance.Out("Client Received: " + Encoding.UTF8.GetString(buffer, 0, len), LogWriter.LogLevel.Verbose);
+			char[] chars = new char[receiveDecoder.GetCharCount(buffer, 0, len)];
+			string text = new string(chars, 0, receiveDecoder.GetChars(buffer, 0, len, chars, 0));
+			LogWriter.Instance.Out("Client Received: " + text, LogWriter.LogLevel.Verbose);
 
-			List<LobbyCommand> commands = commandBuffer.Input(Encoding.UTF8.GetString(buffer, 0, len));
+			List<LobbyCommand> commands = commandBuffer.Input(text);
 
 			foreach (LobbyCommand command in commands)
 			{
