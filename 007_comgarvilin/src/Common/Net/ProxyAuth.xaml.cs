@@ -73,7 +73,7 @@ public partial class ProxyAuth : Popup, INotifyPropertyChanged
   public bool OnKey( int key )
   {
     switch ( key ) {
-    case 402: OnOK( null, null ); return true;
+    case 402: if ( IsCheck ) OnOK( null, null ); return true;
     case 407: OnCancel( null, null ); return true;
     default: break;
     }
