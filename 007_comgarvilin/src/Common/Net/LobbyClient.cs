@@ -146,11 +146,13 @@ namespace com.garvilin.Common.Net {
         /// when the name matches more than one member.
         /// </summary>
         public LobbyMember GetMember(string name) {
-            IEnumerable<LobbyMember> matchedMember = (from x in this.GetMembers() where x.Name.Equals(name, StringComparison.OrdinalIgnoreCase) select x);
-            if (matchedMember.Count() == 1) {
-                return matchedMember.First();
+            lock (this) {
+                IEnumerable<LobbyMember> matchedMember = (from x in this.GetMembers() where x.Name.Equals(name, StringComparison.OrdinalIgnoreCase) select x);
+                if (matchedMember.Count() == 1) {
+                    return matchedMember.First();
+                }
+                return null;
             }
-            return null;
         }
 
         public List<LobbyRoom> GetRooms() {
@@ -221,18 +223,20 @@ namespace com.garvilin.Common.Net {
         /// that matches no room, or several rooms ignoring case, returns null.
         /// </summary>
         public LobbyRoom GetRoom(string name) {
-            if (this.GetRooms().Count == 0) {
-                return null;
-            }
-            if (name == null) {
-                return this.GetRooms()[0];
-            }
-            IEnumerable<LobbyRoom> matchedRoom = (from x in this.GetRooms() where x.Name.Equals(name, StringComparison.OrdinalIgnoreCase) select x);
-            if (matchedRoom.Count() == 1) {
-                return matchedRoom.First();
-            }
-            else {
-                return null;
+            lock (this) {
+                if (this.GetRooms().Count == 0) {
+                    return null;
+                }
+                if (name == null) {
+                    return this.GetRooms()[0];
+                }
+                IEnumerable<LobbyRoom> matchedRoom = (from x in this.GetRooms() where x.Name.Equals(name, StringComparison.OrdinalIgnoreCase) select x);
+                if (matchedRoom.Count() == 1) {
+                    return matchedRoom.First();
+                }
+                else {
+                    return null;
+                }
             }
         }
 
