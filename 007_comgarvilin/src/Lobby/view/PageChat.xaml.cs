@@ -825,7 +825,7 @@ namespace com.garvilin.Lobby.view
 			}
 			if ( _proxyAuth.IsOpen )
 			{
-				_proxyAuth.IsOpen = false;
+				_proxyAuth.OnKey ( 407 );
 				closed = true;
 			}
 			return closed;

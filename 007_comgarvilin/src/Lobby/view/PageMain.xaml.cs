@@ -219,7 +219,10 @@ namespace com.garvilin.Lobby.view
             }
 
             this._helpPopup.IsOpen = false;
-            this._proxyAuth.IsOpen = false;
+            if (this._proxyAuth.IsOpen)
+            {
+                this._proxyAuth.OnKey(407);
+            }
 
             // The outgoing page saves its input before it is hidden and removed from the content.
             if (this.Current != null)

@@ -196,7 +196,7 @@ namespace com.garvilin.WeatherTyping.view
             //解除中
             if (_proxyAuth.IsOpen)
             {
-                _proxyAuth.IsOpen = false;
+                _proxyAuth.OnKey(407);
                 return;
             }
 
