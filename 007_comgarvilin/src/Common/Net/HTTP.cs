@@ -224,6 +224,7 @@ namespace com.garvilin.Common.Net
                                 message = string.Format(ResourceManager.Instance.GetString("Proxy"), httpRes.Server);
                             }
                         }
+                        httpRes.Close();
                     }
                     else
                     {
