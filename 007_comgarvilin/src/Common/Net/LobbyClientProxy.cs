@@ -60,7 +60,7 @@ namespace com.garvilin.Common.Net
 			if (host == "")
 			{
 				http.Init();
-				if (!await http.Execute(LobbySelectURL, "GET"))
+				if (!await http.Execute(LobbySelectURL, "GET") || http.Code != (int)System.Net.HttpStatusCode.OK)
 				{
 					LogWriter.Instance.Out("Lobby.Init: " + http.Message, LogWriter.LogLevel.Error);
 					throw new Exception(http.Message);

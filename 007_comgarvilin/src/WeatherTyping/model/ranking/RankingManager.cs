@@ -64,7 +64,7 @@ namespace com.garvilin.WeatherTyping.model.ranking
 
 			// RankingSelectURL から rankingURL を取得する、
 			http.Init();
-			if (!await http.Execute(RankingSelectURL, "GET"))
+			if (!await http.Execute(RankingSelectURL, "GET") || http.Code != (int)HttpStatusCode.OK)
 			{
 				LogWriter.Instance.Out("WTRankingManager.Init: " + http.Message, LogWriter.LogLevel.Error);
 				throw new Exception(http.Message);
@@ -88,7 +88,7 @@ namespace com.garvilin.WeatherTyping.model.ranking
 			string			url = _rankingURL + "rankings" + "?offset=" + offset.ToString() + "&limit=" + limit.ToString() + "&order=" + order;
 			if (search != "")
 				url += "&search=" + search + "&value=" + WebUtility.UrlEncode(value);
-			if (!await http.Execute(url, "GET"))
+			if (!await http.Execute(url, "GET") || http.Code != (int)HttpStatusCode.OK)
 			{
 				LogWriter.Instance.Out("WTRankingManager.getRankings: " + http.Message, LogWriter.LogLevel.Error);
 				throw new Exception(http.Message);

@@ -85,7 +85,7 @@ namespace com.garvilin.WeatherTyping.model.word {
                 HTTP http = WeatherTypingApplication.Instance.Http;
                 http.Init();
                 http.Accept = "application/xml";
-                if (!await http.Execute(URL, "GET")) {
+                if (!await http.Execute(URL, "GET") || http.Code != (int)System.Net.HttpStatusCode.OK) {
                     //オンライン単語取得失敗
                     LogWriter.Instance.Out("WordSourceNetwork.LoadWord: " + http.Message, LogWriter.LogLevel.ERROR);
                     throw new Exception(http.Message);
