@@ -83,6 +83,14 @@ namespace Tests.Common
             var pub = new Signature { Key = again.SignatureInfo.ExtractPublicKey() };
             Assert.True(pub.Verify(data, sign));
             Assert.False(pub.Verify(System.Text.Encoding.UTF8.GetBytes("other"), sign));
+
+            // A key file that can't be read is not replaced by a new key.
+            System.IO.File.WriteAllText(keyFile, "<broken");
+            var broken = new KeyManager();
+            await broken.Read();
+            await broken.Write();
+            Assert.Equal("<broken", System.IO.File.ReadAllText(keyFile));
+            System.IO.File.Delete(keyFile);
         }
 
         [Fact]

@@ -86,6 +86,10 @@ namespace Tests.Net
             a.AddCallback("send", c => said.Add(((LobbyCommandSend)c).MemberName + ":" + ((LobbyCommandSend)c).Message));
             b.SendMessage("hello");
             await Until(() => said.Contains("Bob:hello"));
+            // Longer than one read, so characters are split between reads of the server and the client.
+            string longLine = new string('あ', 3000);
+            b.SendMessage(longLine);
+            await Until(() => said.Contains("Bob:" + longLine));
 
             var connects = new List<LobbyCommandConnect>();
             b.AddCallback("connect", c => connects.Add((LobbyCommandConnect)c));
@@ -124,6 +128,16 @@ namespace Tests.Net
                 Assert.NotNull(c.GetRoom("Friends Room").Members.SingleOrDefault(x => x.Name == "Carol"));
                 c.Bye();
                 await Until(() => !c.IsLogin());
+            }
+            // A connection without the lobby's header is closed.
+            using (var raw = new System.Net.Sockets.TcpClient())
+            {
+                await raw.ConnectAsync("127.0.0.1", LobbyServer.LobbyPort);
+                var bad = Encoding.ASCII.GetBytes("XXXXp\n0\n");
+                await raw.GetStream().WriteAsync(bad, 0, bad.Length);
+                var read = raw.GetStream().ReadAsync(new byte[16], 0, 16);
+                Assert.True(await Task.WhenAny(read, Task.Delay(3000)) == read);
+                Assert.Equal(0, read.Result);
             }
         }
 
@@ -186,6 +200,22 @@ namespace Tests.Net
             {
                 Hosts.ServerName = name;
             }
+        }
+
+        [Fact]
+        public void ProxyAuthAnswersEscapeAndConfirmsOnlyWithIdAndPassword()
+        {
+            Headless.HeadlessForms.Invoke(() =>
+            {
+                var popup = new ProxyAuth();
+                bool? result = null;
+                popup.OnClose = r => result = r;
+                popup.IsOpen = true;
+                popup.OnKey(402);
+                Assert.True(popup.IsOpen);
+                popup.OnKey(407);
+                Assert.Equal(false, result);
+            });
         }
 
         [Fact]

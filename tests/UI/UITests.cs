@@ -233,6 +233,11 @@ namespace Tests.UI
                 UIDispatcher.UIDispatch(() => ran = true);
                 Assert.True(ran);
             });
+
+            // An action that throws hands its exception to the caller that awaits it.
+            var task = UIDispatcherAsync<bool>.UIDispatchAsync(async () => { await System.Threading.Tasks.Task.Yield(); throw new System.InvalidOperationException("x"); });
+            Assert.True(System.Threading.Tasks.Task.WhenAny(task, System.Threading.Tasks.Task.Delay(5000)).Result == task);
+            Assert.IsType<System.InvalidOperationException>(task.Exception.InnerException);
         }
 
         [Fact]

@@ -45,6 +45,12 @@ namespace Tests.WT
             WordSource xml = await ReadXml("test.xml", "<Words Version=\"2\">\n<Name>Animals</Name>\n<Author>Tester</Author>\n<Language>ja-JP</Language>\n<Memo />\n<Signature />\n"
                 + "<Part>\n<Word><Display>猫</Display><Characters>ねこ</Characters></Word>\n<Word><Display>犬</Display><Characters>いぬ</Characters></Word>\n</Part>\n</Words>");
             Assert.Equal("Animals", xml.Name);
+            // A header written without line breaks keeps every field.
+            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes("<Words Version=\"2\"><Name>A</Name><Author>B</Author><Language>ja-JP</Language><Memo /><Signature /><Part /></Words>")))
+            {
+                WordSource.Info info = WordSource.ReadWordSourceInfo("Words", stream);
+                Assert.Equal(("A", "B", "ja-JP"), (info.Name, info.Author, info.Language));
+            }
             Words.Word word = await xml.NextWord();
             Assert.Contains((word.Kanji, word.Hira, word.Language), new[] { ("猫", "ねこ", "ja-JP"), ("犬", "いぬ", "ja-JP") });
 
@@ -60,6 +66,11 @@ namespace Tests.WT
             string path = Write("test.txt", "赤い\r\nあかい\r\n\r\n花\r\nはな\r\n");
             WordSource text = await new WordSourceFactory().CreateWordSource(new com.garvilin.Common.IO.File(path), false);
             Words.Word word = await text.NextWord();
+            Assert.Equal(("赤い花", "あかいはな"), (word.Kanji, word.Hira));
+
+            // A run of blank lines starts one new part.
+            path = Write("blank.txt", "赤い\r\nあかい\r\n\r\n\r\n花\r\nはな\r\n");
+            word = await (await new WordSourceFactory().CreateWordSource(new com.garvilin.Common.IO.File(path), false)).NextWord();
             Assert.Equal(("赤い花", "あかいはな"), (word.Kanji, word.Hira));
         }
 
