@@ -774,7 +774,10 @@ namespace com.garvilin.Lobby.view
             }
 			else if ( key == 407 )
             {
-				CanCancel( null );
+				if ( CanCancel( null ) )
+				{
+					OnCancel ( null );
+				}
             }
 			return true;
 
@@ -822,7 +825,7 @@ namespace com.garvilin.Lobby.view
 			}
 			if ( _proxyAuth.IsOpen )
 			{
-				_proxyAuth.IsOpen = false;
+				_proxyAuth.OnKey ( 407 );
 				closed = true;
 			}
 			return closed;

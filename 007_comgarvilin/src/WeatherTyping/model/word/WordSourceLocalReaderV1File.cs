@@ -67,17 +67,18 @@ namespace com.garvilin.WeatherTyping.model.word {
                 using (Stream stream = await _file.GetInputStream()) {
                     using (StreamReader sr = new StreamReader(stream, encoding)) {
                         int lines = 0;
-                        // Words come in line pairs: a display line, then a reading line; each
-                        // blank line between pairs starts a new part.
+                        // Words come in line pairs: a display line, then a reading line; a run of
+                        // blank lines between pairs starts one new part.
                         while ((line = sr.ReadLine()) != null) {
                             lines++;
 
                             //空行でパートが変わる
                             if (line.Equals(string.Empty)) {
-                                // Several blank lines in a row advance part more than once, but a
-                                // list is added only when a word arrives, so a part index can
-                                // later be missing from Words and the Add below throws.
-                                part++;
+                                // part advances only once the current part holds a word, so blank
+                                // lines in a row or at the start never skip a part index.
+                                if (wordSource.Words.Count > part) {
+                                    part++;
+                                }
                                 continue;
                             }
 
