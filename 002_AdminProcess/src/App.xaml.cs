@@ -55,9 +55,8 @@ namespace AdminProcess
                 if (args[i] == "/openport")
                 {
                     i++;
-                    // /openport takes four values after it: label, program path, addresses and one
-                    // more passed to AddPort. If fewer remain, this and every later command are
-                    // skipped.
+                    // /openport takes four values after it: label, program path, description and
+                    // port. If fewer remain, this and every later command are skipped.
                     if (args.Count() < i + 4)
                     {
                         return;
@@ -68,8 +67,8 @@ namespace AdminProcess
                     // The program path is taken relative to the folder of the entry assembly, not
                     // the working directory.
                     string path = Path.Combine(Path.GetDirectoryName(entryPath), args[i++]);
-                    string addressses = args[i++];
-                    new com.garvilin.Common.Net.Firewall().AddPort(label, path, args[i++], addressses);
+                    string description = args[i++];
+                    new com.garvilin.Common.Net.Firewall().AddPort(label, path, args[i++], description);
 
                     LogWriter.Instance.Out("OpenPort end", LogWriter.LogLevel.Info);
                 }

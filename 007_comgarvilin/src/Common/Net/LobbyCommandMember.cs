@@ -63,7 +63,7 @@ namespace com.garvilin.Common.Net
                 string connectTo = commands[i * oneLength + 9 + 2 + 0];
                 string info = commands[i * oneLength + 10 + 2 + 0];
                 string address = commands[i * oneLength + 11 + 2 + 0];
-                string candHost = commands[i * oneLength + 12 + 2 + 0];
+                string canHost = commands[i * oneLength + 12 + 2 + 0];
                 // Order must parse as an int; bad text throws a format error, not the protocol
                 // error.
                 int order = int.Parse(commands[i * oneLength + 13 + 2 + 0]);
@@ -100,7 +100,7 @@ namespace com.garvilin.Common.Net
                     connectToMember = members.First();
                 }
                 // Flags become true only for the exact words written in ToCommands.
-                LobbyMember p = new LobbyMember() { AppVersion = appVersion, App = app, Name = name, Room = room, Host = (host == "host"), Connect = (connect == "connect"), Start = (start == "start"), Color = new Color(color), Status = status, Info = info, Address = address, CanHost = (candHost=="true"), ConnectTo = connectToMember, Order = order, ID = id, Server = server, IsGallery= isGallery, Platform = platform };
+                LobbyMember p = new LobbyMember() { AppVersion = appVersion, App = app, Name = name, Room = room, Host = (host == "host"), Connect = (connect == "connect"), Start = (start == "start"), Color = new Color(color), Status = status, Info = info, Address = address, CanHost = (canHost=="true"), ConnectTo = connectToMember, Order = order, ID = id, Server = server, IsGallery= isGallery, Platform = platform };
                 Members.Add(p);
             }
         }

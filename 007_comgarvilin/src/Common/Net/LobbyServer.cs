@@ -628,8 +628,8 @@ namespace com.garvilin.Common.Net
         {
             if (memberFrom.Room == null)
             {
-                var sendcTo = Members.Where(x => x.Value == memberFrom).First();
-                SendToMember(sendcTo.Key, command);
+                var sender = Members.Where(x => x.Value == memberFrom).First();
+                SendToMember(sender.Key, command);
                 return;
             }
 

@@ -34,11 +34,11 @@ public class TcpServer
 
         // dual stack enables ipv6 listen also ipv4,
         // but that isn't work a little earlier version.
-        TcpEndPoint.ErrorCode e1 = Create( IPAddress.IPv6Any, port );
-        TcpEndPoint.ErrorCode e2 = Create( IPAddress.Any, port );
-        if ( e1 != 0 && e2 != 0 ) {
-            if ( e1 != 0 ) { if ( OnError != null ) OnError( e1 ); return; }
-            if ( e2 != 0 ) { if ( OnError != null ) OnError( e2 ); return; }
+        TcpEndPoint.ErrorCode errorV6 = Create( IPAddress.IPv6Any, port );
+        TcpEndPoint.ErrorCode errorV4 = Create( IPAddress.Any, port );
+        if ( errorV6 != 0 && errorV4 != 0 ) {
+            if ( errorV6 != 0 ) { if ( OnError != null ) OnError( errorV6 ); return; }
+            if ( errorV4 != 0 ) { if ( OnError != null ) OnError( errorV4 ); return; }
         }
     }
 

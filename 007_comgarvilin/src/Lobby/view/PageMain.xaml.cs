@@ -118,10 +118,10 @@ namespace com.garvilin.Lobby.view
         {
             // The saved mode is compared against the localized Name, not the ID. If the resource
             // strings change, the stored value stops matching and the first entry is used.
-            var foo = ConnectMethods.Where(x => x.Name == LobbyConfig.Instance.ConnectMethod);
-            if (foo.Count() == 1)
+            var saved = ConnectMethods.Where(x => x.Name == LobbyConfig.Instance.ConnectMethod);
+            if (saved.Count() == 1)
             {
-                Open(foo.First().Name);
+                Open(saved.First().Name);
             }
             else
             {

@@ -1373,10 +1373,10 @@ namespace com.garvilin.WeatherTyping.view
             // Every child of _menus is cast to ContentView, and its BindingContext is read as
             // MenuItemBase. A child of any other type, or one whose context is not a MenuItemBase,
             // would fail here. A missing ID and a duplicated ID both give null.
-            IEnumerable<ContentView> clg = from ContentView x in _menus.Children where (x.BindingContext as MenuItemBase).ID == ID select x;
-            if (clg.Count() == 1)
+            IEnumerable<ContentView> matches = from ContentView x in _menus.Children where (x.BindingContext as MenuItemBase).ID == ID select x;
+            if (matches.Count() == 1)
             {
-                return clg.First().BindingContext as MenuItemBase;
+                return matches.First().BindingContext as MenuItemBase;
             }
             // Null is returned both when no menu has this ID and when more than one does.
             return null;

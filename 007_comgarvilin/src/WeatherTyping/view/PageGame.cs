@@ -81,8 +81,7 @@ namespace com.garvilin.WeatherTyping.view
             // OnSizeChanged keeps it up to date.
             _layoutCondition.SizeChanged(Width, Height, false);
 
-            var gsg = (GameStateGame)BindingContext;
-            gsg.UpdateBinding();
+            ((GameStateGame)BindingContext).UpdateBinding();
 
             if (WeatherTypingConfig.Instance.IsDisplayKeyArray)
             {
