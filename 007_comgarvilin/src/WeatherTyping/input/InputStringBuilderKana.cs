@@ -38,9 +38,8 @@ namespace com.garvilin.WeatherTyping.input
                 foreach (KeyValuePair<int, InputAutomaton.Connect> pair in automaton.GetConnect())
                 {
                     int id = pair.Key;
-                    bool debug = false;
-                    InputCustom copy = custom;
-                    InputAutomaton next = automaton.Input(id, ref debug, copy);
+                    bool probeMatched = false;
+                    InputAutomaton next = automaton.Input(id, ref probeMatched, custom);
                     if (current == next)
                     {
                         instance = pair;
@@ -66,10 +65,9 @@ namespace com.garvilin.WeatherTyping.input
                     break;
                 }
 
-                bool debug2 = false;
+                bool matched = false;
                 sb.Append(str);
-                InputCustom copy2 = custom;
-                automaton = automaton.Input(select, ref debug2, copy2);
+                automaton = automaton.Input(select, ref matched, custom);
                 // もし、 next が current と一緒なら、current の手前にカーソルを合わせる
                 if (current == automaton)
                 {

@@ -123,11 +123,11 @@ namespace com.garvilin.WeatherTyping.input
                     break;
                 }
 
-                bool debug = false;
+                bool matched = false;
                 sb.Append(str);
                 InputCustom copy = new RomanCustom();
                 custom.CopyTo(copy);
-                automaton = automaton.Input(select, ref debug, copy);
+                automaton = automaton.Input(select, ref matched, copy);
 
                 if (current == automaton)
                 {
