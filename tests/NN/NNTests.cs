@@ -57,7 +57,7 @@ namespace Tests.NN
             Assert.Equal(84f, a.Sum());
             Assert.Equal(25f, T(new float[] { 3, 4 }, 2).L2Norm());
             Assert.Equal((4, 50f), a.Max());
-            Assert.Equal(new float[] { 1, 1 }, Values(a.MaxRow().optima));
+            Assert.Equal(new float[] { 1, 1 }, Values(a.MaxRow().indices));
             Assert.Equal(new float[] { 20, 50 }, Values(a.MaxRow().value));
 
             var stream = new MemoryStream();

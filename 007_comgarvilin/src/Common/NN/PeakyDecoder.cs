@@ -271,7 +271,7 @@ using System;
 				// largest score becomes the next input id.
 				var r8 = WeightedLayers[2].Forward(x3).Sub((0, 0), (0, 0), (-1, -1));
 				var r = r8.Max();
-                sampleID = r.optima;
+                sampleID = r.index;
                 sampled.Add(sampleID);
 			}
             var tf = new Tensor(new[] { sampled.Count() });

@@ -379,7 +379,7 @@ namespace com.garvilin.Common.NN
         /// <summary>
         /// The row-major index of the first largest element, and its value.
         /// </summary>
-        public (int optima, float value) Max()
+        public (int index, float value) Max()
         {
             var x = Read();
             int best = 0;
@@ -392,7 +392,7 @@ namespace com.garvilin.Common.NN
         /// Index and value of the largest element of each row (last axis); both have the shape
         /// without the last axis.
         /// </summary>
-        public (Tensor optima, Tensor value) MaxRow()
+        public (Tensor indices, Tensor value) MaxRow()
         {
             var x = Read();
             int len = RowLength, rows = Count / len;
