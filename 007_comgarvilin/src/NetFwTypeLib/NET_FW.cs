@@ -17,7 +17,7 @@ namespace NetFwTypeLib
         NET_FW_ACTION_ALLOW = 1,
     }
 
-    public enum NET_FW_PROFILE_TYPE_2_
+    public enum NET_FW_PROFILE_TYPE2_
     {
         NET_FW_PROFILE2_ALL = 0x7FFFFFFF,
     }

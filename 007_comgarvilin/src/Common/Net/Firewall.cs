@@ -69,7 +69,7 @@ namespace com.garvilin.Common.Net
                 {
                     continue;
                 }
-                if ((inboundRule.Profiles & (int)NET_FW_PROFILE_TYPE_2_.NET_FW_PROFILE2_ALL) != (int)NET_FW_PROFILE_TYPE_2_.NET_FW_PROFILE2_ALL)
+                if ((inboundRule.Profiles & (int)NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_ALL) != (int)NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_ALL)
                 {
                     continue;
                 }
@@ -112,7 +112,7 @@ namespace com.garvilin.Common.Net
             rule.Direction = NET_FW_RULE_DIRECTION_.NET_FW_RULE_DIR_IN;
             rule.Enabled = true;
             rule.Grouping = "@firewallapi.dll,-23255";
-            rule.Profiles = (int)NET_FW_PROFILE_TYPE_2_.NET_FW_PROFILE2_ALL;
+            rule.Profiles = (int)NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_ALL;
             rule.Action = NET_FW_ACTION_.NET_FW_ACTION_ALLOW;
 
             firewallPolicy.Rules.Add(rule);
