@@ -30,11 +30,11 @@ namespace com.garvilin.WeatherTyping
             }
             else
             {
-                // Pages that listen for keys get code 407 directly; others get a simulated Escape
+                // Pages that listen for keys get Escape directly; others get a simulated Escape
                 // press through the keyboard service.
                 if (CurrentPage as Common.UI.IKeyboardListener != null)
                 {
-                    (CurrentPage as Common.UI.IKeyboardListener).OnKey(407);
+                    (CurrentPage as Common.UI.IKeyboardListener).OnKey(Common.IO.KeyCode.Escape);
                 }
                 else
                 {

@@ -73,8 +73,8 @@ public partial class ProxyAuth : Popup, INotifyPropertyChanged
   public bool OnKey( int key )
   {
     switch ( key ) {
-    case 402: if ( IsCheck ) OnOK( null, null ); return true;
-    case 407: OnCancel( null, null ); return true;
+    case IO.KeyCode.Enter: if ( IsCheck ) OnOK( null, null ); return true;
+    case IO.KeyCode.Escape: OnCancel( null, null ); return true;
     default: break;
     }
     return false;

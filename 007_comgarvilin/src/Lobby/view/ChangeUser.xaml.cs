@@ -161,16 +161,16 @@ namespace com.garvilin.Lobby.view
 		}
 
 		/// <summary>
-		/// 402 acts as the OK button and 407 as cancel; returns whether the key was taken.
+		/// Enter acts as the OK button and Escape as cancel; returns whether the key was taken.
 		/// </summary>
 		public bool OnKey(int key)
 		{
 			switch (key)
 			{
-				case 402:
+				case Common.IO.KeyCode.Enter:
 					OnExecute(null, null);
 					return true;
-				case 407:
+				case Common.IO.KeyCode.Escape:
 					OnCancel(null, null);
 					return true;
 			}

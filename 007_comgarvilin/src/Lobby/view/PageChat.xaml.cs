@@ -768,11 +768,11 @@ namespace com.garvilin.Lobby.view
 				_proxyAuth.OnKey ( key );
 				return true;
 			}
-			if ( key == 402 )
+			if ( key == Common.IO.KeyCode.Enter )
             {
 				Commit ();
             }
-			else if ( key == 407 )
+			else if ( key == Common.IO.KeyCode.Escape )
             {
 				if ( CanCancel( null ) )
 				{
@@ -825,7 +825,7 @@ namespace com.garvilin.Lobby.view
 			}
 			if ( _proxyAuth.IsOpen )
 			{
-				_proxyAuth.OnKey ( 407 );
+				_proxyAuth.OnKey ( Common.IO.KeyCode.Escape );
 				closed = true;
 			}
 			return closed;

@@ -170,13 +170,13 @@ namespace com.garvilin.Lobby.view
             {
                 // OK commits the currently shown connection page. The content holds at most one
                 // child, the page added by Open.
-                case 402:   // OK
+                case Common.IO.KeyCode.Enter:   // OK
                     if (this._content.Children.Count > 0)
                     {
                         (this._content.Children.First() as PageConnect).OnCommit(null);
                     }
                     break;
-                case 407:   // BACK
+                case Common.IO.KeyCode.Escape:   // BACK
                     this.OnCancel(null);
                     break;
             }
@@ -221,7 +221,7 @@ namespace com.garvilin.Lobby.view
             this._helpPopup.IsOpen = false;
             if (this._proxyAuth.IsOpen)
             {
-                this._proxyAuth.OnKey(407);
+                this._proxyAuth.OnKey(Common.IO.KeyCode.Escape);
             }
 
             // The outgoing page saves its input before it is hidden and removed from the content.

@@ -151,7 +151,7 @@ namespace com.garvilin.Lobby.view
         {
             switch (key)
             {
-                case 407:   // BACK
+                case Common.IO.KeyCode.Escape:   // BACK
                     this.IsOpen = false;
                     return true;
             }

@@ -247,20 +247,20 @@ namespace com.garvilin.Lobby.view
 			UpdateProperty();
 		}
 		/// <summary>
-		/// Returns true when the key was handled: 402 acts like the execute button and 407 like
+		/// Returns true when the key was handled: Enter acts like the execute button and Escape like
 		/// cancel.
 		/// </summary>
 		public bool OnKey(int key)
 		{
 			switch(key) {
-				case	402:
+				case	Common.IO.KeyCode.Enter:
 					{
 						if(Check()) {
 							OnExecute(null,null);
 						}
 						return	true;
 					}
-				case	407:
+				case	Common.IO.KeyCode.Escape:
 					{
 						OnCancel(null, null);
 						return	true;

@@ -574,7 +574,7 @@ namespace com.garvilin.WeatherTyping.game
 				}
 			}
 			// IME入力時とギャラリーはキー入力を受け付けない
-			if (key != 407)
+			if (key != Common.IO.KeyCode.Escape)
 			{
 				if (DependencyService.Get<IKeyboard>() != null && DependencyService.Get<IKeyboard>().KeyboardMode == KeyboardMode.IME)
 				{
@@ -843,7 +843,7 @@ namespace com.garvilin.WeatherTyping.game
 				}
 
 				// During replay without local play, only the speed keys and a press of the end key
-				// (407) are taken.
+				// (Escape) are taken.
 				if (GetGameMode() == GameMode.Replay && !WeatherTypingConfig.Instance.ReplayLocal)
 				{
 					if (pressed && keycode == 411)
@@ -857,7 +857,7 @@ namespace com.garvilin.WeatherTyping.game
 						continue;
 					}
 					// 終了キー以外は受け付けない
-					if (!pressed || keycode != 407)
+					if (!pressed || keycode != Common.IO.KeyCode.Escape)
 					{
 						continue;
 					}
@@ -1843,7 +1843,7 @@ namespace com.garvilin.WeatherTyping.game
 								_localplayer.InputCommand(new ExecCommand(action.Type, 0, CommandItem.Result.None));
 							}
 						}
-						else if (action.Key == 407)
+						else if (action.Key == Common.IO.KeyCode.Escape)
 						{
 							if (VersionWeatherTyping.InstanceApp.IMPlugin())
 							{
@@ -1874,7 +1874,7 @@ namespace com.garvilin.WeatherTyping.game
 								{
 									result = CommandItem.Result.None;
 								}
-								else if (action.Key == 407)
+								else if (action.Key == Common.IO.KeyCode.Escape)
 								{
 									result = CommandItem.Result.End;
 								}

@@ -2108,10 +2108,10 @@ namespace com.garvilin.WeatherTyping.view
 
             switch (key)
             {
-                case 402:
+                case Common.IO.KeyCode.Enter:
                     OnCommand(Command.Start);
                     break;
-                case 407:
+                case Common.IO.KeyCode.Escape:
                     OnCommand(Command.Back);
                     break;
                 default:

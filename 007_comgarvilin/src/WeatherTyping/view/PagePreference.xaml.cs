@@ -463,8 +463,8 @@ namespace com.garvilin.WeatherTyping.view
 			// Both the Android back key and Enter save the settings and leave, the same as the OK
 			// button.
 			switch( key ){
-			case 402:		// 戻るキー(Android)
-			case 407:		// Enter
+			case Common.IO.KeyCode.Enter:
+			case Common.IO.KeyCode.Escape:		// 戻るキー(Android)
 				OnCommand( Command.Back );
 				break;
 

@@ -196,7 +196,7 @@ namespace com.garvilin.WeatherTyping.view
             //解除中
             if (_proxyAuth.IsOpen)
             {
-                _proxyAuth.OnKey(407);
+                _proxyAuth.OnKey(Common.IO.KeyCode.Escape);
                 return;
             }
 
@@ -307,7 +307,7 @@ namespace com.garvilin.WeatherTyping.view
             Current?.Page.OnKey(key);
 
             //Esc
-            if (key == 407)
+            if (key == Common.IO.KeyCode.Escape)
             {
                 OnCancel(null);
             }

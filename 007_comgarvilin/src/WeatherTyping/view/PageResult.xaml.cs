@@ -135,13 +135,13 @@ namespace com.garvilin.WeatherTyping.view
         {
             switch (key)
             {
-                case 402:
+                case Common.IO.KeyCode.Enter:
                     if (AgainCommand.CanExecute(null))
                     {
                         OnAgain(null);
                     }
                     return true;
-                case 407:
+                case Common.IO.KeyCode.Escape:
                     OnBack(null);
                     return true;
             }

@@ -122,16 +122,16 @@ namespace com.garvilin.WeatherTyping.view
         }
 
         /// <summary>
-        /// 402 acts as OK and 407 as cancel.
+        /// Enter acts as OK and Escape as cancel.
         /// </summary>
         public bool OnKey(int key)
         {
             switch (key)
             {
-                case 402:
+                case Common.IO.KeyCode.Enter:
                     OnOK(null, null);
                     return true;
-                case 407:
+                case Common.IO.KeyCode.Escape:
                     OnCancel(null, null);
                     return true;
             }

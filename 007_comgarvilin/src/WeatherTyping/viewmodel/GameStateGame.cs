@@ -279,7 +279,7 @@ namespace com.garvilin.WeatherTyping.viewmodel
         {
             LogWriter.Instance.Out(player.Name + ":input[" + key + "]", LogWriter.LogLevel.info);
             // 特殊キー判定
-            if (key == 407)
+            if (key == Common.IO.KeyCode.Escape)
             {
                 if ((Xamarin.Forms.DependencyService.Get<com.garvilin.Common.DI.IKeyboard>() != null)
                     && (Xamarin.Forms.DependencyService.Get<com.garvilin.Common.DI.IKeyboard>().IsShowKeyboard == true))
