@@ -41,7 +41,7 @@ namespace Tests.Tools
             im.Name = "Edited";
             im.Language.Add("fr-FR");
             im.InputFilter.KeyMaps[0][0].VirtualKey = '@';
-            im.InputFilter.KeyMaps[1].Add(new com.garvilin.WeatherTyping.plugin.input.KeyMap { PhysicalKey = 1024 | 410, VirtualKey = '_' });
+            im.InputFilter.KeyMaps[1].Add(new com.garvilin.WeatherTyping.plugin.input.KeyMap { PhysicalKey = KeyCode.Shift | KeyCode.Space, VirtualKey = '_' });
             im.InputFilter.InitKeyMap();
             File file = File.Create(InputMethodFolder("Tools.keymap.tmp"));
             try
@@ -74,7 +74,7 @@ namespace Tests.Tools
             kb.Name = "Edited";
             kb.KeyLines[0].KeyTops[0].Margin = 0.5;
             kb.KeyLines[1].KeyTops.RemoveAt(0);
-            kb.KeyLines.Add(new InputKeyboardImpl.KeyLine { KeyTops = { new InputKeyboardImpl.KeyTop { KeyCode = 410, Width = 6, Height = 1, IsHome = true } } });
+            kb.KeyLines.Add(new InputKeyboardImpl.KeyLine { KeyTops = { new InputKeyboardImpl.KeyTop { KeyCode = KeyCode.Space, Width = 6, Height = 1, IsHome = true } } });
             File file = File.Create(InputMethodFolder("Tools.keyboard.tmp"));
             try
             {

@@ -26,13 +26,13 @@ namespace Tests.WT
             player.SetWord("ja-JP", "猫", "ねこ");
             Assert.Equal(("", "neko"), (player.TypedString, player.ToTypeString));
 
-            Assert.True(player.Input(213, CommandItem.Result.None));   // n
-            Assert.False(player.Input(200, CommandItem.Result.None));  // a: a miss
+            Assert.True(player.Input(com.garvilin.Common.IO.KeyCode.N, CommandItem.Result.None));
+            Assert.False(player.Input(com.garvilin.Common.IO.KeyCode.A, CommandItem.Result.None));  // a miss
             Assert.Equal(("n", "e", "ko"), (player.TypedString, player.MissedString, player.ToTypeString));
-            Assert.True(player.Input(204, CommandItem.Result.None));   // e
-            Assert.True(player.Input(210, CommandItem.Result.None));   // k
+            Assert.True(player.Input(com.garvilin.Common.IO.KeyCode.E, CommandItem.Result.None));
+            Assert.True(player.Input(com.garvilin.Common.IO.KeyCode.K, CommandItem.Result.None));
             Assert.False(player.IsAccept());
-            Assert.True(player.Input(214, CommandItem.Result.None));   // o
+            Assert.True(player.Input(com.garvilin.Common.IO.KeyCode.O, CommandItem.Result.None));
             Assert.True(player.IsAccept());
             Assert.Equal(("neko", 4), (player.InputString, player.Position));
 

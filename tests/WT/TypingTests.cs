@@ -39,11 +39,11 @@ namespace Tests.WT
         }
 
         /// <summary>
-        /// The codes of letters on a QWERTY keyboard (A is 200).
+        /// The codes of letters on a QWERTY keyboard.
         /// </summary>
         static IEnumerable<int> Letters(string s)
         {
-            return s.Select(c => 200 + (c - 'a'));
+            return s.Select(c => (int)WTKeyCode.A + (c - 'a'));
         }
 
         [Fact]
@@ -79,7 +79,7 @@ namespace Tests.WT
         {
             InputMethod im = Method("Dvorak (English)");
             // h e l l o are on the QWERTY keys J D P P S.
-            Assert.True(Type(im, "hello", new[] { 209, 203, 215, 215, 218 }));
+            Assert.True(Type(im, "hello", Letters("jdpps")));
             Assert.False(Type(im, "hello", Letters("hello")));
         }
 
@@ -89,17 +89,17 @@ namespace Tests.WT
             InputMethod im = Method("NICOLA");
             IKeyCustom keyCustom = im.KeyFilter.CreateKeyCustom();
             // Space then S: space is no thumb key yet, S alone types し.
-            Assert.False(Type(im, "あ", new[] { 410, 218 }, keyCustom));
-            Assert.True(Type(im, "し", new[] { 218 }, keyCustom));
+            Assert.False(Type(im, "あ", new[] { (int)WTKeyCode.SPACE, (int)WTKeyCode.S }, keyCustom));
+            Assert.True(Type(im, "し", Letters("s"), keyCustom));
             keyCustom.SetMappedKey(im.KeyFilter.GetNames()[0], WTKeyCode.SPACE);
             InputAutomaton current = im.InputFilter.ToAutomaton("あ");
-            im.KeyFilter.Convert(410, true, 0, keyCustom);
-            foreach (int code in im.KeyFilter.Convert(218, true, 0, keyCustom))
+            im.KeyFilter.Convert((int)WTKeyCode.SPACE, true, 0, keyCustom);
+            foreach (int code in im.KeyFilter.Convert((int)WTKeyCode.S, true, 0, keyCustom))
             {
                 current = current.Input(code, out bool matched);
                 Assert.True(matched);
             }
-            im.KeyFilter.Convert(410, false, 0, keyCustom);
+            im.KeyFilter.Convert((int)WTKeyCode.SPACE, false, 0, keyCustom);
             Assert.True(current.IsAccept());
         }
 
