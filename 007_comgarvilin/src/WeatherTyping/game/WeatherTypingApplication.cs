@@ -566,7 +566,7 @@ namespace com.garvilin.WeatherTyping.game
 		/// <returns>取得結果</returns>
 		public bool OnKey(int key)
 		{
-			if (key == 400)
+			if (key == Common.IO.KeyCode.Backspace)
 			{
 				if (DependencyService.Get<IKeyboard>() != null)
 				{
@@ -758,86 +758,86 @@ namespace com.garvilin.WeatherTyping.game
 				bool pressed = key.Pressed;
 				int keycode = vkey;
 
-				// Both shift keys are merged into one logical shift (1024). A press or release of
+				// Both shift keys are merged into one logical Shift. A press or release of
 				// one side is swallowed while the other is held, so the filter sees a single press
 				// and a single release.
-				if (pressed && vkey == 1024)
+				if (pressed && vkey == Common.IO.KeyCode.Shift)
 				{
 					_lshift = true;
 					if (_rshift)
 					{
 						continue;
 					}
-					keycode = 1024;
+					keycode = Common.IO.KeyCode.Shift;
 				}
-				if (!pressed && vkey == 1024)
+				if (!pressed && vkey == Common.IO.KeyCode.Shift)
 				{
 					_lshift = false;
 					if (_rshift)
 					{
 						continue;
 					}
-					keycode = 1024;
+					keycode = Common.IO.KeyCode.Shift;
 				}
-				if (pressed && vkey == 262144)
+				if (pressed && vkey == (int)Common.Util.KeyCode.RightShift)
 				{
 					_rshift = true;
 					if (_lshift)
 					{
 						continue;
 					}
-					keycode = 1024;
+					keycode = Common.IO.KeyCode.Shift;
 				}
-				if (!pressed && vkey == 262144)
+				if (!pressed && vkey == (int)Common.Util.KeyCode.RightShift)
 				{
 					_rshift = false;
 					if (_lshift)
 					{
 						continue;
 					}
-					keycode = 1024;
+					keycode = Common.IO.KeyCode.Shift;
 				}
 
 				// KeyboardなどからのIME起動操作なので無視する
-				if (keycode == 406 || keycode == 404 || keycode == 405
-					|| keycode == 422 || keycode == 419 || keycode == 424 || keycode == 403)
+				if (keycode == Common.IO.KeyCode.Kanji || keycode == Common.IO.KeyCode.CapsLock || keycode == Common.IO.KeyCode.Kana
+					|| keycode == Common.IO.KeyCode.Win || keycode == Common.IO.KeyCode.PrintScreen || keycode == Common.IO.KeyCode.ScrollLock || keycode == Common.IO.KeyCode.Pause)
 				{
 					continue;
 				}
 
-				if (pressed && keycode == 2048)
+				if (pressed && keycode == Common.IO.KeyCode.Ctrl)
 				{
 					_ctrl = true;
 					continue;
 				}
-				else if (!pressed && keycode == 2048)
+				else if (!pressed && keycode == Common.IO.KeyCode.Ctrl)
 				{
 					_ctrl = false;
 					continue;
 				}
-				else if (pressed && keycode == 4096)
+				else if (pressed && keycode == Common.IO.KeyCode.Alt)
 				{
 					continue;
 				}
-				else if (!pressed && keycode == 4096)
+				else if (!pressed && keycode == Common.IO.KeyCode.Alt)
 				{
 					continue;
 				}
-				else if (_ctrl & pressed && keycode == 505)
+				else if (_ctrl & pressed && keycode == Common.IO.KeyCode.Semicolon)
 				{
 					ZoomUp();
 					continue;
 				}
-				else if (_ctrl && !pressed && keycode == 505)
+				else if (_ctrl && !pressed && keycode == Common.IO.KeyCode.Semicolon)
 				{
 					continue;
 				}
-				else if (_ctrl & pressed && keycode == 500)
+				else if (_ctrl & pressed && keycode == Common.IO.KeyCode.Minus)
 				{
 					ZoomDown();
 					continue;
 				}
-				else if (_ctrl && !pressed && keycode == 500)
+				else if (_ctrl && !pressed && keycode == Common.IO.KeyCode.Minus)
 				{
 					continue;
 				}
@@ -846,12 +846,12 @@ namespace com.garvilin.WeatherTyping.game
 				// (Escape) are taken.
 				if (GetGameMode() == GameMode.Replay && !WeatherTypingConfig.Instance.ReplayLocal)
 				{
-					if (pressed && keycode == 411)
+					if (pressed && keycode == Common.IO.KeyCode.PageUp)
 					{
 						Speedup();
 						continue;
 					}
-					if (pressed && keycode == 412)
+					if (pressed && keycode == Common.IO.KeyCode.PageDown)
 					{
 						Speeddown();
 						continue;
@@ -939,7 +939,7 @@ namespace com.garvilin.WeatherTyping.game
 			{
 				_lshift = false;
 				_rshift = false;
-				keycode = 0x400;
+				keycode = Common.IO.KeyCode.Shift;
 				var keys = _localplayer.CurrentInputMethod.KeyFilter.Convert(keycode, false, CurrentTime, _localplayer.CurrentKeyCustom);
 				foreach (int key in keys)
 				{
