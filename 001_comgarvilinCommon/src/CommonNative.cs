@@ -126,13 +126,13 @@ namespace com.garvilin.Common
             CommonNative.InitParam initParam = new CommonNative.InitParam();
             // The native side reads the size first, so it must be the marshalled size, not the
             // managed size.
-            initParam.size = (Int32)Marshal.SizeOf(typeof(CommonNative.InitParam));
+            initParam.size = Marshal.SizeOf(typeof(CommonNative.InitParam));
             initParam.signature = CommonNative.Signature;
             IntPtr pinit = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CommonNative.InitParam)));
             Marshal.StructureToPtr(initParam, pinit, false);
 
             Functions = new CommonNative.FuncTable();
-            Functions.size = (Int32)Marshal.SizeOf(typeof(CommonNative.FuncTable));
+            Functions.size = Marshal.SizeOf(typeof(CommonNative.FuncTable));
             IntPtr pfunc = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CommonNative.FuncTable)));
             Marshal.StructureToPtr(Functions, pfunc, false);
 

@@ -188,7 +188,7 @@ namespace WebServer
             if (order[0] != "")
             {
                 bool number = list.All(x => double.TryParse(Field(x, order[0]), NumberStyles.Float, CultureInfo.InvariantCulture, out _));
-                Func<XElement, object> key = x => number ? (object)double.Parse(Field(x, order[0]), CultureInfo.InvariantCulture) : Field(x, order[0]);
+                Func<XElement, object> key = x => number ? double.Parse(Field(x, order[0]), CultureInfo.InvariantCulture) : Field(x, order[0]);
                 list = order.Length > 1 && order[1] == "desc" ? list.OrderByDescending(key) : list.OrderBy(key);
             }
             int.TryParse(query["offset"], out int offset);

@@ -46,7 +46,7 @@ namespace com.garvilin.Common.UI
               0,
               0,
               0,
-              (int)(SWP_NOMOVE | SWP_NOSIZE));
+              SWP_NOMOVE | SWP_NOSIZE);
         }
 
         public void SetFocus()

@@ -59,7 +59,7 @@ namespace com.garvilin.Common.IO {
 			byte[] p = new byte[4];
 			Fill(reader, p);
 			// A set top bit gives a negative Int32, matching PutInt.
-			return (Int32)(p[0] << 24 | p[1] << 16 | p[2] << 8 | p[3]);
+			return p[0] << 24 | p[1] << 16 | p[2] << 8 | p[3];
 		}
 
 		// A stream may hand over fewer bytes than asked for in one Read, so it is read until full.

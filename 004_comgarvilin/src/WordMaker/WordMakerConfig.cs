@@ -49,7 +49,7 @@ namespace com.garvilin.WordMaker
       {
         using (StreamReader sr = new StreamReader(path, Encoding.GetEncoding("UTF-8")) )
         {
-          reader.Read (this, (TextReader)sr);
+          reader.Read (this, sr);
         }
       }
       catch (FileNotFoundException) { }
@@ -103,7 +103,7 @@ namespace com.garvilin.WordMaker
       {
         try
         {
-          writer.Write(this, (TextWriter)sw);
+          writer.Write(this, sw);
         }
         catch (Exception e)
         {

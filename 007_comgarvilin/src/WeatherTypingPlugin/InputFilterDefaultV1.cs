@@ -78,7 +78,7 @@ namespace com.garvilin.WeatherTyping.plugin.input
             }
             _kana = KeyMaps.Any(x => x.Any(y => y.VirtualKey >= '\u3041' && y.VirtualKey <= '\u30fa'));
             _keys = KeyMaps.SelectMany(x => x).GroupBy(x => ((char)x.VirtualKey).ToString()).ToDictionary(x => x.Key, x => x.Select(y => y.PhysicalKey).ToList());
-            _builder = _kana ? (InputAutomatonBuilder)new InputAutomatonBuilderKeyMap() : new InputAutomatonBuilderQwerty();
+            _builder = _kana ? new InputAutomatonBuilderKeyMap() : new InputAutomatonBuilderQwerty();
             _builder.init(this);
         }
 
@@ -138,7 +138,7 @@ namespace com.garvilin.WeatherTyping.plugin.input
 
         public string FromAutomaton(InputAutomaton top, InputAutomaton current, IInputCustom custom, out int position, out int first)
         {
-            InputStringBuilder builder = _kana ? (InputStringBuilder)new InputStringBuilderKana() : new InputStringBuilderRoman();
+            InputStringBuilder builder = _kana ? new InputStringBuilderKana() : new InputStringBuilderRoman();
             InputCustom inputCustom = custom as InputCustom ?? (InputCustom)CreateInputCustom();
             position = 0;
             first = -1;

@@ -239,12 +239,12 @@ namespace com.garvilin.Common.NN
             // Length 6, Cycle 10, Stride 4 gives last 5 and blocks 1, so max is 10 + 1 = 11.
             long last = length - 1;
             long blocks = last / stride;
-            long max = (long)cycle * blocks + last % stride;
+            long max = cycle * blocks + last % stride;
             // When Cycle is smaller than Stride, the end of the previous row can lie beyond the
             // last element, as with Cycle 2, Stride 4, Length 5, where that row ends at 3 and the
             // last element sits at 2.
             if (blocks > 0)
-                max = Math.Max(max, (long)cycle * (blocks - 1) + stride - 1);
+                max = Math.Max(max, cycle * (blocks - 1) + stride - 1);
             return offset + max;
         }
         #endregion

@@ -53,8 +53,8 @@ namespace com.garvilin.Common.NN
             if (FixSeed)
             {
                 // Both Box–Muller inputs come from rand1, each scaled into [0, 1).
-                r1 = (double)rand1() / (double)2147483647;
-                r2 = (double)rand1() / (double)2147483647;
+                r1 = (double)rand1() / 2147483647;
+                r2 = (double)rand1() / 2147483647;
 
                 // Box–Muller: sqrt(-2 ln r1) * cos(2π r2) gives one standard normal sample.
                 return (float)(Math.Sqrt(-2.0d * Math.Log(r1)) * Math.Cos(2.0 * Math.PI * r2));
@@ -96,7 +96,7 @@ namespace com.garvilin.Common.NN
             if (FixSeed)
             {
                 // Scales into [0, 1) by dividing by the LCG modulus.
-                return (float)rand2() / (float)2147483647;
+                return (float)rand2() / 2147483647;
             }
             else
             {

@@ -177,9 +177,9 @@ namespace com.garvilin.Common.NN
                 for (int j = 0; j < x.Shape[1]; j++)
                 {
                     var temp = xr[xOffset];
-                    xr[xOffset] = (float)(temp + h);
+                    xr[xOffset] = temp + h;
                     var fxh1 = f(x);
-                    xr[xOffset] = (float)(temp - h);
+                    xr[xOffset] = temp - h;
                     var fxh2 = f(x);
                     gr[gOffset] = (fxh1 - fxh2) * (1f / (2 * h));
                     xr[xOffset] = temp;

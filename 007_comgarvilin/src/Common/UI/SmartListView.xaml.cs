@@ -331,7 +331,7 @@ namespace com.garvilin.Common.UI
             int rank = 1;
             foreach (var item in Items)
             {
-                ((ISmartListItem)item).Rank = rank;
+                item.Rank = rank;
                 rank++;
             }
         }

@@ -284,7 +284,7 @@ namespace com.garvilin.Lobby.view
 			await Task.Delay ( 100 );
 			if ( ChatLogs.Count () > 1 )
 			{
-				await _chatScroll.ScrollToAsync ( (Element)_chatLegacy.Children.Last () , ScrollToPosition.End , false );
+				await _chatScroll.ScrollToAsync ( _chatLegacy.Children.Last () , ScrollToPosition.End , false );
 			}
 			_chatLegacy.ChildAdded -= OnCommentAdded;
 			if ( !WeatherTypingApplication.Instance.Synched && DependencyService.Get<IWindowOperation> ( DependencyFetchTarget.GlobalInstance ) != null )
@@ -464,7 +464,7 @@ namespace com.garvilin.Lobby.view
             }
 			LobbyCS.Instance = null;
 
-			(( Application.Current.MainPage as MainPage ) as MainPage).NavigateBack ( PageMain.Instance () );
+			( Application.Current.MainPage as MainPage ).NavigateBack ( PageMain.Instance () );
 		}
 		private void OnSay ( object sender , EventArgs e )
 		{

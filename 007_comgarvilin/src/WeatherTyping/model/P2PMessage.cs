@@ -93,7 +93,7 @@ namespace com.garvilin.WeatherTyping.model
                 Rule.Words = StreamHelper.GetInt(reader);
                 // Only 0 maps to TotalPoint; any other value, including unknown ones, is read as
                 // Word.
-                Rule.WinAll = (Rule.WinAllType)(StreamHelper.GetInt(reader) == 0 ? model.Rule.WinAllType.TotalPoint : model.Rule.WinAllType.Word);
+                Rule.WinAll = StreamHelper.GetInt(reader) == 0 ? model.Rule.WinAllType.TotalPoint : model.Rule.WinAllType.Word;
             }
             if (VersionWeatherTyping.InstanceApp.EnableRuleV4())
             {

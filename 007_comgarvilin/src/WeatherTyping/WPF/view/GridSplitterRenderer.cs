@@ -33,10 +33,10 @@ namespace com.garvilin.WeatherTyping.WPF.view
                     System.Windows.Shapes.Rectangle rectangle = new System.Windows.Shapes.Rectangle();
                     rectangle.Fill = new System.Windows.Media.SolidColorBrush(new System.Windows.Media.Color
                     {
-                        A = (byte)(180),
-                        R = (byte)(128),
-                        G = (byte)(128),
-                        B = (byte)(128),
+                        A = 180,
+                        R = 128,
+                        G = 128,
+                        B = 128,
                     });
 
                     Thumb thumb = new Thumb();

@@ -141,7 +141,7 @@ namespace com.garvilin.WeatherTyping.model.history
                 // With no languages the weight stays 0, so the total is 0.
                 if (languages.Count > 0)
                 {
-                    weight /= (double)(languages.Count());
+                    weight /= languages.Count();
                 }
                 
             }

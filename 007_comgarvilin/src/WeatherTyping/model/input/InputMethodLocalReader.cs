@@ -51,7 +51,7 @@ namespace com.garvilin.WeatherTyping.model.input
                 inputMethod.Weight = new Dictionary<string, double?>();
                 foreach (XElement weight in root.Elements("Weight"))
                 {
-                    inputMethod.Weight[(string)weight.Attribute("Language")] = weight.Value == "" ? (double?)null : double.Parse(weight.Value, CultureInfo.InvariantCulture);
+                    inputMethod.Weight[(string)weight.Attribute("Language")] = weight.Value == "" ? null : double.Parse(weight.Value, CultureInfo.InvariantCulture);
                 }
                 inputMethod.Signature = (string)root.Element("Signature");
                 XElement keyFilter = root.Element("KeyFilter");

@@ -71,7 +71,7 @@ namespace com.garvilin.WeatherTyping.model.player
                     double width = keyTops[col].Width * KEY_PITCH;
                     double height = keyTops[col].Height * KEY_PITCH;
                     var rect = new Rect(px, py, px + width, py + height);
-                    _keys.Add((int)keyTops[col].KeyCode, rect);
+                    _keys.Add(keyTops[col].KeyCode, rect);
                     px += width;
 
                     if (row == 2)

@@ -421,8 +421,8 @@ namespace com.garvilin.WeatherTyping.model.player
         public void EndWord()
         {
             bool typed = _wordInput + _wordMiss != 0;
-            SpeedHistory.Add(_wordTime != 0 ? (int?)(60000L * _wordInput * History.SPEED_ADJUST / _wordTime) : (typed ? (int?)0 : null));
-            AccuracyHistory.Add(typed ? (int?)(100 * _wordInput / (_wordInput + _wordMiss)) : null);
+            SpeedHistory.Add(_wordTime != 0 ? (int?)(60000L * _wordInput * History.SPEED_ADJUST / _wordTime) : (typed ? 0 : null));
+            AccuracyHistory.Add(typed ? 100 * _wordInput / (_wordInput + _wordMiss) : null);
             CompleteHistory.Add(_completed ? 1 : 0);
             WordCount++;
             _wordInput = 0;

@@ -111,7 +111,7 @@ namespace com.garvilin.WeatherTyping.model.player
                     bool state = false;
                     // Each composed character is run through the key filter, and only its first
                     // key code is fed to the automaton.
-                    System.Collections.Generic.List<int> list = this.CurrentInputMethod.KeyFilter.Convert((int)c, true, ApplicationBase.CurrentTime, this.CurrentKeyCustom);
+                    System.Collections.Generic.List<int> list = this.CurrentInputMethod.KeyFilter.Convert(c, true, ApplicationBase.CurrentTime, this.CurrentKeyCustom);
                     // The automaton stays on a local copy, so the player's own state is not moved
                     // by the composition.
                     _input = _input.Input(list[0], ref state, null);

@@ -252,7 +252,7 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
 
             InputKeyboardImpl.KeyTop selected = SelectedKey();
             _filling = true;
-            _keyCode.SelectedItem = selected == null ? null : (object)(WTKeyCode)selected.KeyCode;
+            _keyCode.SelectedItem = selected == null ? null : (WTKeyCode)selected.KeyCode;
             _margin.Text = selected?.Margin.ToString(CultureInfo.CurrentCulture) ?? "";
             _width.Text = selected?.Width.ToString(CultureInfo.CurrentCulture) ?? "";
             _height.Text = selected?.Height.ToString(CultureInfo.CurrentCulture) ?? "";

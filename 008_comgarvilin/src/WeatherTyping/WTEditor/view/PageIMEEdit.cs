@@ -384,7 +384,7 @@ namespace com.garvilin.WeatherTyping.WTEditor.view
             // again instead of reusing the edits that were discarded here.
             if (!saved && result && _orgInputMethod != null )
             {
-                ((InputMethodLocal)InputMethodSource).IsLoaded = false;
+                InputMethodSource.IsLoaded = false;
                 InputMethodSource.Name = _orgInputMethod.Name;
                 InputMethodSource.Author = _orgInputMethod.Author;
                 _orgInputMethod = null;
