@@ -97,20 +97,11 @@ namespace com.garvilin.Common.NN
 			// Backward splits dss in the same order.
 			var ss = new Tensor(new int[] { N, T,  H + H});
 
-			(float[] ssD, int ssOffset, int[] ssGain) ssd = ss.GetRaw();
-			var ssdata = ssd.ssD;
-			var ssOF = ssd.ssOffset;
-			var ssG = ssd.ssGain;
+			var (ssdata, ssOF, ssG) = ss.GetRaw();
 
-			(float[] dataA, int offsetA, int[] gainA) attd = att.GetRaw();
-			var dataA = attd.dataA;
-			var offsetA = attd.offsetA;
-			var gainA = attd.gainA;
+			var (dataA, offsetA, gainA) = att.GetRaw();
 
-			(float[] dataB, int offsetB, int[] gainB) hsd = hs.GetRaw();
-			var dataB = hsd.dataB;
-			var offsetB = hsd.offsetB;
-			var gainB = hsd.gainB;
+			var (dataB, offsetB, gainB) = hs.GetRaw();
 
 			for (var n = 0; n < N; n++)
 			{
@@ -199,17 +190,11 @@ namespace com.garvilin.Common.NN
 				((TimeAttention)this.WeightedLayers[2]).HS = hs;
 				var att = this.WeightedLayers[2].Forward(hs1);
 
-				(float[], int, int[]) attd = att.GetRaw();
-				var attD = attd.Item1;
-				var attOF = attd.Item2;
-				var attG = attd.Item3;
+				var (attD, attOF, attG) = att.GetRaw();
 
 				var outD = new Tensor(new int[] { 1, 1, H + H });
 
-				(float[], int, int[]) outd = outD.GetRaw();
-				var outDa = outd.Item1;
-				var outOF = outd.Item2;
-				var outG = outd.Item3;
+				var (outDa, outOF, outG) = outD.GetRaw();
 				for (var j = 0; j < H + H; j++)
 				{
 					float value;

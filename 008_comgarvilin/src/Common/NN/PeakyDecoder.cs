@@ -80,24 +80,15 @@ namespace com.garvilin.Common.NN
 			this._hidden = this.HS.Shape[1];
 			var xs = this.WeightedLayers[0].Forward(x);
 
-			(float[] xsD, int xsOffset, int[] xsGain) xsd = xs.GetRaw();
-			var xsdata = xsd.xsD;
-			var xsOF = xsd.xsOffset;
-			var xsG = xsd.xsGain;
+			var (xsdata, xsOF, xsG) = xs.GetRaw();
 			var H = xs.Shape[2];
 
 			// For each (n, t), columns 0 to _hidden-1 repeat HS[n] and the remaining H columns are
 			// that step's embedding.
 			var hx = new Tensor(new int[] { N, T, this._hidden + H });
-			(float[], int, int[]) hxd = hx.GetRaw();
-			var hxXdata = hxd.Item1;
-			var hxOF = hxd.Item2;
-			var hxG = hxd.Item3;
+			var (hxXdata, hxOF, hxG) = hx.GetRaw();
 
-			(float[], int, int[]) hsd = this.HS.GetRaw();
-			var hsD = hsd.Item1;
-			var hsOF = hsd.Item2;
-			var hsG = hsd.Item3;
+			var (hsD, hsOF, hsG) = this.HS.GetRaw();
 
 			for (var n = 0; n < N; n++)
 			{
@@ -127,20 +118,11 @@ namespace com.garvilin.Common.NN
 			// wide.
 			var ss = new Tensor(new int[] { N, T, this._hidden + this._hidden });
 
-			(float[], int, int[]) ssd = ss.GetRaw();
-			var ssD = ssd.Item1;
-			var ssOF = ssd.Item2;
-			var ssG = ssd.Item3;
+			var (ssD, ssOF, ssG) = ss.GetRaw();
 
-			(float[], int, int[]) hs2d = this.HS.GetRaw();
-			hsD = hs2d.Item1;
-			hsOF = hs2d.Item2;
-			hsG = hs2d.Item3;
+			(hsD, hsOF, hsG) = this.HS.GetRaw();
 
-			(float[] data, int offset, int[] gain) hs1d = hs1.GetRaw();
-			var hs1Data = hs1d.data;
-			var hs1OF = hs1d.offset;
-			var hs1G = hs1d.gain;
+			var (hs1Data, hs1OF, hs1G) = hs1.GetRaw();
 			for (var n = 0; n < N; n++)
 			{
 				for (var t = 0; t < T; t++)
@@ -190,15 +172,9 @@ namespace com.garvilin.Common.NN
 			var dxs = dx.Sub(new (int, int)[] { (-1, -1), (-1, -1), (this._hidden, -1) });
 			this.WeightedLayers[0].Backward(dxs);
 
-			(float[] data, int offset, int[] gain) sumd = (dhs0 + dhs2).GetRaw();
-			var sumData = sumd.data;
-			var sumOF = sumd.offset;
-			var sumG = sumd.gain;
+			var (sumData, sumOF, sumG) = (dhs0 + dhs2).GetRaw();
 			Tensor dhs = new Tensor(new int[] { N, this._hidden });
-			(float[] data, int offset, int[] gain) dhsd = dhs.GetRaw();
-			var dhsD = dhsd.data;
-			var dhsOF = dhsd.offset;
-			var dhsG = dhsd.gain;
+			var (dhsD, dhsOF, dhsG) = dhs.GetRaw();
 			// HS was copied to all T steps, so its gradient is summed over t. For example, T = 3
 			// gives dhs[n, h] = sum of the three per-step values.
 			for (var n = 0; n < N; n++)
@@ -242,22 +218,13 @@ namespace com.garvilin.Common.NN
 				oldxs.Fill(new float[] { sampleID });
 				var xs = this.WeightedLayers[0].Forward(oldxs);
 
-				(float[] data, int offset, int[] gain) xsd = xs.GetRaw();
-				var xsData = xsd.data;
-				var xsOF = xsd.offset;
-				var xsG = xsd.gain;
+				var (xsData, xsOF, xsG) = xs.GetRaw();
 				var hidden = xs.Shape[2];
 				var hxD = new Tensor(new int[] { 1, 1, H + hidden });
 
-				(float[], int, int[]) hxDd = hxD.GetRaw();
-				var hxDdata = hxDd.Item1;
-				var hxOF = hxDd.Item2;
-				var hxG = hxDd.Item3;
+				var (hxDdata, hxOF, hxG) = hxD.GetRaw();
 
-				(float[], int, int[]) hsd = oldHS.GetRaw();
-				var hsD = hsd.Item1;
-				var hsOF = hsd.Item2;
-				var hsG = hsd.Item3;
+				var (hsD, hsOF, hsG) = oldHS.GetRaw();
 				for (var j = 0; j < H + hidden; j++)
 				{
 					float v = 0;
@@ -275,22 +242,13 @@ namespace com.garvilin.Common.NN
 
 				var hs1D = ((TimeLSTM)this.WeightedLayers[1]).Forward(hxD);
 
-				(float[] data, int offset, int[] gain) hs1d = hs1D.GetRaw();
-				var hs1Data = hs1d.data;
-				var hs1OF = hs1d.offset;
-				var hs1G = hs1d.gain;
+				var (hs1Data, hs1OF, hs1G) = hs1D.GetRaw();
 
 				var outD = new Tensor(new int[] { 1, 1, H + H });
 
-				(float[], int, int[]) outdd = outD.GetRaw();
-				var outdD = outdd.Item1;
-				var outOF = outdd.Item2;
-				var outG = outdd.Item3;
+				var (outdD, outOF, outG) = outD.GetRaw();
 
-				(float[], int, int[]) oldhsData = oldHS.GetRaw();
-				hsD = oldhsData.Item1;
-				hsOF = oldhsData.Item2;
-				hsG = oldhsData.Item3;
+				(hsD, hsOF, hsG) = oldHS.GetRaw();
 				for (var j = 0; j < H + H; j++)
 				{
 					float v = 0;
