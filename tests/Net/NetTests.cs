@@ -57,12 +57,13 @@ namespace Tests.Net
             Assert.True(condition());
         }
 
-        static async Task<LobbyClientProxy> Join(string name, string platform, bool createApp = false, string app = "WeatherTyping", string room = "Weather Typing")
+        static async Task<LobbyClientProxy> Join(string name, string platform, bool createApp = false, string app = "WeatherTyping", string room = "Weather Typing", bool createUser = false, string password = "", List<string> errors = null)
         {
             var client = new LobbyClientProxy();
+            if (errors != null) client.AddCallback("error", c => errors.Add(((LobbyCommandError)c).Message));
             await client.Init(new HTTP(), "127.0.0.1", LobbyServer.LobbyPort);
-            client.Join(createApp, app, room, "410", false, name, "", new Color(1, 2, 3), "", "info", platform, "127.0.0.1", true, name + "-id", "");
-            await Until(() => client.IsLogin() && client.LocalMember != null);
+            client.Join(createApp, app, room, "410", createUser, name, password, new Color(1, 2, 3), "", "info", platform, "127.0.0.1", true, name + "-id", "");
+            if (errors == null) await Until(() => client.IsLogin() && client.LocalMember != null);
             return client;
         }
 
@@ -112,6 +113,24 @@ namespace Tests.Net
             await Until(() => a.GetMember("Bobby") == null && !b.IsLogin());
             a.Bye();
             await Until(() => !a.IsLogin());
+        }
+
+        [Fact]
+        public async Task ARegisteredNameJoinsOnlyWithItsPassword()
+        {
+            var dave = await Join("Dave", "Windows", createUser: true, password: "secret");
+            dave.Bye();
+            await Until(() => !dave.IsLogin());
+
+            var errors = new List<string>();
+            var other = await Join("dave", "Windows", password: "wrong", errors: errors);
+            await Until(() => errors.Count > 0);
+            Assert.Equal(com.garvilin.Common.Resource.ResourceManager.Instance.GetString("Lobby_WrongUserNamePassword"), errors.Single());
+            Assert.False(other.IsLogin());
+
+            dave = await Join("Dave", "Windows", password: "secret");
+            dave.Bye();
+            await Until(() => !dave.IsLogin());
         }
 
         [Fact]

@@ -19,6 +19,9 @@ namespace com.garvilin.Common.Net
         /// <summary>アプリに参加しているルームリストオブジェクト</summary>
         public List<LobbyRoom> Rooms { get; set; }
 
+        /// <summary>パスワード付きで登録された名前。大文字小文字を区別しない</summary>
+        public Dictionary<string, User> Users { get; } = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
+
         /// <summary>
         /// コンストラクタ
         /// </summary>

@@ -764,6 +764,14 @@ namespace com.garvilin.Common.Net
             }
 
             LobbyApp app = thisApps.First();
+            lock (app)
+            {
+                if (app.Users.ContainsKey(user))
+                {
+                    return false;
+                }
+                app.Users.Add(user, new User() { Name = user, Password = password, Link = link });
+            }
 
             return true;
         }
@@ -798,7 +806,15 @@ namespace com.garvilin.Common.Net
             }
 
             LobbyApp app = thisApps.First();
-            
+            // A registered name joins only with its password; any other name joins as it is.
+            lock (app)
+            {
+                if (app.Users.TryGetValue(user, out User registered))
+                {
+                    return registered.Password == password ? registered : null;
+                }
+            }
+
             return new User() { Name = user };
         }
 
@@ -815,6 +831,13 @@ namespace com.garvilin.Common.Net
             }
 
             LobbyApp app = thisApps.First();
+            lock (app)
+            {
+                if (app.Users.TryGetValue(user, out User registered))
+                {
+                    registered.Link = link;
+                }
+            }
 
             return true;
         }

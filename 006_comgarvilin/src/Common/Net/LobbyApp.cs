@@ -13,6 +13,11 @@ namespace com.garvilin.Common.Net
         public List<LobbyMember> Members { get; set; }
         public List<LobbyRoom> Rooms { get; set; }
 
+        /// <summary>
+        /// The names registered with a password, by name in any letter case.
+        /// </summary>
+        public Dictionary<string, User> Users { get; } = new Dictionary<string, User>(System.StringComparer.OrdinalIgnoreCase);
+
         public LobbyApp(string name, bool publicApp, string roomName, Dictionary<string, string> message)
         {
             Members = new List<LobbyMember>();

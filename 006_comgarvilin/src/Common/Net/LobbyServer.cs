@@ -732,6 +732,14 @@ namespace com.garvilin.Common.Net
 				return false;
 			}
 			LobbyApp app = apps.First();
+			lock (app)
+			{
+				if (app.Users.ContainsKey(user))
+				{
+					return false;
+				}
+				app.Users.Add(user, new User { Name = user, Password = password, Link = link });
+			}
 
 			if (app.PublicApp)
 			{
@@ -766,6 +774,14 @@ namespace com.garvilin.Common.Net
 				return null;
 			}
 			LobbyApp app = apps.First();
+			// A registered name joins only with its password; any other name joins as it is.
+			lock (app)
+			{
+				if (app.Users.TryGetValue(user, out User registered))
+				{
+					return registered.Password == password ? registered : null;
+				}
+			}
 
 			return new User { Name = user };
 		}
@@ -778,6 +794,13 @@ namespace com.garvilin.Common.Net
 				return false;
 			}
 			LobbyApp app = apps.First();
+			lock (app)
+			{
+				if (app.Users.TryGetValue(user, out User registered))
+				{
+					registered.Link = link;
+				}
+			}
 
 			if (app.PublicApp)
 			{

@@ -24,6 +24,11 @@ namespace com.garvilin.Common.Net {
         }
 
         /// <summary>
+        /// The names registered with a password, by name in any letter case.
+        /// </summary>
+        public Dictionary<string, User> Users { get; } = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
         /// The app always starts with one eternal room named after RoomName, so RemoveEmptyRooms
         /// never drops it.
         /// </summary>

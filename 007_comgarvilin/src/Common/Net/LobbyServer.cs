@@ -685,6 +685,14 @@ namespace com.garvilin.Common.Net
             }
 
             LobbyApp app = appsearch.First();
+            lock (app)
+            {
+                if (app.Users.ContainsKey(user))
+                {
+                    return false;
+                }
+                app.Users.Add(user, new User() { Name = user, Password = password, Link = link });
+            }
 
             return true;
         }
@@ -710,6 +718,14 @@ namespace com.garvilin.Common.Net
             }
 
             LobbyApp app = appsearch.First();
+            // A registered name joins only with its password; any other name joins as it is.
+            lock (app)
+            {
+                if (app.Users.TryGetValue(user, out User registered))
+                {
+                    return registered.Password == password ? registered : null;
+                }
+            }
 
             return new User()
             {
@@ -725,6 +741,13 @@ namespace com.garvilin.Common.Net
                 return false;
             }
             LobbyApp app = appsearch.First();
+            lock (app)
+            {
+                if (app.Users.TryGetValue(user, out User registered))
+                {
+                    registered.Link = link;
+                }
+            }
 
             return true;
         }
