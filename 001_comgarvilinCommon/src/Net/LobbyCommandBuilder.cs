@@ -42,9 +42,8 @@ namespace com.garvilin.Common.Net
       AddFactory("joinroom", new LobbyCommandJoinRoomFactory());
       AddFactory("quitroom", new LobbyCommandQuitRoomFactory());
 
-      // The app commands reuse the room factories, so they decode into room command objects.
-      AddFactory("createapp", new LobbyCommandCreateRoomFactory());
-      AddFactory("destroyapp", new LobbyCommandDestroyRoomFactory());
+      AddFactory("createapp", new LobbyCommandCreateAppFactory());
+      AddFactory("destroyapp", new LobbyCommandDestroyAppFactory());
 
       // Ping uses the one-letter type "p".
       AddFactory("p", new LobbyCommandPingFactory());

@@ -41,9 +41,8 @@ namespace com.garvilin.Common.Net
             _factory.Add("destroyroom", new LobbyCommandDestroyRoomFactory());
             _factory.Add("joinroom", new LobbyCommandJoinRoomFactory());
             _factory.Add("quitroom", new LobbyCommandQuitRoomFactory());
-            // The app commands are parsed with the room factories.
-            _factory.Add("createapp", new LobbyCommandCreateRoomFactory());
-            _factory.Add("destroyapp", new LobbyCommandDestroyRoomFactory());
+            _factory.Add("createapp", new LobbyCommandCreateAppFactory());
+            _factory.Add("destroyapp", new LobbyCommandDestroyAppFactory());
             // "p" is the ping command type.
             _factory.Add("p", new LobbyCommandPingFactory());
             _factory.Add("member", new LobbyCommandMemberFactory());
