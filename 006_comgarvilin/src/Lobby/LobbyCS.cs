@@ -43,8 +43,8 @@ namespace com.garvilin.Lobby
         private UPnP _upnp = null;
         /// <summary>
         /// Set by EndLobby when it runs before the lobby connection completes. The "connected"
-        /// callback then ends the lobby at once, and StartLobby clears the flag on the next
-        /// attempt.
+        /// callback then clears it and ends the lobby at once, and StartLobby clears it on the
+        /// next attempt.
         /// </summary>
         private Boolean _canceled = false;
 
@@ -269,7 +269,8 @@ namespace com.garvilin.Lobby
             }
 
             // Runs once the lobby accepts the join. Each role first checks _canceled, because
-            // EndLobby may have been called while the join was still in flight. A host opens its
+            // EndLobby may have been called while the join was still in flight; the lobby is then
+            // ended as a connected one, so its session, server and ports close. A host opens its
             // room if RoomName is set. A connecting player looks for exactly one room whose name
             // matches case-insensitively and exactly one host in it.
             ClientInstance.AddCallback("connected", new LobbyClient.CommandDelegate(command =>
@@ -278,6 +279,8 @@ namespace com.garvilin.Lobby
                                                                                             {
                                                                                                 if (_canceled)
                                                                                                 {
+                                                                                                    _canceled = false;
+                                                                                                    IsConnectLobby = true;
                                                                                                     EndLobby();
                                                                                                     return;
                                                                                                 }
@@ -297,6 +300,8 @@ namespace com.garvilin.Lobby
                                                                                             {
                                                                                                 if (_canceled)
                                                                                                 {
+                                                                                                    _canceled = false;
+                                                                                                    IsConnectLobby = true;
                                                                                                     EndLobby();
                                                                                                     return;
                                                                                                 }
@@ -381,6 +386,8 @@ namespace com.garvilin.Lobby
                                                                                             {
                                                                                                 if (_canceled)
                                                                                                 {
+                                                                                                    _canceled = false;
+                                                                                                    IsConnectLobby = true;
                                                                                                     EndLobby();
                                                                                                     return;
                                                                                                 }
@@ -583,7 +590,8 @@ namespace com.garvilin.Lobby
         {
             if (_infos.Count() > 0)
             {
-                DeletePort(_infos);
+                // DeletePort reads the list after an await, so it gets a copy of what is cleared here.
+                DeletePort(_infos.ToList());
                 _infos.Clear();
             }
 
