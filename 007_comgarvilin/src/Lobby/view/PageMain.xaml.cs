@@ -264,6 +264,7 @@ namespace com.garvilin.Lobby.view
             if (this.Current != null)
             {
                 this.Current.Page.OnHide();
+                this._content.Children.Clear();
             }
             // Clearing Current means the next Open does not save or hide the old page again, and
             // the full switch runs even for the same mode.
