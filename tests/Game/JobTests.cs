@@ -221,9 +221,10 @@ namespace Tests.Game
 
         /// <summary>
         /// From an empty history, a score played is listed at the next start; its comment is kept,
-        /// and so is an undone edit of it; its replay is exported; deleted, it comes back with an
-        /// undo and with an import of the score file; imported again, nothing is added, and an
-        /// undo takes nothing away.
+        /// and so is an undone edit of it, and keys act after an edit that changes nothing; its
+        /// replay is exported; deleted, it comes back with an undo and with an import of the score
+        /// file; imported again, nothing is added, and an undo takes nothing away; a replay that
+        /// is gone is not exported.
         /// </summary>
         [Fact]
         public void TheLocalRankingListsEditsExportsAndImportsScores()
@@ -235,7 +236,9 @@ namespace Tests.Game
             Game(() => replay = PlayOne().Result.Replay);
             Game(() =>
             {
-                Do(":click Records", ":set 1 well typed", ":set 1 changed", ":key ctrl+225", ":file " + saved + "/replay/" + replay, ":click Export replay");
+                Do(":click Records", ":set 1 well typed", ":set 1 changed", ":key ctrl+225", ":set 1 well typed", ":key ctrl+225");
+                Assert.Contains("#1 <>", GameHost.Describe());
+                Do(":key ctrl+224", ":file " + saved + "/replay/" + replay, ":click Export replay");
                 Assert.Contains("#1 <well typed>", GameHost.Describe());
                 Assert.True(File.Exists(saved + "/replay/" + replay));
                 File.Copy(Write("history.wt"), saved + "/history.wt", true);
@@ -250,6 +253,9 @@ namespace Tests.Game
                 Assert.True(File.Exists(Write("replay/" + replay)));
                 Do(":click Back", ":click Records", ":file " + saved + "/history.wt", ":click Import", ":key ctrl+225");
                 Assert.True(results.Count == 1 && File.Exists(Write("replay/" + replay)));
+                File.Delete(Write("replay/" + replay));
+                Do(":file " + saved + "/gone.wr", ":click Export replay");
+                Assert.NotNull(new FilePicker().PickFile(true, "", "", "", null, null, "").Result);
             });
         }
 

@@ -336,14 +336,14 @@ namespace com.garvilin.WeatherTyping.view
                 curr = curr.Replace(Environment.NewLine, "");
                 (sender as Editor).Text = curr;
             }
-            // An unchanged comment pushes no undo entry, and _current and _comment keep their
-            // values.
+            // An unchanged comment pushes no undo entry. Either way the edit ends here, so OnKey
+            // acts on keys again.
             if (_comment != null && _comment != curr)
             {
                 OnEdit(_current, "Comment", _comment, curr);
-                _current = null;
-                _comment = null;
             }
+            _current = null;
+            _comment = null;
         }
 
         private void OnEdit(HistoryItem item, string name, string oldItem, string newItem)
@@ -515,6 +515,9 @@ namespace com.garvilin.WeatherTyping.view
                     return;
                 // Copies the replay under the name and folder picked in the save dialog.
                 File src = await (await PathManager.GetWriteFolder().GetFolder(ResourceManager.Instance.GetString("FolderReplay"), false)).GetFile(item.Replay, false);
+                // A score whose replay file is gone has nothing to export.
+                if (src == null)
+                    return;
                 var files = await DependencyService.Get<IFilePicker>()?.PickFile(true, ResourceManager.Instance.GetString("SaveTitle"), _directory, ResourceManager.Instance.GetString("OpenReplay"), null, new List<string>() { "wr" }, ResourceManager.Instance.GetString("ButtonSave"));
                 if (files == null || files.Count() != 1)
                     return;
