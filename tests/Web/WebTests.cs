@@ -151,6 +151,10 @@ namespace Tests.Web
                 Words.Word word = await source.NextWord();
                 Assert.Contains((word.Kanji, word.Hira), words);
             }
+            // Cleared, the source asks the server again.
+            source.Clear();
+            Words.Word again = await source.NextWord();
+            Assert.Contains((again.Kanji, again.Hira), words);
         }
 
         [Fact]

@@ -57,6 +57,8 @@ namespace com.garvilin.WeatherTyping.model.word {
         /// </summary>
         public override void Clear() {
             Words.Clear();
+            // The next NextWord reloads instead of stepping an enumerator of the cleared list.
+            _current = null;
         }
 
         /// <summary>
