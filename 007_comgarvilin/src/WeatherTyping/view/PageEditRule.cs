@@ -1288,11 +1288,11 @@ namespace com.garvilin.WeatherTyping.view
             if (!_ref)
             {
                 DestroyMenu();
+                _kbUI = null;
             }
             // The layout registrations are cleared so that the next OnAppearing can add the
             // elements again without duplicates.
             _layoutCondition.Clear();
-            _kbUI = null;
         }
 
         private void OnPreChangePlayer()
