@@ -1620,8 +1620,8 @@ namespace com.garvilin.WeatherTyping.game
 					
 					// Removal, retirement and penalty flags are applied in separate passes after
 					// every player has run. This keeps all players in this frame evaluated against
-					// the same state, and DestroyPlayer changes _players.
-					foreach (Player player in _players)
+					// the same state. DestroyPlayer changes _players, so removal walks a copy.
+					foreach (Player player in _players.ToList())
 					{
 						if (dictimeover.ContainsKey(player))
 						{
@@ -1955,7 +1955,7 @@ namespace com.garvilin.WeatherTyping.game
 				// Replay data is exhausted, but playback continues while every remote player still
 				// has queued actions to run; the count must equal the number of remote players, so
 				// a local player holding actions does not count toward it.
-				if (_players.Count(x => x.HasAction()) == _players.Count(x => x is PlayerRemote))
+				if (_players.Count(x => x is PlayerRemote && x.HasAction()) == _players.Count(x => x is PlayerRemote))
 				{
 					return true;
 				}
