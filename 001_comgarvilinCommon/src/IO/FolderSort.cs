@@ -337,8 +337,8 @@ namespace com.garvilin.Common.IO
 			foreach (var match in _re.Matches(name))
 			{
 				// Each digit run becomes one number, e.g. "v2_p010" gives [2, 10]. A run beyond
-				// int range makes int.Parse throw OverflowException.
-				result.Add(int.Parse(match.ToString()));
+				// int range counts as the largest int.
+				result.Add(int.TryParse(match.ToString(), out int n) ? n : int.MaxValue);
 			}
 			return result;
 		}
